@@ -1,0 +1,9 @@
+namespace QuaveNex.Core.Extensions
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal class ClipperExtensions
+    {
+    }
+}

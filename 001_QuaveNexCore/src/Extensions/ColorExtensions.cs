@@ -1,0 +1,33 @@
+using System.Drawing;
+
+namespace QuaveNex.Core.Extensions
+{
+    public static class ColorExtensions
+    {
+        /// <summary>
+        /// Alpha replaces the existing one and must be within 0 to 255, or FromArgb throws.
+        /// </summary>
+        public static Color SetTransparency(this Color color, int alpha)
+        {
+            return Color.FromArgb(alpha, color.R, color.G, color.B);
+        }
+
+        /// <summary>
+        /// A ratio is clamped to 0..1 first, so 0 keeps the colour and 1 gives black; e.g. 0.25
+        /// turns red 200 into 150.
+        /// </summary>
+        public static Color Darken(this Color color, double ratio)
+        {
+            ratio = 1 - Math.Clamp(ratio, 0, 1);
+            // Clamping to 254.999 before truncating keeps each channel within 0 to 254 for
+            // FromArgb.
+            int redRat = (int)Math.Clamp(color.R * ratio, 0.001, 254.999);
+            int greenRat = (int)Math.Clamp(color.G * ratio, 0.001, 254.999);
+            int blueRat = (int)Math.Clamp(color.B * ratio, 0.001, 254.999);
+
+            return Color.FromArgb(color.A, redRat, greenRat, blueRat);
+        }
+
+
+    }
+}

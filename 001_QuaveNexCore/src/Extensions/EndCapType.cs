@@ -1,0 +1,11 @@
+namespace QuaveNex.Core.Extensions
+{
+    public static class Enums
+    {
+        /// <summary>
+        /// How an open curve's ends are finished when offset.
+        /// </summary>
+        public enum EndCapType { None, Butt, Round }
+    }
+
+}

@@ -1,0 +1,50 @@
+using BH.Engine.Geometry;
+using BH.oM.Geometry;
+using System.Collections.Generic;
+
+namespace QuaveNex.Core.Extensions
+{
+    /// <summary>
+    /// Extension methods for <see cref="Polyline"/>.
+    /// </summary>
+    public static class PolylineExtensions
+    {
+        /// <summary>
+        /// Gets all line segments of a polyline.
+        /// </summary>
+        public static List<Line> Segments(this Polyline polyline)
+        {
+            var lines = new List<Line>();
+            // N control points give N-1 segments, for example 4 points give 3 lines; fewer than
+            // two points give none.
+            for (int i = 0; i < polyline.ControlPoints.Count - 1; i++)
+            {
+                lines.Add(Create.Line(
+                    polyline.ControlPoints[i],
+                    polyline.ControlPoints[i + 1]));
+            }
+            return lines;
+        }
+
+        /// <summary>
+        /// Creates a fillet (rounded corners) on a polyline by adding arcs
+        /// between consecutive line segments.
+        /// </summary>
+        public static PolyCurve Fillet(this Polyline polyline, double radius)
+        {
+            var curves = new List<ICurve>();
+            var lineSegments = polyline.Segments();
+
+            // Only interior corners are filleted, so a closed polyline's start/end corner stays
+            // sharp and the straight segment parts are left out of the result.
+            for (int i = 0; i < lineSegments.Count - 1; i++)
+            {
+                var arc = lineSegments[i].ArcBetweenLinesThatMeet(
+                    lineSegments[i + 1], radius);
+                curves.AddRange(arc.Curves);
+            }
+
+            return Create.PolyCurve(curves);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using QuaveNex.Core.Constants.Enums;
+using QuaveNex.Core.Models;
+using BH.Engine.Geometry;
+using BH.oM.Geometry;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace QuaveNex.Core.ModelEditActions
+{
+    public class HistoryAction
+            : IModelEditAction
+    {
+        // ------------------------------
+        // History Undo-Redo navigation
+        // ------------------------------
+        private const int _maxHistory = 10;
+        /// <summary>
+        /// Oldest snapshot first; the last entry is the state Undo returns to.
+        /// </summary>
+        private static List<string> _historyJson = new List<string>();
+        /// <summary>
+        /// Newest redo state first; index 0 is what Redo restores.
+        /// </summary>
+        private static List<string> _futureJson = new List<string>();
+
+        /// <summary>
+        /// Type names and reference ids are stored so that shared objects and derived types come
+        /// back as they were.
+        /// </summary>
+        private static JsonSerializerSettings _jsonSettings = new JsonSerializerSettings()
+        {
+            PreserveReferencesHandling = PreserveReferencesHandling.Objects,
+            TypeNameHandling = TypeNameHandling.All,
+            Formatting = Formatting.Indented
+        };
+
+        public static void StoreState()
+        {
+            var current = JsonConvert.SerializeObject(CoreModelSingelton.Instance, _jsonSettings);
+            _historyJson.Add(current);
+
+            // At most 10 undo steps are kept, and the oldest is dropped.
+            if (_historyJson.Count > _maxHistory)
+            {
+                _historyJson.RemoveAt(0);
+            }
+
+            // A new edit wipes the redo chain.
+            _futureJson.Clear();
+        }
+
+        public static bool Undo()
+        {
+            if (_historyJson.Count == 0) return false;
+
+            var previous = JsonConvert.DeserializeObject<CoreModel>(
+                _historyJson[_historyJson.Count - 1], _jsonSettings);
+
+            if (previous == null) return false;
+
+            // Current state is saved before being replaced, so Redo can bring it back.
+            var cachedFuture = JsonConvert.SerializeObject(CoreModelSingelton.Instance, _jsonSettings);
+            CoreModelSingelton.Instance = previous;
+            _historyJson.RemoveAt(_historyJson.Count - 1);
+            _futureJson = _futureJson.Prepend(cachedFuture).ToList();
+
+            return true;
+        }
+
+        public static bool Redo()
+        {
+            if (_futureJson.Count == 0) return false;
+
+            // Redo is refused while history is full, so history never grows beyond the cap.
+            if (_historyJson.Count >= _maxHistory) return false;
+
+            var future = JsonConvert.DeserializeObject<CoreModel>(_futureJson[0], _jsonSettings);
+            if (future == null) return false;
+
+            var cachedHistory = JsonConvert.SerializeObject(CoreModelSingelton.Instance, _jsonSettings);
+            CoreModelSingelton.Instance = future;
+            _futureJson.RemoveAt(0);
+            _historyJson.Add(cachedHistory);
+
+            return true;
+        }
+
+    }
+}

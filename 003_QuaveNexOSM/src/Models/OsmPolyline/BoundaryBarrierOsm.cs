@@ -1,0 +1,46 @@
+using System.Drawing;
+using BH.oM.Geometry;
+using BH.Engine.Geometry;
+using BH.Engine.Base;
+using QuaveNex.OSM.Extensions;
+using OsmSharp;
+
+namespace QuaveNex.OSM.Models.OsmPolyline;
+
+public partial class BoundaryBarrierOsm : IOsmPolyline
+{
+  public Polyline Centerline { get; init; }
+  public string Type { get; init; }
+  public long? Id { get; init; }
+  public Color Color { get; init; }
+
+  /// <summary>
+  /// Builds a boundary or barrier line from an open way, or null when it has neither tag.
+  /// typeFilter is not used.
+  /// </summary>
+  public static IOsmPolyline FromOsmWay(Way way, List<Node> allNodes, List<string> typeFilter = null)
+  {
+    if (way.Tags == null)
+    {
+      return null;
+    }
+
+    List<string> keyValues = Keys.BoundaryBarrier;
+    string? val = string.Empty;
+    // Stops at the first key present; a missing key sets val to null, which the check below
+    // rejects.
+    foreach (string key in keyValues)
+    {
+      if (way.Tags.TryGetValue(key, out val)) break;
+    }
+
+    if (val is null || val == string.Empty)
+      return null;
+
+    // Type holds the tag's value, for example "fence" from barrier=fence.
+    var edges = new BoundaryBarrierOsm(BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)), val, way.Id,
+      Colors.BoundaryBarrier);
+
+    return edges;
+  }
+}

@@ -1,0 +1,55 @@
+using WebSocketSharp;
+using WebSocketSharp.Server;
+using Newtonsoft.Json;
+using System;
+using Rhino;
+using QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses;
+using QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI;
+using QuaveNex.RhinoInterface.HTML_UI.MessageToUI;
+
+namespace QuaveNex.RhinoInterface.HTML_UI.Websockets
+{
+    public class RhinoWebSocketBehavior : WebSocketBehavior
+    {
+        private bool _isProcessing;
+
+        protected override void OnMessage(MessageEventArgs e)
+        {
+            RhinoApp.WriteLine("Received message from Vue UI: " + e.Data);
+            try
+            {
+                if (_isProcessing)
+                {
+                    return;
+                }
+
+
+                var receivedMessage = e.Data;
+
+                var messageObj = MessageConverter.ConvertMessageToJson(receivedMessage);
+
+                var returnMessageObj = messageObj.HandleMessage();
+
+                SendMessage(returnMessageObj);
+            }
+            catch (Exception ex)
+            {
+                RhinoApp.InvokeOnUiThread(() =>
+                {
+                    Eto.Forms.MessageBox.Show(ex.Message);
+                });
+                SendMessage(new EmptyMessage());
+            }
+            finally
+            {
+                _isProcessing = false;
+            }
+        }
+        public void SendMessage(IMessageToUI message)
+        {
+            var jsonMessage = JsonConvert.SerializeObject(message);
+            Send(JsonConvert.SerializeObject(message));
+            RhinoApp.WriteLine("Sending message to UI\n" + jsonMessage);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using SC = QuaveNex.UI.InputValidation.Results;
+using Rhino.DocObjects;
+namespace QuaveNex.UI.InputValidation.Results;
+
+/// <summary>
+/// Carries the road objects that passed validation, the summary state and the message for the user.
+/// </summary>
+public class TransitInputValidationResult : IValidationResult
+{
+    public List<RhinoObject> ValidObjects {get; set; }
+    public string Message { get; set; }
+    public SC.ValidationResult Result { get; set; }
+
+    public TransitInputValidationResult(List<RhinoObject> validObjects, SC.ValidationResult result, string message)
+    {
+        ValidObjects = validObjects;
+        Message = message;
+        Result = result;
+    }
+}
