@@ -53,7 +53,7 @@ public static class Keys
   /// <summary>
   /// Keys tested for transit lines, each paired with the colour its lines are drawn in.
   /// </summary>
-  public static List<(string, Color)> TransitKeys { get; } = new()
+  public static List<(string tagKey, Color color)> TransitKeys { get; } = new()
   {
     ("highway", Colors.Roads),
     ("aerialway", Colors.Aerialway),
@@ -65,7 +65,7 @@ public static class Keys
   /// Highway values with their colour: main roads black, minor and foot routes path colour,
   /// cycleways their own colour; a value not listed here has no entry.
   /// </summary>
-  public static List<(string, Color)> RoadTypesAndColors { get; } = new()
+  public static List<(string tagValue, Color color)> RoadTypesAndColors { get; } = new()
   {
     ("motorway", Colors.Roads),
     ("trunk", Colors.Roads),
@@ -109,7 +109,7 @@ public static class Keys
   /// <summary>
   /// Closed natural areas; list order decides which tag wins when a way carries several.
   /// </summary>
-  public static List<(string, Color)> NaturalClosedTagsAndColors { get; } = new()
+  public static List<(string tagKey, Color color)> NaturalClosedTagsAndColors { get; } = new()
   {
     (Natural, Colors.Natural),
     (Geological, Colors.Geological),
@@ -129,7 +129,7 @@ public static class Keys
   /// Tags whose colour replaces a land parcel's default; Amenity and Tourism also appear in the
   /// building list above.
   /// </summary>
-  public static List<(string, Color)> SupercedingLanduseTagsAndColors { get; } = new()
+  public static List<(string tagKey, Color color)> SupercedingLanduseTagsAndColors { get; } = new()
   {
     (Amenity, Colors.Amenity),
     (Shop, Colors.Shop),

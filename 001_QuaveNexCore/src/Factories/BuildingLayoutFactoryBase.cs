@@ -1,6 +1,6 @@
 using AIQ.Primitives.Extensions;
 using QuaveNex.BHoM.Geometry.Extensions;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Factories.Models;
 using QuaveNex.Core.Models;
 using BH.Engine.Geometry;
@@ -62,7 +62,7 @@ namespace QuaveNex.Core.Factories
 
             // Wrap footprints in our driver object
             var buildings = footprints.Select(x =>
-                new BuildingCreationSpecs(x, x.IArea(), startFloors: 0)).ToList();
+                new BuildingCreationSpecs(x, x.IArea(), floorCount: 0)).ToList();
 
             // Initialize minimum check optimization
             double globalMinFootprintArea = buildings.Min(x => x.FootprintArea);

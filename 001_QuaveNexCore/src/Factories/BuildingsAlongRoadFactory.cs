@@ -4,10 +4,10 @@ using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline.CreationData;
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
-using PELSATIX.Primitives.Extensions;
+using AIQ.Primitives.Extensions;
 using QuaveNex.Core.Extensions;
 using QuaveNex.Core.Factories.Models;
-using PELSATIX.Primitives;
+using AIQ.Primitives;
 
 namespace QuaveNex.Core.Factories
 {

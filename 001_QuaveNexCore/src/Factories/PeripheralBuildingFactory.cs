@@ -32,7 +32,7 @@ namespace QuaveNex.Core.Factories
             // thickens both sides by half the width so the outer face sits on the setback line.
             // The gap between pieces is fixed at 10.
             List<PolyCurve> buildingFootprints = ApplySolidVoidPattern(site.OffsetAndMaintainClosure(-(_config.Setback + _config.BuildingWidth / 2))!, _config.MaxLength, 10)
-                .Select(f => f.Thicken((_config.BuildingWidth) / 2, QuaveNex.BHoM.Geometry.Extensions.EndCapType.FLAT))
+                .Select(f => f.Thicken((_config.BuildingWidth) / 2, QuaveNex.BHoM.Geometry.Extensions.EndCapType.Butt, Vector.ZAxis))
                 .Cast<PolyCurve>().ToList();
 
             buildingFootprints = RemoveClashes(buildingFootprints);

@@ -37,12 +37,12 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
         List<PolyCurve> footprints = GenerateFootprints(primaryAxis, bz)
             .Select(x => BH.Engine.Geometry.Create.PolyCurve(new List<ICurve> { x })).ToList();
 
-        // TargetGFA is dereferenced unconditionally, so a null target GFA throws even when the
-        // mode targets FAR. Floors per building are floored, e.g. 20 / 3 gives 6.
+        // The asked floor area follows the target mode, as in the peripheral factory. Floors per
+        // building are floored, e.g. 20 / 3 gives 6.
         List<Building> buildings = GenerateMassingForTargetGFA(
             footprints,
             (int)Math.Floor(_config.MaxHeight / _config.FloorHeight),
-            _config.TargetGFA!.Value)
+            GetRequiredGFA(_config.TargetMode, _config.TargetGFA, _config.TargetFAR, site.IArea()))
             .Select(x => CreateBuilding(x, _config.FloorHeight)).ToList();
 
         return new BuildingLayout(site, bz, buildings, siteId);

@@ -1,4 +1,4 @@
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Models;
 using BH.Engine.Geometry;
 using System.Linq;

@@ -1,11 +1,9 @@
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
 using QuaveNex.BHoM.Geometry;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.ModelEditActions.Configs;
-using QuaveNex.Core.SerializableFormats;
-using QuaveNex.SitePlan_GH.Utilities;
 using BH.Engine.Spatial;
 using System;
 using System.Collections.Generic;

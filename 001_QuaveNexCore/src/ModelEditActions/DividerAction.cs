@@ -4,10 +4,9 @@ using System.Linq;
 using BH.oM.Geometry;
 using BH.Engine.Geometry;
 using Newtonsoft.Json;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline;
-using QuaveNex.Core.Services;
 using QuaveNex.Core.Pipeline.CreationData;
 
 namespace QuaveNex.Core.ModelEditActions

@@ -1,4 +1,4 @@
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Models;
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
@@ -32,6 +32,8 @@ namespace QuaveNex.Core.ModelEditActions
         {
             PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             TypeNameHandling = TypeNameHandling.All,
+            // Lists are read into new lists, not appended to the ones the model's constructor makes.
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
             Formatting = Formatting.Indented
         };
 

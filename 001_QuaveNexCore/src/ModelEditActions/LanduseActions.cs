@@ -1,11 +1,9 @@
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline;
 using QuaveNex.Core.Pipeline.CreationData;
-using QuaveNex.Core.Services;
-using QuaveNex.SitePlan_GH.Utilities.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using QuaveNex.BHoM.Geometry.Extensions;
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 
 namespace QuaveNex.Core.Models
 {

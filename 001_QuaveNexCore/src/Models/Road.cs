@@ -7,7 +7,6 @@ using QuaveNex.Core.Models;
 using Newtonsoft.Json;
 using QuaveNex.Core.Pipeline.CreationData;
 using QuaveNex.BHoM.Geometry.Extensions;
-using QuaveNex.Core.UIEntitydata.Input;
 
 namespace QuaveNex.Core.Models
 {

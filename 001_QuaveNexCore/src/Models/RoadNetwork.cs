@@ -1,3 +1,4 @@
+using BH.Engine.Geometry;
 using BH.oM.Geometry;
 
 namespace QuaveNex.Core.Models

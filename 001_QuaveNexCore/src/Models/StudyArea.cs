@@ -1,11 +1,10 @@
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
 using Newtonsoft.Json;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Metrics;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline.CreationData;
-using QuaveNex.SitePlan_GH.Utilities.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using System.Linq;
-using PELSATIX.Primitives;
-using PELSATIX.Primitives.Extensions;
+using AIQ.Primitives;
+using AIQ.Primitives.Extensions;
 using BH.oM.Geometry;
 
 namespace QuaveNex.BHoM.Geometry.Extensions;

@@ -1,4 +1,4 @@
-using PELSATIX.Primitives.Extensions;
+using AIQ.Primitives.Extensions;
 using QuaveNex.BHoM.Geometry.Models;
 using BH.Engine.Geometry;
 using BH.oM.Geometry;

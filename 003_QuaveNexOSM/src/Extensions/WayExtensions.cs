@@ -2,6 +2,7 @@ using OsmSharp;
 using System.Drawing;
 using BH.oM.Geometry;
 using Keys = QuaveNex.OSM.Keys;
+using Point = BH.oM.Geometry.Point;
 
 namespace QuaveNex.OSM.Extensions
 {
@@ -50,13 +51,13 @@ namespace QuaveNex.OSM.Extensions
         {
             // Geographic coordinates (WGS84) are projected into the matching UTM zone
 
-            GeoAPI.CoordinateSystems.IGeographicCoordinateSystem geoCS = ProjNet.CoordinateSystems.GeographicCoordinateSystem.WGS84;
+            ProjNet.CoordinateSystems.GeographicCoordinateSystem geoCS = ProjNet.CoordinateSystems.GeographicCoordinateSystem.WGS84;
             int zoneNumber = (int)Math.Floor((node.Longitude.Value + 180) / 6) + 1;
             // The equator counts as northern; southern zones use a false northing.
             bool northern = node.Latitude.Value >= 0;
-            GeoAPI.CoordinateSystems.IProjectedCoordinateSystem projCS = ProjNet.CoordinateSystems.ProjectedCoordinateSystem.WGS84_UTM(zoneNumber, northern);
+            ProjNet.CoordinateSystems.ProjectedCoordinateSystem projCS = ProjNet.CoordinateSystems.ProjectedCoordinateSystem.WGS84_UTM(zoneNumber, northern);
 
-            GeoAPI.CoordinateSystems.Transformations.ICoordinateTransformation coordinateTransformation = new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory().CreateFromCoordinateSystems(geoCS, projCS);
+            ProjNet.CoordinateSystems.Transformations.ICoordinateTransformation coordinateTransformation = new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory().CreateFromCoordinateSystems(geoCS, projCS);
 
             // ProjNet expects longitude first, so x is longitude and y is latitude.
             var latLon = new double[] { node.Longitude.Value, node.Latitude.Value };

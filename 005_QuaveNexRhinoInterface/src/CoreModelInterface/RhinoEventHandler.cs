@@ -13,15 +13,14 @@ using QuaveNex.RhinoInterface.Models;
 using Rhino.Commands;
 using QuaveNex.RhinoInterface.CoreModelInterface;
 using QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses;
-using QuaveNex.RhinoInterface.Constants.Enums;
-using QuaveNex.RhinoInterface._RhinoInterop;
+using static QuaveNex.RhinoInterface.Constants.Enums;
+using QuaveNex.RhinoInterface.HTML_UI.States;
 using QuaveNex.RhinoInterface.HTML_UI.MessageToUI;
 using QuaveNex.RhinoInterface.HTML_UI.Websockets;
 using Rhino.Input;
 using Eto.Drawing;
 using static QuaveNex.RhinoInterface.HTML_UI.Websockets.WebSocketComms;
 using System.Net.NetworkInformation;
-using QuaveNex.RhinoInterface.HTML_UI.Websockets.Utility;
 using WebSocketSharp;
 
 namespace QuaveNex.RhinoInterface.CoreModelInterface
@@ -571,9 +570,9 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                             var roadData = RhinoRoadData.FromExisting(removedObjectData.ValidObjects).Select(x => x.ToCoreModelCreationData()).ToList();
 
-                            // All_Invalid and Nothing_To_Validate both mean there is no road to
+                            // All_Invalid and EmptyInput both mean there is no road to
                             // remove, so the pipeline is skipped.
-                            if (removedObjectData.Result == ValidationResult.All_Invalid || removedObjectData.Result == ValidationResult.Nothing_To_Validate) { break; }
+                            if (removedObjectData.Result == ValidationResult.All_Invalid || removedObjectData.Result == ValidationResult.EmptyInput) { break; }
 
                             //Delete already logged elements and clean up the rhinosettings dictionary
                             ModelBuilderPipelines.RemoveRoadPipeline(roadData, doc, HTMLViewModel.AppMode);
@@ -587,7 +586,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                             // Buildings are validated from the Mass starting point. Anything else
                             // the validator rejects is not removed from the core model.
-                            if (removedObjectData.Result == ValidationResult.All_Invalid || removedObjectData.Result == ValidationResult.Nothing_To_Validate) { break; }
+                            if (removedObjectData.Result == ValidationResult.All_Invalid || removedObjectData.Result == ValidationResult.EmptyInput) { break; }
 
                             //Convert into core-model creation data
                             var rhinoBuildingData = RhinoBuildingData.FromExisting(removedObjectData.ValidObjects)

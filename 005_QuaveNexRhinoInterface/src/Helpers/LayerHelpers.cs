@@ -78,7 +78,7 @@ namespace QuaveNex.RhinoInterface.Helpers
             doc.Layers[layerIndex].Color = color;
         }
 
-        public static void ChangeLayer(RhinoObject obj, int layerIndex)
+        public static void ChangeLayer(this RhinoObject obj, int layerIndex)
         {
             obj.Attributes.LayerIndex = layerIndex;
             obj.CommitChanges();

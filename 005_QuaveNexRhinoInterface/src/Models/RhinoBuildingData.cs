@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using PELSATIX.Primitives.Extensions;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline.CreationData;
 using QuaveNex.RhinoBhomInterop;
 using QuaveNex.RhinoInterface.Constants;
 using QuaveNex.RhinoInterface.Helpers;
+using QuaveNex.UI.Helpers;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using BuildingData= QuaveNex.Core.Pipeline.CreationData.BuildingData;

@@ -7,7 +7,7 @@ using Rhino.Geometry.Intersect;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PELSATIX.Primitives.Extensions;
+using AIQ.Primitives.Extensions;
 using QuaveNex.Core.Models;
 using QuaveNex.RhinoInterface.Helpers;
 using Curve = Rhino.Geometry.Curve;

@@ -1,4 +1,4 @@
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Factories.Models;
 using System.Collections.Generic;
 using System.Numerics;
@@ -6,7 +6,7 @@ using System.Numerics;
 namespace QuaveNex.Core.Pipeline.CreationData;
 
 using System.Collections.Generic;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Factories.Models;
 
 

@@ -1,4 +1,4 @@
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 
 namespace QuaveNex.Core.Pipeline.CreationData;
 

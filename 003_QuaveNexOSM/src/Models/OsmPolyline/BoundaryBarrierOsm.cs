@@ -14,6 +14,11 @@ public partial class BoundaryBarrierOsm : IOsmPolyline
   public long? Id { get; init; }
   public Color Color { get; init; }
 
+  public BoundaryBarrierOsm(Polyline centerline, string type, long? id, Color color)
+  {
+    Centerline = centerline; Type = type; Id = id; Color = color;
+  }
+
   /// <summary>
   /// Builds a boundary or barrier line from an open way, or null when it has neither tag.
   /// typeFilter is not used.

@@ -38,10 +38,9 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                     color = pair.color;
                     if (pair.tagKey == "highway")
                     {
-                        // The lookup compares against the key "highway", not the tag's value, so
-                        // it only succeeds if RoadTypesAndColors has an entry for "highway".
-                        // Otherwise Find yields a default tuple and the way is dropped.
-                        color = Keys.RoadTypesAndColors.Find((x) => x.tagValue == type).color;
+                        // The lookup compares against the tag's value, for example "residential".
+                        // A value not listed makes Find yield a default tuple and the way is dropped.
+                        color = Keys.RoadTypesAndColors.Find((x) => x.tagValue == way.Tags[type]).color;
                     }
                     break;
                 }

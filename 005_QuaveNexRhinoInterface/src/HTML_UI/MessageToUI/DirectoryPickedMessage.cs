@@ -1,5 +1,4 @@
 using QuaveNex.Core.Models;
-using QuaveNex.RhinoInterface.Actions;
 
 namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
 {

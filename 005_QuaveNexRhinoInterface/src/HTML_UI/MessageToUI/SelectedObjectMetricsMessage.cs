@@ -1,4 +1,3 @@
-using BH.Engine.Data;
 using BH.Engine.Geometry;
 using QuaveNex.Core.Models;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using QuaveNex.RhinoInterface.Actions;
-
 namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
 {
     /// <summary>

@@ -35,5 +35,20 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
                 data.UseCount += 1;
             }
         }
+
+        /// <summary>
+        /// Adds another message's counts (e.g. a logged file's) to these, by the same tool names.
+        /// </summary>
+        public void Combine(UsageStatsMessage other)
+        {
+            foreach (ToolUseData use in other.ToolUseStats)
+            {
+                ToolUseData data = ToolUseStats.Find(x => x.ToolName == use.ToolName);
+                if (data == null)
+                    ToolUseStats.Add(new(use.ToolName, use.UseCount));
+                else
+                    data.UseCount += use.UseCount;
+            }
+        }
     }
 }

@@ -1,4 +1,4 @@
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.Factories;
 using QuaveNex.Core.Factories.Models;
 using QuaveNex.Core.Models;

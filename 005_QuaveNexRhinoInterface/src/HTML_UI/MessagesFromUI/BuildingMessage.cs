@@ -1,8 +1,9 @@
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.RhinoBhomInterop;
 using QuaveNex.RhinoInterface.Constants;
 using QuaveNex.RhinoInterface.CoreModelInterface;
 using QuaveNex.RhinoInterface.Helpers;
+using QuaveNex.UI.Helpers;
 using QuaveNex.RhinoInterface.HTML_UI.MessageToUI;
 using QuaveNex.RhinoInterface.HTML_UI.States;
 using QuaveNex.RhinoInterface.InputValidation.Results;
@@ -71,7 +72,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
 
             //Add buildings
             RhinoEventHandler.UpdateSelectedBuildingsPosition(buildingData);
-            ModelBuilderPipelines.RhinoOutputPipeline(doc, Enums.ModellingTool.Building);
+            ModelBuilderPipelines.RhinoOutputPipeline(doc, Enums.ModellingTool.Building, true);
 
             return new();
 

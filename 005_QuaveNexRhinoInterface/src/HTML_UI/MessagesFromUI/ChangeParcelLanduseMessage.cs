@@ -36,7 +36,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
 
             // Use is passed through as given; Category is never read here.
             ModelBuilderPipelines.ChangeParcelUsePipeline(selection.Select(s => s.Id).ToList(), Use);
-            ModelBuilderPipelines.RhinoOutputPipeline(doc, RhinoEventHandler.HTMLViewModel.AppMode);
+            ModelBuilderPipelines.RhinoOutputPipeline(doc, RhinoEventHandler.HTMLViewModel.AppMode, true);
             return new();
         }
     }

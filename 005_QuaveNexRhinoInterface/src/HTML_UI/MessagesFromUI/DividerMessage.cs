@@ -33,7 +33,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
             
             RhinoDoc doc = RhinoDoc.ActiveDoc;
             
-            int layerIndex = LayerHelpers.CreateOrGetLayerIndex(doc, LayerConstants.ParcelDivider, LayerConstants.ParcelDividerColour);
+            int layerIndex = LayerHelpers.CreateOrGetLayerIndex(doc, LayerConstants.ParcelDividerLayer, LayerConstants.ParcelDividerColour);
             
             List<RhinoObject> selection = doc.Objects.GetSelectedObjects(false, false).ToList();
             

@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Text.Json.Serialization;
-using QuaveNex.Core.Constants.Enums;
+using static QuaveNex.Core.Constants.Enums;
 using QuaveNex.Core.ModelEditActions;
 using QuaveNex.Core.Pipeline.CreationData;
 using QuaveNex.RhinoInterface.CoreModelInterface;
@@ -37,7 +37,7 @@ public class LanduseListEditMessage : IMessageFromUI<ModelStateMessage>
         LanduseActions.Run(new List<LanduseData>() { connverted }, EditType);
         // The model is redrawn in the current mode, because changing the list can change how
         // parcels are shown.
-        ModelBuilderPipelines.RhinoOutputPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode);
+        ModelBuilderPipelines.RhinoOutputPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode, true);
         return new();
     }
 }

@@ -2,7 +2,7 @@ using BH.Engine.Geometry;
 using BH.oM.Geometry;
 using System.Collections.Generic;
 
-namespace QuaveNex.Core.Extensions
+namespace QuaveNex.BHoM.Geometry.Extensions
 {
     /// <summary>
     /// Extension methods for <see cref="Polyline"/>.
@@ -24,6 +24,14 @@ namespace QuaveNex.Core.Extensions
                     polyline.ControlPoints[i + 1]));
             }
             return lines;
+        }
+
+        /// <summary>
+        /// The polygon of a closed polyline's corners (the closing point dropped); null below 3 corners.
+        /// </summary>
+        public static Polygon ClosedPolylineToPolygon(this Polyline polyline)
+        {
+            return Create.Polygon(polyline.ControlPoints);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using BH.Engine.Geometry;
 using BH.oM.Geometry;
 
-namespace QuaveNex.Core.Extensions
+namespace QuaveNex.BHoM.Geometry.Extensions
 {
     /// <summary>
     /// Extension methods for <see cref="Vector"/>.

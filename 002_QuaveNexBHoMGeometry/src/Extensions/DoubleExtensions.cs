@@ -1,4 +1,4 @@
-namespace QuaveNex.Core.Extensions
+namespace AIQ.Primitives.Extensions
 {
     public static class DoubleExtensions
     {
@@ -17,5 +17,19 @@ namespace QuaveNex.Core.Extensions
         {
             return Math.Abs(number - other) < tolerance;
         }
+
+        public static bool GreaterThanORAlmostEquals(this double number, double other, double tolerance = 0.00001)
+        {
+            return number > other || number.AlmostEquals(other, tolerance);
+        }
+
+        public static bool LessThanORAlmostEquals(this double number, double other, double tolerance = 0.00001)
+        {
+            return number < other || number.AlmostEquals(other, tolerance);
+        }
+
+        public static double DegreesToRadians(this double degrees) => degrees * Math.PI / 180;
+
+        public static double RadiansToDegrees(this double radians) => radians * 180 / Math.PI;
     }
 }

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace QuaveNex.Core.Extensions
+namespace AIQ.Primitives.Extensions
 {
     public static class ColorExtensions
     {
@@ -28,6 +28,21 @@ namespace QuaveNex.Core.Extensions
             return Color.FromArgb(color.A, redRat, greenRat, blueRat);
         }
 
+        /// <summary>
+        /// The same colour made opaque.
+        /// </summary>
+        public static Color ToRGB(this Color color) => Color.FromArgb(color.R, color.G, color.B);
 
+        /// <summary>
+        /// Channel-wise mean (alpha included); an empty list gives Color.Empty.
+        /// </summary>
+        public static Color Average(this IEnumerable<Color> colors)
+        {
+            var list = colors.ToList();
+            if (list.Count == 0)
+                return Color.Empty;
+            return Color.FromArgb((int)Math.Round(list.Average(c => c.A)), (int)Math.Round(list.Average(c => c.R)),
+                (int)Math.Round(list.Average(c => c.G)), (int)Math.Round(list.Average(c => c.B)));
+        }
     }
 }
