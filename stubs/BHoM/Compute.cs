@@ -3,6 +3,8 @@
 using BH.oM.Geometry;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Operation.Buffer;
+using NetTopologySuite.Operation.Overlay;
+using NetTopologySuite.Operation.OverlayNG;
 using static BH.Engine.Geometry.K;
 using NPoint = NetTopologySuite.Geometries.Point;
 using NGeometry = NetTopologySuite.Geometries.Geometry;
@@ -68,7 +70,12 @@ namespace BH.Engine.Geometry
         }
 
         public static double Z(ICurve c) => Approx(c).FirstOrDefault()?.Z ?? 0;
-        public static NGeometry Union(IEnumerable<ICurve> cs) => NetTopologySuite.Operation.Union.CascadedPolygonUnion.Union(cs.Where(c => c != null && Query.IIsClosed(c)).Select(Poly).ToList());
+        public static NGeometry Union(IEnumerable<ICurve> cs)
+        {
+            var gs = cs.Where(c => c != null && Query.IIsClosed(c)).Select(Poly).ToList();
+            return gs.Count == 0 ? null : OverlayNGRobust.Union(gs);
+        }
+        public static NGeometry Op(NGeometry a, NGeometry b, SpatialFunction f) => OverlayNGRobust.Overlay(a, b, f);
     }
 
     public static class Compute
@@ -84,11 +91,11 @@ namespace BH.Engine.Geometry
         {
             var u = Nts.Union(refRegions);
             var a = Nts.Poly(region);
-            return Nts.Loops(u == null ? a : a.Difference(u), Nts.Z(region));
+            return Nts.Loops(u == null ? a : Nts.Op(a, u, SpatialFunction.Difference), Nts.Z(region));
         }
 
         public static List<PolyCurve> BooleanIntersection(ICurve region, ICurve refRegion, double tolerance = Tolerance.Distance) =>
-            Nts.Loops(Nts.Poly(region).Intersection(Nts.Poly(refRegion)), Nts.Z(region));
+            Nts.Loops(Nts.Op(Nts.Poly(region), Nts.Poly(refRegion), SpatialFunction.Intersection), Nts.Z(region));
 
         /// <summary>Closed plan convex hull of the points (flattened to z = 0).</summary>
         public static Polyline ConvexHull(List<Point> points)

@@ -45,7 +45,7 @@ namespace BH.Engine.Geometry
             if (c is Circle ci)
             {
                 var n = Unit(ci.Normal ?? Vector.ZAxis);
-                var x = Math.Abs(n.Z) > 0.9 ? Unit(Cross(Vector.YAxis, n)) : Unit(Cross(Vector.ZAxis, n));
+                var x = Math.Abs(n.Z) > 0.9 ? Unit(Cross(new Vector { Y = 1 }, n)) : Unit(Cross(Vector.ZAxis, n));
                 return new ArcD(ci.Centre, n, ci.Radius, x, Cross(n, x), 2 * Math.PI);
             }
             var a = (Arc)c;

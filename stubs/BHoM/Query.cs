@@ -195,9 +195,23 @@ namespace BH.Engine.Geometry
         public static double IArea(this IGeometry geometry) => geometry switch
         {
             PlanarSurface s => Area(s),
-            ICurve c => IIsClosed(c) ? Len(Newell(Approx(c))) / 2 : 0,
+            ICurve c => IIsClosed(c) ? ClosedArea(c) : 0,
             _ => 0
         };
+        /// <summary>Chord polygon plus the circular segments of the arcs (exact for lines and arcs).</summary>
+        static double ClosedArea(ICurve c)
+        {
+            var n = Unit(Newell(Approx(c)));
+            var ps = Prims(c);
+            double a = Dot(Newell(ps.Select(p => At(p, 0)).ToList()), n) / 2;
+            foreach (var p in ps.Where(p => !(p is Line)))
+            {
+                var d = AD(p);
+                a += Math.Sign(Dot(d.N, n)) * d.R * d.R / 2 * (d.Sweep - Math.Sin(d.Sweep));
+            }
+            return Math.Abs(a);
+        }
+
         public static double Area(this PolyCurve curve) => IArea(curve);
         public static double Area(this PlanarSurface surface) => IArea(surface.ExternalBoundary) - surface.InternalBoundaries.Sum(IArea);
 

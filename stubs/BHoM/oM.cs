@@ -27,7 +27,6 @@ namespace BH.oM.Geometry
         public static Point operator +(Point p, Point q) => new Point { X = p.X + q.X, Y = p.Y + q.Y, Z = p.Z + q.Z };
         public static Vector operator -(Point p, Point q) => new Vector { X = p.X - q.X, Y = p.Y - q.Y, Z = p.Z - q.Z };
         public static Point operator /(Point p, double d) => new Point { X = p.X / d, Y = p.Y / d, Z = p.Z / d };
-        public static Point operator *(Point p, double d) => new Point { X = p.X * d, Y = p.Y * d, Z = p.Z * d };
         public override string ToString() => $"({X}, {Y}, {Z})";
     }
 
@@ -36,14 +35,11 @@ namespace BH.oM.Geometry
         public double X { get; set; }
         public double Y { get; set; }
         public double Z { get; set; }
-        public static Vector XAxis => new Vector { X = 1 };
-        public static Vector YAxis => new Vector { Y = 1 };
         public static Vector ZAxis => new Vector { Z = 1 };
         public static Vector operator +(Vector a, Vector b) => new Vector { X = a.X + b.X, Y = a.Y + b.Y, Z = a.Z + b.Z };
         public static Vector operator -(Vector a, Vector b) => new Vector { X = a.X - b.X, Y = a.Y - b.Y, Z = a.Z - b.Z };
         public static Vector operator -(Vector a) => new Vector { X = -a.X, Y = -a.Y, Z = -a.Z };
         public static Vector operator *(Vector a, double d) => new Vector { X = a.X * d, Y = a.Y * d, Z = a.Z * d };
-        public static Vector operator *(double d, Vector a) => a * d;
         public static Vector operator /(Vector a, double d) => new Vector { X = a.X / d, Y = a.Y / d, Z = a.Z / d };
         public override string ToString() => $"<{X}, {Y}, {Z}>";
     }

@@ -80,7 +80,7 @@ public class GeometryTests
         var overlap = b.BooleanIntersection(new List<PlanarSurface> { a });
 
         Assert.Equal(5000, Area(overlap.Single()), 6);
-        Assert.Equal(2500, Query.Area(b.BooleanIntersection(new List<PlanarSurface> { Surface(Square(0, 50, 100), Square(60, 60, 10)) }).Single()) + 100, 6);
+        Assert.Equal(2400, Area(b.BooleanIntersection(new List<PlanarSurface> { Surface(Square(0, 50, 100), Square(60, 60, 10)) }).Single()), 6);
     }
 
     // ---- offsets keep closed curves closed; centre lines thicken into footprints ----

@@ -77,6 +77,15 @@ namespace Rhino
         /// <summary>Gives the object new geometry (a move or edit): raises Replace, Delete of the old and Add of the new object.</summary>
         public static void Replace(RhinoObject obj, GeometryBase geometry) => obj.Doc.Objects.Replace(obj, geometry);
 
+        /// <summary>Moves the object by the offset: a replace with moved geometry.</summary>
+        public static void Move(RhinoObject obj, Vector3d offset)
+        {
+            var g = obj.Geometry.Dup();
+            foreach (var l in g.PointLists())
+                for (int i = 0; i < l.Count; i++) l[i] = l[i].Add(offset);
+            Replace(obj, g);
+        }
+
         /// <summary>Loads a plug-in as Rhino does (OnLoad); false with the plug-in's message when it refuses.</summary>
         public static bool LoadPlugIn(PlugIn plugIn, out string errorMessage) => plugIn.Load(out errorMessage);
 
@@ -102,7 +111,7 @@ namespace Rhino.Commands
 
 namespace Rhino.PlugIns
 {
-    public enum LoadReturnCode { Success, ErrorNoDialog }
+    public enum LoadReturnCode { Success }
 
     public abstract class PlugIn
     {

@@ -29,7 +29,7 @@ namespace Rhino
             UI.HeadlessPlatform.Install(); // Rhino supplies Eto's platform
             Name = name;
             Layers = new LayerTable(this);
-            Layers.AddPath("Default");
+            Layers.AddPath("Default", Color.Black);
             Objects = new ObjectTable(this);
             active = this;
         }
@@ -152,8 +152,6 @@ namespace Rhino.DocObjects.Tables
         public int FindByFullPath(string layerPath, bool ignoreDeletedLayers) =>
             L.FirstOrDefault(l => (!ignoreDeletedLayers || !l.IsDeleted) && l.FullPath == layerPath)?.Index ?? -1;
 
-        public int AddPath(string layerPath) => AddPath(layerPath, Color.Black);
-
         /// <summary>Adds every missing layer of the "::" path; the index of the last one.</summary>
         public int AddPath(string layerPath, Color layerColor)
         {
@@ -198,6 +196,7 @@ namespace Rhino.DocObjects.Tables
         {
             if (geometry == null) return Guid.Empty;
             var o = new RhinoObject { Doc = doc, Id = Guid.NewGuid(), Geometry = geometry.Dup(), Attributes = (attributes ?? new()).Dup() };
+            if (doc.Layers.FindIndex(o.Attributes.LayerIndex) is not { IsDeleted: false }) o.Attributes.LayerIndex = 0; // Rhino's current layer
             L.Add(o);
             doc.OnAdd(o);
             return o.Id;
@@ -215,6 +214,7 @@ namespace Rhino.DocObjects.Tables
             doc.OnDelete(obj);
             return true;
         }
+        public bool Delete(RhinoObject obj, bool quiet) => Delete(obj, quiet, false); // [B], but 005 compiles 007's DocObjectHelpers
         public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.Count(id => Delete(FindId(id), quiet, false));
 
         // The host's edits (see HostHooks).

@@ -22,7 +22,7 @@ namespace Rhino.UI
         }
     }
 
-    public class HeadlessHandler : DispatchProxy
+    internal class HeadlessHandler : DispatchProxy
     {
         readonly Dictionary<string, object> values = new();
         object Get(string name) => values.GetValueOrDefault(name);
