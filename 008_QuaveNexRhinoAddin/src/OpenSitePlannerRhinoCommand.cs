@@ -14,7 +14,7 @@ using QuaveNex.RhinoInterface.HTML_UI.Websockets;
 namespace QuaveNex.RhinoAddin
 {
     [System.Runtime.InteropServices.Guid("c3413f1d-71ab-45fa-bf72-60dfcef81a21")]
-    public class OpenSitePlannerRhinoCommand : Command
+    public class OpenSitePlannerRhinoCommand : Rhino.Commands.Command
     {
         //Instance
         public static OpenSitePlannerRhinoCommand Instance { get; private set; }
