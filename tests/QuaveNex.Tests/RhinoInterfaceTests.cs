@@ -237,6 +237,7 @@ namespace QuaveNex.Tests
         {
             Rebuild();
             var line = Draw("Default", -5, 30, 47, 30); // across the left parcel
+            HostHooks.RunIdle(); // the drawing's own event pass, before the message
             Select(line);
 
             Send("{\"messageType\":\"Divider\"}");
@@ -244,6 +245,22 @@ namespace QuaveNex.Tests
             Assert.Equal(Model + "ParcelDivider", doc.Layers[line.Attributes.LayerIndex].FullPath);
             Assert.Single(Core.Dividers);
             Assert.Equal(3, Core.Parcels.Count);
+            Assert.Equal(3, On("Parcels::Undefined").Count); // the split parcels are drawn
+        }
+
+        [Fact]
+        public void SelectingAParcelInDividersModeShowsTheParcelNotAnEmptyDivider()
+        {
+            Rebuild();
+            using var page = new Page();
+            UseTool(ModellingTool.Dividers);
+
+            Select(ParcelAt(10));
+            HostHooks.RunIdle();
+
+            JObject shown;
+            do shown = page.Next("SelectedObjectMetricsMessage"); while ((string)shown["SelectedObjectType"] == "Empty");
+            Assert.Equal("Parcel", (string)shown["SelectedObjectType"]);
         }
 
         [Fact]

@@ -122,6 +122,11 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
 
         public static SelectedObjectMetricsMessage FromDividers(List<ParcelDivider> dividers)
         {
+            if (dividers.Count == 0)
+            {
+                return null;
+            }
+
             // Sums the lengths of the divider curves and rounds to one decimal.
             double length = Modify.Round(dividers.Sum(x => x.Curve.ILength()), 1);
 

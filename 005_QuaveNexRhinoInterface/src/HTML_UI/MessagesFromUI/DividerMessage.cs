@@ -79,7 +79,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
             // The pipeline runs only when at least one divider is accepted.
             if (dividers.Any())
             {
-                ModelBuilderPipelines.AddOrUpdateParcelDividerPipeline(dividers);
+                ModelBuilderPipelines.AddOrUpdateParcelDividerPipeline(dividers, updateRhino: true);
             }
             return new();
         }
