@@ -57,7 +57,7 @@ namespace BH.Engine.Geometry
         }
 
         public static List<Point> ControlPoints(this PolyCurve curve) => Joints(curve.Curves, false);
-        public static List<Point> ControlPoints(this Polygon curve) => curve.Vertices.ToList();
+        public static List<Point> ControlPoints(this Polygon curve) => ((Polyline)curve).ControlPoints;
 
         public static List<Point> Vertices(this Polyline curve, double tolerance = Tolerance.Distance)
         {

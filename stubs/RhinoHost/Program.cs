@@ -45,7 +45,9 @@ namespace RhinoHost
             HostHooks.DialogAnswer = title =>
             {
                 Console.Write($"[{title}] answer (empty line cancels): ");
-                return input.TryTake(out var answer, Timeout.Infinite) ? answer.Trim() : null;
+                var answer = input.TryTake(out var l, Timeout.Infinite) ? l.Trim() : null;
+                if (Console.IsInputRedirected) Console.WriteLine(answer);
+                return answer;
             };
             LoadPlugIn(Path.Combine(AppContext.BaseDirectory, "QuaveNex.RhinoAddin.dll"));
 
@@ -59,7 +61,11 @@ namespace RhinoHost
             // end of input it keeps serving until killed or _Exit.
             while (true)
             {
-                if (input.TryTake(out var line, 50)) { if (!Run(line)) return; }
+                if (input.TryTake(out var line, 50))
+                {
+                    if (Console.IsInputRedirected) Console.WriteLine($"Command: {line}"); // as Rhino's command history shows it
+                    if (!Run(line)) return;
+                }
                 else if (input.IsCompleted) Thread.Sleep(50);
                 HostHooks.RunIdle();
             }

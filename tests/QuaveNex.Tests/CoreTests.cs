@@ -246,6 +246,7 @@ namespace QuaveNex.Tests
             CoreModelEditStepLibrary.StoreHistory();
             AddDividers(new List<DividerData> { new(Create.Line(P(50, -10), P(50, 110)), Guid.NewGuid()) });
             CoreModelEditStepLibrary.UpdateParcelUse(M.Parcels.Select(p => p.ClientModelId).ToList(), "Retail");
+            CoreModelEditStepLibrary.StoreHistory(); // stored after each edit, as 005's output does
 
             Assert.True(HistoryAction.Undo());
             Assert.Equal(new List<double> { 8100, 8100 }, Areas(M.Parcels));

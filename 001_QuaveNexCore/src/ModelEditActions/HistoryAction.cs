@@ -16,7 +16,8 @@ namespace QuaveNex.Core.ModelEditActions
         // ------------------------------
         private const int _maxHistory = 10;
         /// <summary>
-        /// Oldest snapshot first; the last entry is the state Undo returns to.
+        /// Oldest snapshot first, each stored after an edit; the last entry is the current state and
+        /// Undo returns to the one before it.
         /// </summary>
         private static List<string> _historyJson = new List<string>();
         /// <summary>
@@ -54,10 +55,10 @@ namespace QuaveNex.Core.ModelEditActions
 
         public static bool Undo()
         {
-            if (_historyJson.Count == 0) return false;
+            if (_historyJson.Count < 2) return false;
 
             var previous = JsonConvert.DeserializeObject<CoreModel>(
-                _historyJson[_historyJson.Count - 1], _jsonSettings);
+                _historyJson[_historyJson.Count - 2], _jsonSettings);
 
             if (previous == null) return false;
 
@@ -80,10 +81,9 @@ namespace QuaveNex.Core.ModelEditActions
             var future = JsonConvert.DeserializeObject<CoreModel>(_futureJson[0], _jsonSettings);
             if (future == null) return false;
 
-            var cachedHistory = JsonConvert.SerializeObject(CoreModelSingelton.Instance, _jsonSettings);
             CoreModelSingelton.Instance = future;
+            _historyJson.Add(_futureJson[0]);
             _futureJson.RemoveAt(0);
-            _historyJson.Add(cachedHistory);
 
             return true;
         }

@@ -36,7 +36,6 @@ namespace QuaveNex.Core.Models
         public List<Building> Buildings { get; set; } = new List<Building>();
         public List<ParcelDivider> Dividers { get; set; } = new List<ParcelDivider>();
         #endregion
-        [JsonIgnore]
         public List<StudyArea> Studies { get; set; }
         public List<Landuse> Landuses { get; set; }
         StudyArea _allStudy;

@@ -24,11 +24,11 @@ namespace QuaveNex.Core.Models
         public Guid Id { get; set; }
         public string Name { get; private set; }
         public double Area { get; private set; }
+        [JsonIgnore]
         public StudyAreaMetrics Metrics { get; private set; }
         // ------------------------------
         // Constructors
         // ------------------------------
-        [JsonConstructor]
         public StudyArea(ICurve boundary, Guid id, string name, List<Parcel> parcels, List<Building> buildings, List<Road> transitRoutes)
         {
             Boundary = boundary;
@@ -39,6 +39,15 @@ namespace QuaveNex.Core.Models
             Area = parcels.Sum(x => x.Area());
             this.Metrics = new StudyAreaMetrics(boundary, parcels, buildings, transitRoutes);
         }
+
+        /// <summary>
+        /// A study read back from a stored model: area and metrics start empty until the metrics are
+        /// refreshed.
+        /// </summary>
+        [JsonConstructor]
+        private StudyArea(ICurve boundary, Guid id, string name)
+                : this(boundary, id, name, new List<Parcel>(), new List<Building>(), new List<Road>())
+        { }
 
         /// <summary>
         /// Copies boundary, id and name from an existing study but recomputes area and metrics from

@@ -1,4 +1,5 @@
 using QuaveNex.Core.Factories.Models;
+using QuaveNex.Core.ModelEditActions;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline;
 using QuaveNex.Core.Pipeline.CreationData;
@@ -264,14 +265,19 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
         }
 
         /// <summary>
-        /// The history flag is not used. Layer locks are set after the drawing is replaced so that
-        /// newly created layers get the right state for the mode.
+        /// Layer locks are set after the drawing is replaced so that newly created layers get the
+        /// right state for the mode. With the history flag the drawn model is stored as the state
+        /// the next undo returns to.
         /// </summary>
         public static void RhinoOutputPipeline(RhinoDoc doc, Constants.Enums.ModellingTool currentAppMode, bool regenerateBuildings, bool withHistoryUpdate = true)
         {
             RhinoModelEditStepLibrary.ReplaceRhinoModel(doc, regenerateBuildings);
             LayerManager.ToggleLayerStateBasedOnAppMode(doc, currentAppMode);
             CoreModelEditStepLibrary.RefreshStudyAreaMetrics();
+            if (withHistoryUpdate)
+            {
+                CoreModelEditStepLibrary.StoreHistory();
+            }
         }
 
         internal static void RemoveRoadPipeline(List<TransitData> transitData, RhinoDoc doc,
@@ -288,10 +294,26 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
         internal static void TryRollBack()
         {
+            if (!RhinoEventHandler.ValidLicense)
+            {
+                return;
+            }
+            if (HistoryAction.Undo())
+            {
+                RhinoOutputPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode, regenerateBuildings: true, withHistoryUpdate: false);
+            }
         }
 
         internal static void TryRollForward()
         {
+            if (!RhinoEventHandler.ValidLicense)
+            {
+                return;
+            }
+            if (HistoryAction.Redo())
+            {
+                RhinoOutputPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode, regenerateBuildings: true, withHistoryUpdate: false);
+            }
         }
     }
 }

@@ -84,6 +84,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
         private static EventHandler<RhinoObjectSelectionEventArgs> _selectObjectHandler = (sender, args) =>
         {
             OnRhinoDocObjectSelection(args);
+            ShowObjectInfoEvent(args);
         };
 
         private static EventHandler<RhinoObjectSelectionEventArgs> _deselectObjectHandler = (sender, args) =>
@@ -97,8 +98,6 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
         };
 
         public static UsageStatsMessage UseStatsMessage = new UsageStatsMessage();
-
-        public static RhinoWebSocketBehavior WS = new();
 
         public static void UnsubscribeModelEvents()
         {
@@ -306,7 +305,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
             // Sent after each processed pass, so the panel's model state follows every change that
             // reached this point.
-            WS.SendMessage(new ModelStateMessage()); // If the model changes in any manner, update the ModelStateMessage for the frontend
+            WebSocketComms.BroadcastMessage(new ModelStateMessage()); // If the model changes in any manner, update the ModelStateMessage for the frontend
         }
 
         public static void ResetEventQueueAndObjects()

@@ -90,6 +90,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI
                                 }
                                 catch (Exception ex)
                                 {
+                                    RhinoEventHandler.EventLock = false;
                                     tcs.SetException(ex);
                                 }
                             });

@@ -22,6 +22,10 @@ namespace QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses
             [TypeOfMessage.ExportExcel] = typeof(ExportExcel),
             [TypeOfMessage.ExportExcelPathSelection] = typeof(ExportExcelPathSelection),
             [TypeOfMessage.ModelState] = typeof(CurrentModelStateMessage),
+            [TypeOfMessage.ToolSelection] = typeof(ToolSelectionMessage),
+            [TypeOfMessage.ReadOsm] = typeof(ReadOsmMessage),
+            [TypeOfMessage.Undo] = typeof(UndoMessage),
+            [TypeOfMessage.Redo] = typeof(RedoMessage),
         };
 
         public static IMessageFromUI<IMessageToUI> ConvertMessageToJson(string json)

@@ -1,0 +1,31 @@
+using System.Net.NetworkInformation;
+using Eto.Forms;
+using QuaveNex.RhinoAddin;
+using Rhino;
+using Rhino.Commands;
+using Xunit;
+
+namespace QuaveNex.Tests
+{
+    /// <summary>The plug-in's commands (008), run on a document as Rhino's command line runs them.</summary>
+    public class AddinTests
+    {
+        static bool Listening(int port) => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port);
+
+        [Fact]
+        public void AIQ_UrbanStartsBothServersAndOpensTheWindowWhoseClosingStopsThem_SampleCommandSucceeds()
+        {
+            var doc = HostHooks.NewDocument("Site");
+            Form window = null;
+            Eto.Style.Add<Form>(null, f => window = f); // the form the command opens
+
+            Assert.Equal(Result.Success, HostHooks.RunCommand(new OpenSitePlannerRhinoCommand(), doc));
+            Assert.Equal("Rhino Web Plugin", window.Title);
+            Assert.True(Listening(6300) && Listening(6400));
+
+            window.Close();
+            Assert.False(Listening(6300) || Listening(6400));
+            Assert.Equal(Result.Success, HostHooks.RunCommand(new SampleCommand(), doc));
+        }
+    }
+}

@@ -1,0 +1,202 @@
+using System.Collections.Concurrent;
+using System.Drawing;
+using QuaveNex.Core.Models;
+using QuaveNex.RhinoInterface.Constants;
+using QuaveNex.RhinoInterface.CoreModelInterface;
+using QuaveNex.RhinoInterface.HTML_UI;
+using QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses;
+using QuaveNex.RhinoInterface.HTML_UI.MessageToUI;
+using QuaveNex.RhinoInterface.HTML_UI.Websockets;
+using Newtonsoft.Json.Linq;
+using Rhino;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using WebSocketSharp;
+using Xunit;
+using static QuaveNex.RhinoInterface.Constants.Enums;
+
+namespace QuaveNex.Tests
+{
+    /// <summary>
+    /// The jobs joined in issue 10 (tool choice, OSM import, undo and redo, model-state push, the
+    /// event lock after a failed POST) on a stand-in document: a 100 x 100 study area "Site" split
+    /// by a 10 wide road along x = 50.
+    /// </summary>
+    public class JoinTests : IDisposable
+    {
+        const string Model = "AIQ Urban Model::";
+        readonly RhinoDoc doc = HostHooks.NewDocument("Site");
+        static CoreModel Core => CoreModelSingelton.Instance;
+
+        public JoinTests()
+        {
+            RhinoEventHandler.EventLock = false;
+            RhinoEventHandler.HTMLViewModel = new(ModellingTool.Transit);
+            RhinoEventHandler.ResetEventQueueAndObjects();
+        }
+
+        public void Dispose()
+        {
+            RhinoEventHandler.UnsubscribeModelEvents();
+            HttpServerComms.StopServer();
+            WebSocketComms.StopServer();
+        }
+
+        // As HttpServerComms joins them: read the message, lock document events, handle it.
+        static IMessageToUI Send(string json)
+        {
+            var message = MessageConverter.ConvertMessageToJson(json);
+            RhinoEventHandler.EventLock = true;
+            var reply = message.HandleMessage();
+            RhinoEventHandler.EventLock = false;
+            HostHooks.RunIdle();
+            return reply;
+        }
+
+        RhinoObject Draw(string layer, params double[] xy)
+        {
+            var points = Enumerable.Range(0, xy.Length / 2).Select(i => new Point3d(xy[2 * i], xy[2 * i + 1], 0));
+            var id = doc.Objects.AddCurve(new PolylineCurve(points), new ObjectAttributes { LayerIndex = doc.Layers.AddPath(layer, Color.Black) });
+            return doc.Objects.FindId(id);
+        }
+
+        List<RhinoObject> On(string layer) => doc.Objects.Where(o => doc.Layers[o.Attributes.LayerIndex].FullPath == layer).ToList();
+
+        void Rebuild()
+        {
+            Draw(Model + "Study Area::Site", 0, 0, 100, 0, 100, 100, 0, 100, 0, 0);
+            Draw(Model + "Roads::CL::10", 50, -10, 50, 110);
+            Send("{\"messageType\":\"ModelState\"}");
+        }
+
+        // A page connected to the WebSocket server, keeping every message it receives.
+        sealed class Page : IDisposable
+        {
+            readonly WebSocket socket = new("ws://localhost:16401/");
+            readonly BlockingCollection<JObject> received = new();
+
+            public Page()
+            {
+                WebSocketComms.StartServer(16401);
+                socket.OnMessage += (_, e) => received.Add(JObject.Parse(e.Data));
+                socket.Connect();
+            }
+
+            public JObject Next(string type)
+            {
+                while (received.TryTake(out var m, 5000))
+                    if ((string)m["Type"] == type) return m;
+                throw new TimeoutException(type);
+            }
+
+            public void Dispose() => socket.Close();
+        }
+
+        [Fact]
+        public void ChoosingAToolSetsTheModeAndLocksTheOtherLayers()
+        {
+            Rebuild();
+
+            Assert.IsType<ModelStateMessage>(Send("{\"messageType\":\"ToolSelection\",\"tool\":\"LandUse\"}"));
+
+            Assert.Equal(ModellingTool.LandUse, RhinoEventHandler.HTMLViewModel.AppMode);
+            Assert.True(HostHooks.Select(On(Model + "Parcels::Undefined")[0], true));
+            Assert.False(HostHooks.Select(On(Model + "Roads::CL::10")[0], true));
+        }
+
+        [Fact]
+        public void InZonesModeDeletingAStudyOutlineRemovesTheStudyAndItsParcels()
+        {
+            Rebuild();
+            Send("{\"messageType\":\"ToolSelection\",\"tool\":\"Zones\"}");
+
+            doc.Objects.Delete(On(Model + "Study Area::Site")[0], true, true);
+            HostHooks.RunIdle();
+
+            Assert.DoesNotContain(Core.Studies, s => s.Name == "Site");
+            Assert.Empty(Core.Parcels);
+        }
+
+        [Fact]
+        public void AnImportedMapIsDrawnOnItsLayersAndASelectedObjectShowsItsTags()
+        {
+            Rebuild();
+            var path = Path.Combine(Path.GetTempPath(), $"join_{Guid.NewGuid():N}.osm");
+            File.WriteAllText(path, """
+                <?xml version="1.0" encoding="UTF-8"?>
+                <osm version="0.6">
+                  <node id="1" lat="52.520" lon="13.400"/><node id="2" lat="52.521" lon="13.401"/><node id="3" lat="52.521" lon="13.400"/>
+                  <way id="12"><nd ref="1"/><nd ref="2"/><nd ref="3"/><nd ref="1"/><tag k="building" v="yes"/><tag k="height" v="12"/></way>
+                  <way id="15"><nd ref="2"/><nd ref="3"/><tag k="power" v="line"/></way>
+                </osm>
+                """);
+            using var page = new Page();
+
+            Send($"{{\"messageType\":\"ReadOsm\",\"filePath\":\"{path}\"}}");
+
+            Assert.Single(On("PELSATIX Map Import::Open Ways::Power::line"));
+            var building = Assert.Single(On("PELSATIX Map Import::Closed Ways::Buildings"));
+            Assert.Equal(12, building.Geometry.GetBoundingBox(true).Max.Z, 6);
+            Assert.Equal(path, OSMConstants.OsmIdsByFile[15]);
+
+            Assert.True(HostHooks.Select(building, true));
+            Assert.Equal("{\"Item1\":\"building\",\"Item2\":\"yes\"} {\"Item1\":\"height\",\"Item2\":\"12\"}",
+                string.Join(" ", page.Next("OsmTagsMessage")["Tags"].Select(t => t.ToString(Newtonsoft.Json.Formatting.None))));
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void UndoReturnsToTheStateBeforeEachEditAndRedoReappliesIt()
+        {
+            Rebuild();
+            Draw(Model + "Roads::CL::8", -10, 50, 110, 50); // edit 1: a second road, four parcels
+            HostHooks.RunIdle();
+            Send("{\"messageType\":\"ToolSelection\",\"tool\":\"LandUse\"}");
+            HostHooks.Select(On(Model + "Parcels::Undefined")[0], true);
+            Send("{\"messageType\":\"Landuse\",\"Use\":\"Retail\"}"); // edit 2
+
+            Send("{\"messageType\":\"Undo\"}");
+            Assert.Equal((2, 4, 0), (Core.Roads.Count, On(Model + "Parcels::Undefined").Count, On(Model + "Parcels::Retail").Count));
+            Assert.Contains(Core.Studies, s => s.Name == "Site");
+            Assert.Single(On(Model + "Study Area::Site"));
+
+            Send("{\"messageType\":\"Undo\"}");
+            Assert.Equal((1, 2), (Core.Roads.Count, On(Model + "Parcels::Undefined").Count));
+            Assert.Empty(On(Model + "Roads::CL::8"));
+
+            Send("{\"messageType\":\"Redo\"}");
+            Send("{\"messageType\":\"Redo\"}");
+            Assert.Equal((2, 3, 1), (Core.Roads.Count, On(Model + "Parcels::Undefined").Count, On(Model + "Parcels::Retail").Count));
+            Assert.Equal(4, Core.Studies.Single(s => s.Name == "Site").Metrics.ParcelMetrics.Count);
+        }
+
+        [Fact]
+        public void ADocumentEditPushesTheModelStateToThePage()
+        {
+            Rebuild();
+            using var page = new Page();
+
+            Draw(Model + "Roads::CL::8", -10, 50, 110, 50);
+            HostHooks.RunIdle();
+
+            var site = page.Next("ModelStateMessage")["StudyAreaDataForUI"].Single(s => (string)s["StudyName"] == "Site");
+            Assert.Equal(2, site["RoadLengthData"].Count());
+        }
+
+        [Fact]
+        public void APostWhoseHandlerFailsReleasesTheEventLockSoLaterEditsAreProcessed()
+        {
+            Rebuild();
+            HttpServerComms.StartServer(16301);
+            using var http = new HttpClient();
+
+            var post = http.PostAsync("http://localhost:16301/", new StringContent("{\"messageType\":\"Landuse\",\"Use\":\"Retail\"}"));
+            while (!post.IsCompleted) HostHooks.RunIdle();
+
+            Assert.False(RhinoEventHandler.EventLock);
+            Draw(Model + "Roads::CL::8", -10, 50, 110, 50);
+            HostHooks.RunIdle();
+            Assert.Equal(2, Core.Roads.Count);
+        }
+    }
+}
