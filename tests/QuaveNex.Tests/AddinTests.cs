@@ -15,6 +15,7 @@ namespace QuaveNex.Tests
         [Fact]
         public void AIQ_UrbanStartsBothServersAndOpensTheWindowWhoseClosingStopsThem_SampleCommandSucceeds()
         {
+            SynchronizationContext.SetSynchronizationContext(null); // else xunit awaits the usage-log loop (async void) for ever
             var doc = HostHooks.NewDocument("Site");
             Form window = null;
             Eto.Style.Add<Form>(null, f => window = f); // the form the command opens
