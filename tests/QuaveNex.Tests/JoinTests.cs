@@ -18,80 +18,11 @@ using static QuaveNex.RhinoInterface.Constants.Enums;
 namespace QuaveNex.Tests
 {
     /// <summary>
-    /// The jobs joined in issue 10 (tool choice, OSM import, undo and redo, model-state push, the
-    /// event lock after a failed POST) on a stand-in document: a 100 x 100 study area "Site" split
-    /// by a 10 wide road along x = 50.
+    /// Tool choice, OSM import, undo and redo, the model-state push and the event lock after a
+    /// failed POST, on the site that DocumentTests builds.
     /// </summary>
-    public class JoinTests : IDisposable
+    public class JoinTests : DocumentTests
     {
-        const string Model = "AIQ Urban Model::";
-        readonly RhinoDoc doc = HostHooks.NewDocument("Site");
-        static CoreModel Core => CoreModelSingelton.Instance;
-
-        public JoinTests()
-        {
-            RhinoEventHandler.EventLock = false;
-            RhinoEventHandler.HTMLViewModel = new(ModellingTool.Transit);
-            RhinoEventHandler.ResetEventQueueAndObjects();
-        }
-
-        public void Dispose()
-        {
-            RhinoEventHandler.UnsubscribeModelEvents();
-            HttpServerComms.StopServer();
-            WebSocketComms.StopServer();
-        }
-
-        // As HttpServerComms joins them: read the message, lock document events, handle it.
-        static IMessageToUI Send(string json)
-        {
-            var message = MessageConverter.ConvertMessageToJson(json);
-            RhinoEventHandler.EventLock = true;
-            var reply = message.HandleMessage();
-            RhinoEventHandler.EventLock = false;
-            HostHooks.RunIdle();
-            return reply;
-        }
-
-        RhinoObject Draw(string layer, params double[] xy)
-        {
-            var points = Enumerable.Range(0, xy.Length / 2).Select(i => new Point3d(xy[2 * i], xy[2 * i + 1], 0));
-            var id = doc.Objects.AddCurve(new PolylineCurve(points), new ObjectAttributes { LayerIndex = doc.Layers.AddPath(layer, Color.Black) });
-            return doc.Objects.FindId(id);
-        }
-
-        List<RhinoObject> On(string layer) => doc.Objects.Where(o => doc.Layers[o.Attributes.LayerIndex].FullPath == layer).ToList();
-
-        void Rebuild()
-        {
-            Draw(Model + "Study Area::Site", 0, 0, 100, 0, 100, 100, 0, 100, 0, 0);
-            Draw(Model + "Roads::CL::10", 50, -10, 50, 110);
-            Send("{\"messageType\":\"ModelState\"}");
-        }
-
-        // A page connected to the WebSocket server, keeping every message it receives.
-        sealed class Page : IDisposable
-        {
-            readonly WebSocket socket = new("ws://localhost:16401/");
-            readonly BlockingCollection<JObject> received = new();
-
-            public Page()
-            {
-                WebSocketComms.StartServer(16401);
-                socket.OnMessage += (_, e) => received.Add(JObject.Parse(e.Data));
-                socket.Connect();
-            }
-
-            public JObject Next(string type)
-            {
-                while (received.TryTake(out var m, 5000))
-                    if ((string)m["Type"] == type) return m;
-                throw new TimeoutException(type);
-            }
-
-            public void Dispose() => socket.Close();
-        }
-
         [Fact]
         public void ChoosingAToolSetsTheModeAndLocksTheOtherLayers()
         {
@@ -100,8 +31,8 @@ namespace QuaveNex.Tests
             Assert.IsType<ModelStateMessage>(Send("{\"messageType\":\"ToolSelection\",\"tool\":\"LandUse\"}"));
 
             Assert.Equal(ModellingTool.LandUse, RhinoEventHandler.HTMLViewModel.AppMode);
-            Assert.True(HostHooks.Select(On(Model + "Parcels::Undefined")[0], true));
-            Assert.False(HostHooks.Select(On(Model + "Roads::CL::10")[0], true));
+            Assert.True(HostHooks.Select(On("Parcels::Undefined")[0], true));
+            Assert.False(HostHooks.Select(On("Roads::CL::10")[0], true));
         }
 
         [Fact]
@@ -110,7 +41,7 @@ namespace QuaveNex.Tests
             Rebuild();
             Send("{\"messageType\":\"ToolSelection\",\"tool\":\"Zones\"}");
 
-            doc.Objects.Delete(On(Model + "Study Area::Site")[0], true, true);
+            doc.Objects.Delete(On("Study Area::Site")[0], true, true);
             HostHooks.RunIdle();
 
             Assert.DoesNotContain(Core.Studies, s => s.Name == "Site");
@@ -134,8 +65,8 @@ namespace QuaveNex.Tests
 
             Send($"{{\"messageType\":\"ReadOsm\",\"filePath\":\"{path}\"}}");
 
-            Assert.Single(On("PELSATIX Map Import::Open Ways::Power::line"));
-            var building = Assert.Single(On("PELSATIX Map Import::Closed Ways::Buildings"));
+            Assert.Single(OnPath("PELSATIX Map Import::Open Ways::Power::line"));
+            var building = Assert.Single(OnPath("PELSATIX Map Import::Closed Ways::Buildings"));
             Assert.Equal(12, building.Geometry.GetBoundingBox(true).Max.Z, 6);
             Assert.Equal(path, OSMConstants.OsmIdsByFile[15]);
 
@@ -152,21 +83,21 @@ namespace QuaveNex.Tests
             Draw(Model + "Roads::CL::8", -10, 50, 110, 50); // edit 1: a second road, four parcels
             HostHooks.RunIdle();
             Send("{\"messageType\":\"ToolSelection\",\"tool\":\"LandUse\"}");
-            HostHooks.Select(On(Model + "Parcels::Undefined")[0], true);
+            HostHooks.Select(On("Parcels::Undefined")[0], true);
             Send("{\"messageType\":\"Landuse\",\"Use\":\"Retail\"}"); // edit 2
 
             Send("{\"messageType\":\"Undo\"}");
-            Assert.Equal((2, 4, 0), (Core.Roads.Count, On(Model + "Parcels::Undefined").Count, On(Model + "Parcels::Retail").Count));
+            Assert.Equal((2, 4, 0), (Core.Roads.Count, On("Parcels::Undefined").Count, On("Parcels::Retail").Count));
             Assert.Contains(Core.Studies, s => s.Name == "Site");
-            Assert.Single(On(Model + "Study Area::Site"));
+            Assert.Single(On("Study Area::Site"));
 
             Send("{\"messageType\":\"Undo\"}");
-            Assert.Equal((1, 2), (Core.Roads.Count, On(Model + "Parcels::Undefined").Count));
-            Assert.Empty(On(Model + "Roads::CL::8"));
+            Assert.Equal((1, 2), (Core.Roads.Count, On("Parcels::Undefined").Count));
+            Assert.Empty(On("Roads::CL::8"));
 
             Send("{\"messageType\":\"Redo\"}");
             Send("{\"messageType\":\"Redo\"}");
-            Assert.Equal((2, 3, 1), (Core.Roads.Count, On(Model + "Parcels::Undefined").Count, On(Model + "Parcels::Retail").Count));
+            Assert.Equal((2, 3, 1), (Core.Roads.Count, On("Parcels::Undefined").Count, On("Parcels::Retail").Count));
             Assert.Equal(4, Core.Studies.Single(s => s.Name == "Site").Metrics.ParcelMetrics.Count);
         }
 

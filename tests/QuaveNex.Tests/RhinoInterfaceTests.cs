@@ -19,52 +19,10 @@ using static QuaveNex.RhinoInterface.Constants.Enums;
 namespace QuaveNex.Tests
 {
     /// <summary>
-    /// The plug-in's jobs on a stand-in document: a 100 x 100 study area "Site" split by a 10 wide
-    /// road along x = 50, so the rebuild gives two parcels (left and right of the road).
+    /// The plug-in's jobs on a stand-in document, on the site that DocumentTests builds.
     /// </summary>
-    public class RhinoInterfaceTests : IDisposable
+    public class RhinoInterfaceTests : DocumentTests
     {
-        const string Model = "AIQ Urban Model::";
-        readonly RhinoDoc doc = HostHooks.NewDocument("Site");
-        static CoreModel Core => CoreModelSingelton.Instance;
-
-        public RhinoInterfaceTests()
-        {
-            RhinoEventHandler.EventLock = false;
-            RhinoEventHandler.HTMLViewModel = new(ModellingTool.Transit);
-            RhinoEventHandler.ResetEventQueueAndObjects();
-        }
-
-        public void Dispose()
-        {
-            RhinoEventHandler.UnsubscribeModelEvents();
-            HostHooks.DialogAnswer = null;
-            HttpServerComms.StopServer(); // the servers on the test ports, for any later start on other ports
-            WebSocketComms.StopServer();
-        }
-
-        // As HttpServerComms joins them: read the message, lock document events, handle it.
-        static IMessageToUI Send(string json)
-        {
-            var message = MessageConverter.ConvertMessageToJson(json);
-            RhinoEventHandler.EventLock = true;
-            var reply = message.HandleMessage();
-            RhinoEventHandler.EventLock = false;
-            HostHooks.RunIdle();
-            return reply;
-        }
-
-        RhinoObject Draw(string layer, params double[] xy)
-        {
-            var points = Enumerable.Range(0, xy.Length / 2).Select(i => new Point3d(xy[2 * i], xy[2 * i + 1], 0));
-            var id = doc.Objects.AddCurve(new PolylineCurve(points), new ObjectAttributes { LayerIndex = doc.Layers.AddPath(layer, Color.Black) });
-            return doc.Objects.FindId(id);
-        }
-
-        RhinoObject Square(string layer, double x, double y, double size) => Draw(layer, x, y, x + size, y, x + size, y + size, x, y + size, x, y);
-
-        List<RhinoObject> On(string layer) => doc.Objects.Where(o => doc.Layers[o.Attributes.LayerIndex].FullPath == Model + layer).ToList();
-
         RhinoObject ParcelAt(double x) => doc.Objects.FindId(Core.Parcels.Single(p => AreaMassProperties.Compute((Brep)doc.Objects.FindId(p.ClientModelId).Geometry).Centroid.X < 50 == x < 50).ClientModelId);
 
         static double Height(RhinoObject o) => o.Geometry.GetBoundingBox(true).Max.Z - o.Geometry.GetBoundingBox(true).Min.Z;
@@ -86,40 +44,6 @@ namespace QuaveNex.Tests
         {
             var outline = new PolylineCurve(new[] { new Point3d(x, 10, 0), new Point3d(x + 20, 10, 0), new Point3d(x + 20, 30, 0), new Point3d(x, 10, 0) });
             doc.Objects.AddBrep(Brep.CreatePlanarBreps(outline, 0.01)[0], new ObjectAttributes { LayerIndex = doc.Layers.AddPath(Model + "Parcels::" + use, Color.Pink) });
-        }
-
-        // A page connected to the WebSocket server: it keeps every JSON message it receives.
-        sealed class Page : IDisposable
-        {
-            readonly WebSocket socket = new("ws://localhost:16400/");
-            readonly BlockingCollection<JObject> received = new();
-
-            public Page()
-            {
-                WebSocketComms.StartServer(16400);
-                socket.OnMessage += (_, e) => received.Add(JObject.Parse(e.Data));
-                socket.Connect();
-            }
-
-            public void Send(string json) => socket.Send(json);
-
-            // The next message of the given Type (and selection type), passing over the others.
-            public JObject Next(string type, string selected = null)
-            {
-                while (received.TryTake(out var m, 5000))
-                    if ((string)m["Type"] == type && (selected == null || (string)m["SelectedObjectType"] == selected))
-                        return m;
-                throw new TimeoutException(type);
-            }
-
-            public void Dispose() => socket.Close();
-        }
-
-        ModelStateMessage Rebuild()
-        {
-            Square(Model + "Study Area::Site", 0, 0, 100);
-            Draw(Model + "Roads::CL::10", 50, -10, 50, 110);
-            return (ModelStateMessage)Send("{\"messageType\":\"ModelState\"}");
         }
 
         [Fact]
