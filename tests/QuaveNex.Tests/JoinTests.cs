@@ -1,17 +1,9 @@
-using System.Collections.Concurrent;
-using System.Drawing;
-using QuaveNex.Core.Models;
 using QuaveNex.RhinoInterface.Constants;
 using QuaveNex.RhinoInterface.CoreModelInterface;
 using QuaveNex.RhinoInterface.HTML_UI;
-using QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses;
 using QuaveNex.RhinoInterface.HTML_UI.MessageToUI;
 using QuaveNex.RhinoInterface.HTML_UI.Websockets;
-using Newtonsoft.Json.Linq;
 using Rhino;
-using Rhino.DocObjects;
-using Rhino.Geometry;
-using WebSocketSharp;
 using Xunit;
 using static QuaveNex.RhinoInterface.Constants.Enums;
 

@@ -1,6 +1,4 @@
-using System.Collections.Concurrent;
 using System.Drawing;
-using QuaveNex.Core.Models;
 using QuaveNex.RhinoInterface.CoreModelInterface;
 using QuaveNex.RhinoInterface.HTML_UI;
 using QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses;
@@ -12,7 +10,6 @@ using Newtonsoft.Json.Linq;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using WebSocketSharp;
 using Xunit;
 using static QuaveNex.RhinoInterface.Constants.Enums;
 
