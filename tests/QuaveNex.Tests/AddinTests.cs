@@ -23,6 +23,8 @@ namespace QuaveNex.Tests
             Assert.Equal(Result.Success, HostHooks.RunCommand(new OpenSitePlannerRhinoCommand(), doc));
             Assert.Equal("Rhino Web Plugin", window.Title);
             Assert.True(Listening(6300) && Listening(6400));
+            using (var http = new HttpClient()) // the window's page, served from dist/
+                Assert.Contains("ws://localhost:6400/", http.GetStringAsync("http://localhost:6300/").Result);
 
             window.Close();
             Assert.False(Listening(6300) || Listening(6400));

@@ -65,6 +65,17 @@ namespace QuaveNex.Tests
         }
 
         [Fact]
+        public void OpeningAFileRebuildsTheModelFromItsLayers()
+        {
+            Rebuild();
+
+            HostHooks.OpenDocument(() => Draw(Model + "Roads::CL::8", -10, 50, 110, 50));
+
+            Assert.Equal(2, Core.Roads.Count);
+            Assert.Equal(4, On("Parcels::Undefined").Count);
+        }
+
+        [Fact]
         public void ARoadDrawnOnACentreLineLayerMakesRightOfWaysAndParcels()
         {
             Rebuild();
