@@ -131,6 +131,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI
                             response.ContentLength64 = notFoundBytes.Length;
                             await response.OutputStream.WriteAsync(notFoundBytes, 0, notFoundBytes.Length);
                         }
+                        response.Close();
                     }
                 }
                 catch (Exception ex)
