@@ -79,6 +79,8 @@ namespace QuaveNex.Tests
         public void ARoadDrawnOnACentreLineLayerMakesRightOfWaysAndParcels()
         {
             Rebuild();
+            Send("{\"messageType\":\"ToolSelection\",\"tool\":\"Building\"}");
+            Send("{\"messageType\":\"ModelState\"}"); // the page reloaded: back in Transit, the road is handled once
 
             Draw(Model + "Roads::CL::8", -10, 50, 110, 50);
             HostHooks.RunIdle();

@@ -97,6 +97,23 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             OnAllRhinoDocObjectDeSelection(args);
         };
 
+        // Stops queueing and processing while a file loads, so the objects being read in are
+        // not treated as new roads, buildings or dividers.
+        private static EventHandler<DocumentOpenEventArgs> _beginOpenHandler = (sender, args) =>
+        {
+            RhinoEventHandler.EventLock = true;
+        };
+
+        private static EventHandler<DocumentOpenEventArgs> _endOpenReloadHandler = (sender, args) =>
+        {
+            ModelBuilderPipelines.ReloadAppPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode);
+        };
+
+        private static EventHandler<DocumentOpenEventArgs> _endOpenUnlockHandler = (sender, args) =>
+        {
+            RhinoEventHandler.EventLock = false;
+        };
+
         public static UsageStatsMessage UseStatsMessage = new UsageStatsMessage();
 
         public static void UnsubscribeModelEvents()
@@ -117,20 +134,19 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
             RhinoDoc.DeselectAllObjects -= _deselectAllObjectsHandler;
 
-            RhinoDoc.BeginOpenDocument -= (sender, args) =>
-            {
-                RhinoEventHandler.EventLock = true;
-            };
+            RhinoDoc.BeginOpenDocument -= _beginOpenHandler;
 
-            RhinoDoc.EndOpenDocument -= (sender, args) =>
-            {
-                RhinoEventHandler.EventLock = false;
-            };
+            RhinoDoc.EndOpenDocument -= _endOpenReloadHandler;
+
+            RhinoDoc.EndOpenDocument -= _endOpenUnlockHandler;
         }
 
         //Manages Rhino model event subscriptions
         public static void SubscribeModelEvents()
         {
+            // Every reload subscribes again, so the handlers are taken off first and never pile up.
+            UnsubscribeModelEvents();
+
             RhinoApp.Idle += _processPipeline;
 
             RhinoDoc.ReplaceRhinoObject += _replacementQueueBuilder;
@@ -147,26 +163,14 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
             RhinoDoc.DeselectAllObjects += _deselectAllObjectsHandler;
 
-            // Stops queueing and processing while a file loads, so the objects being read in are
-            // not treated as new roads, buildings or dividers.
-            RhinoDoc.BeginOpenDocument += (sender, args) =>
-            {
-                RhinoEventHandler.EventLock = true;
-            };
-
+            RhinoDoc.BeginOpenDocument += _beginOpenHandler;
 
             // Multicast handlers run in the order they were added. The reload therefore runs while
             // EventLock is still true, and objects it adds or replaces are not queued as user
             // edits. Keep this handler before the one that releases the lock.
-            RhinoDoc.EndOpenDocument += (sender, args) =>
-            {
-                ModelBuilderPipelines.ReloadAppPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode);
-            };
+            RhinoDoc.EndOpenDocument += _endOpenReloadHandler;
 
-            RhinoDoc.EndOpenDocument += (sender, args) =>
-            {
-                RhinoEventHandler.EventLock = false;
-            };
+            RhinoDoc.EndOpenDocument += _endOpenUnlockHandler;
         }
 
         private static void ShowObjectInfoEvent(RhinoObjectSelectionEventArgs args)

@@ -16,6 +16,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
         public ModelStateMessage HandleMessage()
         {
             // Reloading always puts the app in Transit mode, whatever tool was active before.
+            RhinoEventHandler.HTMLViewModel.AppMode = Enums.ModellingTool.Transit;
             ModelBuilderPipelines.ReloadAppPipeline(RhinoDoc.ActiveDoc, Enums.ModellingTool.Transit);
             return new();
         }
