@@ -34,7 +34,7 @@ namespace RhinoHost
 
         static readonly BlockingCollection<string> input = new();
         static readonly Dictionary<string, Command> commands = new(StringComparer.OrdinalIgnoreCase);
-        static readonly List<Eto.Forms.Window> windows = new(); // forms made by the plug-in, until closed
+        static readonly List<Eto.Forms.Window> windows = new(); // forms made while running, until closed
         static RhinoDoc doc;
 
         static void Main()
@@ -136,7 +136,7 @@ namespace RhinoHost
                         Console.WriteLine($"Opened {a[1]}.");
                         break;
                     case "closewindow":
-                        if (windows.LastOrDefault() is { } w) w.Close();
+                        if (windows.LastOrDefault(f => f != Rhino.UI.RhinoEtoApp.MainWindow) is { } w) w.Close(); // the plug-in's, not Rhino's own
                         else Console.WriteLine("No plug-in window is open.");
                         break;
                     default: Console.WriteLine($"Unknown command: {a[0]} (_Help lists them)"); break;

@@ -182,6 +182,25 @@ namespace QuaveNex.Tests
             Assert.Equal(3, On("Parcels::Undefined").Count); // the split parcels are drawn
         }
 
+        [Theory]
+        [InlineData(ModellingTool.LandUse)]
+        [InlineData(ModellingTool.Dividers)]
+        public void DeletingADividerJoinsTheParcelsItSplit(ModellingTool tool)
+        {
+            Rebuild();
+            var line = Draw("Default", -5, 30, 47, 30);
+            HostHooks.RunIdle();
+            Select(line);
+            Send("{\"messageType\":\"Divider\"}");
+            UseTool(tool);
+
+            Assert.True(doc.Objects.Delete(Assert.Single(On("ParcelDivider")), false, false));
+            HostHooks.RunIdle();
+
+            Assert.Empty(Core.Dividers);
+            Assert.Equal(2, On("Parcels::Undefined").Count);
+        }
+
         [Fact]
         public void SelectingAParcelInDividersModeShowsTheParcelNotAnEmptyDivider()
         {

@@ -93,7 +93,8 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             {
                 return;
             }
-            // Parcels are divided again without recalculating parcels and right-of-ways.
+            // As when dividers are added, parcels are recalculated so the removed divider's cut goes.
+            CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
             CoreModelEditStepLibrary.RefreshBuildingUse();
             //rhino changes

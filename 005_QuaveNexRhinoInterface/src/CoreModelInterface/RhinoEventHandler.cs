@@ -614,6 +614,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
                         break;
 
                     case ModellingTool.LandUse:
+                    case ModellingTool.Dividers:
                         //Convert into core-model creation data
                         var dividerValidData = new DividerInputValidator(true).ValidateInput(removedObjects);
 
