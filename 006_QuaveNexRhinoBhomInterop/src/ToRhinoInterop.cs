@@ -20,8 +20,8 @@ namespace QuaveNex.RhinoBhomInterop
             // The external boundary stays first in the list, ahead of the holes.
             boundaryCurves.AddRange(bhomSurface.InternalBoundaries);
 
-            // Only the first planar brep is kept; First throws when none can be built.
-            return Brep.CreatePlanarBreps(boundaryCurves.ToRhino(), 1e-06).First();
+            // Only the first planar brep is kept; null when none can be built.
+            return Brep.CreatePlanarBreps(boundaryCurves.ToRhino(), 1e-06)?.FirstOrDefault();
         }
         public static Rhino.Geometry.Point3d ToRhino(this BH.oM.Geometry.Point point)
         {

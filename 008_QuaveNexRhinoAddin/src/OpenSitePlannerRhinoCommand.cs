@@ -54,8 +54,9 @@ namespace QuaveNex.RhinoAddin
                 //We need a reference to ahave the opportunity to stop server when the window closes
                 Window mainWindow = (Window)VueUI.OpenWindow();
                 // The window is rebuilt on each open, so the handler is attached to this instance;
-                // without it the servers keep running after closing.
-                mainWindow.Closed += (object sender, EventArgs args) => HandleClosure(sender, args);
+                // without it the servers keep running after closing. No window is opened (null)
+                // while one is already open.
+                mainWindow?.Closed += (object sender, EventArgs args) => HandleClosure(sender, args);
 
                 //Start Usage log emitter
                 UsageLogEmitter.RunPeriodicUsageLogEmitter();
@@ -71,6 +72,8 @@ namespace QuaveNex.RhinoAddin
             catch (Exception e)
             {
                 MessageBox.Show(e.Message, "Failed to open plugin", MessageBoxType.Information);
+                HttpServerComms.StopServer();
+                WebSocketComms.StopServer();
                 return Result.Failure;
             }
         }

@@ -25,6 +25,9 @@ namespace QuaveNex.Tests
             Assert.True(Listening(6300) && Listening(6400));
             using (var http = new HttpClient()) // the window's page, served from dist/
                 Assert.Contains("ws://localhost:6400/", http.GetStringAsync("http://localhost:6300/").Result);
+            var first = window;
+            Assert.Equal(Result.Success, HostHooks.RunCommand(new OpenSitePlannerRhinoCommand(), doc)); // while open: no second window
+            Assert.Same(first, window);
 
             window.Close();
             Assert.False(Listening(6300) || Listening(6400));

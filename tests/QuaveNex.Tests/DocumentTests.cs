@@ -82,12 +82,14 @@ namespace QuaveNex.Tests
 
             public void Send(string json) => socket.Send(json);
 
-            // The next message of the given Type (and selection type), passing over the others.
+            // The next message of the given Type (and selection type), passing over the others; meanwhile
+            // the host's loop runs the UI-thread work, where the page's messages are handled.
             public JObject Next(string type, string selected = null)
             {
-                while (received.TryTake(out var m, 5000))
-                    if ((string)m["Type"] == type && (selected == null || (string)m["SelectedObjectType"] == selected))
-                        return m;
+                for (var until = DateTime.Now.AddSeconds(5); DateTime.Now < until; HostHooks.RunIdle())
+                    while (received.TryTake(out var m, 10))
+                        if ((string)m["Type"] == type && (selected == null || (string)m["SelectedObjectType"] == selected))
+                            return m;
                 throw new TimeoutException(type);
             }
 

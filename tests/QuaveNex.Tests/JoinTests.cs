@@ -50,6 +50,8 @@ namespace QuaveNex.Tests
                 <osm version="0.6">
                   <node id="1" lat="52.520" lon="13.400"/><node id="2" lat="52.521" lon="13.401"/><node id="3" lat="52.521" lon="13.400"/>
                   <way id="12"><nd ref="1"/><nd ref="2"/><nd ref="3"/><nd ref="1"/><tag k="building" v="yes"/><tag k="height" v="12"/></way>
+                  <node id="5" lat="52.520" lon="15"/><node id="6" lat="52.521" lon="15"/><node id="7" lat="52.522" lon="15"/>
+                  <way id="13"><nd ref="5"/><nd ref="6"/><nd ref="7"/><nd ref="5"/><tag k="landuse" v="grass"/></way>
                   <way id="15"><nd ref="2"/><nd ref="3"/><tag k="power" v="line"/></way>
                 </osm>
                 """);
@@ -58,6 +60,7 @@ namespace QuaveNex.Tests
             Send($"{{\"messageType\":\"ReadOsm\",\"filePath\":\"{path}\"}}");
 
             Assert.Single(OnPath("PELSATIX Map Import::Open Ways::Power::line"));
+            Assert.Empty(OnPath("PELSATIX Map Import::Closed Ways::Landuse::grass")); // a parcel with no area adds nothing
             var building = Assert.Single(OnPath("PELSATIX Map Import::Closed Ways::Buildings"));
             Assert.Equal(12, building.Geometry.GetBoundingBox(true).Max.Z, 6);
             Assert.Equal(path, OSMConstants.OsmIdsByFile[15]);

@@ -5,6 +5,8 @@ using QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses;
 using QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI;
 using QuaveNex.RhinoInterface.HTML_UI.MessageToUI;
 using QuaveNex.RhinoInterface.HTML_UI.Websockets;
+using QuaveNex.RhinoInterface.InputValidation.Results;
+using QuaveNex.RhinoInterface.InputValidation.Validators;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Rhino;
@@ -65,6 +67,20 @@ namespace QuaveNex.Tests
         }
 
         [Fact]
+        public void ModelStateReadsModelLayersWithoutChildrenAndSkipsAFloorOutlineWithoutMass()
+        {
+            foreach (var layer in new[] { "Parcels", "Study Area", "Roads", "Buildings::Mass" })
+                doc.Layers.AddPath(Model + layer, Color.Black);
+            Draw("AIQ Urban Model", 0, 0, 10, 0); // the root keeps an object, so it stays with no children
+            Square(Model + "Buildings::Floor Plate Outline", 10, 10, 20);
+
+            Send("{\"messageType\":\"ModelState\"}");
+
+            Assert.Empty(Core.Buildings);
+            Assert.Single(OnPath("AIQ Urban Model"));
+        }
+
+        [Fact]
         public void OpeningAFileRebuildsTheModelFromItsLayers()
         {
             Rebuild();
@@ -91,6 +107,21 @@ namespace QuaveNex.Tests
             Assert.Equal(4, On("Parcels::Undefined").Count);
         }
     
+        [Fact]
+        public void DeletingARoadJoinsItsParcelsAndTheBuildingStandsOnTheJoinedParcel()
+        {
+            Rebuild();
+            Select(Square("Default", 10, 10, 20));
+            Send("{\"messageType\":\"Building\",\"manual_generationType\":\"Footprint\",\"floorCount\":2,\"floorHeight\":3}");
+            UseTool(ModellingTool.Transit);
+
+            Assert.True(doc.Objects.Delete(On("Roads::CL::10")[0], false, false));
+            HostHooks.RunIdle();
+
+            Assert.Empty(Core.Roads);
+            Assert.Equal(Assert.Single(Core.Parcels).CoreModelId, Assert.Single(Core.Buildings).HostParcelCoreModelId);
+        }
+
         [Fact]
         public void LanduseMessageMovesTheSelectedParcelToThatUse()
         {
@@ -138,13 +169,17 @@ namespace QuaveNex.Tests
 
             var outline = new PolylineCurve(new[] { new Point3d(70, 10, 0), new Point3d(90, 10, 0), new Point3d(90, 30, 0), new Point3d(70, 30, 0), new Point3d(70, 10, 0) });
             var mass = doc.Objects.FindId(doc.Objects.Add(Extrusion.Create(outline, Plane.WorldXY, 5, true), new ObjectAttributes()));
-            Select(mass);
+            var higher = new PolylineCurve(new[] { new Point3d(70, 50, 0), new Point3d(90, 50, 0), new Point3d(90, 70, 0), new Point3d(70, 70, 0), new Point3d(70, 50, 0) });
+            var meshMass = doc.Objects.FindId(doc.Objects.AddMesh(Mesh.CreateFromExtrusion(Extrusion.Create(higher, Plane.WorldXY, 5, true), new MeshingParameters()), new ObjectAttributes()));
+            var meshGeometry = meshMass.Geometry;
+            Select(mass, meshMass);
 
             Send("{\"messageType\":\"Building\",\"manual_generationType\":\"Mass\",\"floorCount\":4,\"floorHeight\":3}");
 
             Assert.Null(doc.Objects.FindId(mass.Id));
-            Assert.Equal(new[] { 10.5, 12 }, On("Buildings::Mass").Select(o => Math.Round(Height(o), 6)).Order());
-            Assert.Equal(2, Core.Buildings.Count);
+            Assert.Equal(new[] { 10.5, 12, 12 }, On("Buildings::Mass").Select(o => Math.Round(Height(o), 6)).Order());
+            Assert.Equal(5, meshGeometry.GetBoundingBox(true).Max.Z); // the mesh object's own geometry is left as it was
+            Assert.Equal(3, Core.Buildings.Count);
             Assert.Equal(Core.Buildings.Sum(b => b.FloorPlates.Count), On("Buildings::Floor Plate Outline").Count);
         }
 
@@ -164,6 +199,30 @@ namespace QuaveNex.Tests
             Assert.NotEmpty(Core.Buildings);
             Assert.All(Core.Buildings, b => Assert.Equal(parcel.CoreModelId, b.HostParcelCoreModelId));
             Assert.Equal(Core.Buildings.Count, On("Buildings::Mass").Count);
+        }
+
+        [Fact]
+        public void AutoBuildingRefusesASelectionThatHoldsMoreThanParcels()
+        {
+            Rebuild();
+            UseTool(ModellingTool.AutoBuilding);
+            var outline = new PolylineCurve(new[] { new Point3d(70, 10, 0), new Point3d(90, 10, 0), new Point3d(90, 30, 0), new Point3d(70, 30, 0), new Point3d(70, 10, 0) });
+            Select(ParcelAt(10), doc.Objects.FindId(doc.Objects.Add(Extrusion.Create(outline, Plane.WorldXY, 5, true), new ObjectAttributes())));
+
+            var error = Assert.Throws<Exception>(() => Send("{\"messageType\":\"AutoBuilding\",\"autoGenerationType\":\"Row\",\"setback\":3,\"floorHeight\":3," +
+                "\"maxHeight\":30,\"maxLength\":40,\"floorDepth\":10,\"gfa\":3000,\"far\":1,\"modeIsGFA\":true}"));
+
+            Assert.Contains("Skipped 1 selected objects that are not parcels", error.Message);
+            Assert.Empty(Core.Buildings);
+        }
+
+        [Fact]
+        public void DividerValidationCountsObjectsOffTheDividerLayerAsRemovedAndKeepsTheCallersList()
+        {
+            var objects = new List<RhinoObject> { Draw("Default", 0, 0, 10, 0) }; // no divider layer yet
+
+            Assert.Equal(ValidationResult.All_Invalid, new DividerInputValidator(true).ValidateInput(objects).Result);
+            Assert.Single(objects);
         }
 
         [Fact]
@@ -260,13 +319,16 @@ namespace QuaveNex.Tests
         [Fact]
         public void AFilePickedOverTheWebSocketIsSentBack()
         {
-            HostHooks.DialogAnswer = title => title == "Select a OSM|*.osm File" ? "/maps/town.osm" : null;
+            var dialogThread = 0;
+            HostHooks.DialogAnswer = title => { dialogThread = Environment.CurrentManagedThreadId; return title == "Select a OSM|*.osm File" ? "/maps/town.osm" : null; };
             using var page = new Page();
+            HostHooks.RunIdle(); // this thread runs the host's loop
 
             page.Send("{\"messageType\":\"PickFile\",\"fileType\":\"OSM|*.osm\"}");
 
             var reply = page.Next("FilePickedMessage");
             Assert.Equal(("/maps/town.osm", true), ((string)reply["FilePath"], (bool)reply["Success"]));
+            Assert.Equal(Environment.CurrentManagedThreadId, dialogThread); // the dialog ran on the UI thread
         }
 
         [Theory]

@@ -31,11 +31,7 @@ namespace QuaveNex.RhinoInterface.Constants
         public const string OpenOSMWays = MainOSMLayer + _Sep_ + "Open Ways";
         public const string LanduseOsmLayer = ClosedOSMWays + _Sep_ + "Landuse";
         public const string BuildingOsmLayer = ClosedOSMWays + _Sep_ + "Buildings";
-        /// <summary>
-        /// Resolves to the same path as BuildingOsmLayer, so objects put on either constant share
-        /// one layer.
-        /// </summary>
-        public const string NaturalOsmClosedOsmLayer = ClosedOSMWays + _Sep_ + "Buildings";
+        public const string NaturalOsmClosedOsmLayer = ClosedOSMWays + _Sep_ + "Natural";
         public const string MiscOsmLayer = ClosedOSMWays + _Sep_ + "Place";
 
         public const string BoundaryOsmLayer = OpenOSMWays + _Sep_ + "Boundary/Barrier";

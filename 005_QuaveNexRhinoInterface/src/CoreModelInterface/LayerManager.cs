@@ -71,7 +71,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             {
                 return;
             }
-            var layers = doc.Layers[layerIndex].GetChildren(true);
+            var layers = doc.Layers[layerIndex].GetChildren(true) ?? new Layer[0];
             doc.Layers[layerIndex].IsLocked = false;
             foreach (var layer in layers)
             {

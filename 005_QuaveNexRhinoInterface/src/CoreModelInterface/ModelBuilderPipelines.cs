@@ -291,6 +291,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             CoreModelEditStepLibrary.TryRemoveRoad(transitData);
             CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
+            CoreModelEditStepLibrary.RefreshBuildingUse();
         }
 
         internal static void TryRollBack()

@@ -296,6 +296,13 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
                 }
             }
 
+            // Objects brought back by Rhino's undo on the model layers are deleted again, since the
+            // model is redrawn from the core model below.
+            if (_objectsForUndelete.Count > 0)
+            {
+                RunCoreModelUndoOperations(_objectsForUndelete);
+            }
+
             // The model is rebuilt after every non-empty pass, even when every operation above
             // returned early or showed an error.
             RhinoApp.InvokeOnUiThread(new Action(() =>
@@ -370,7 +377,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
                 // the object may sit on a layer that no longer exists.
                 var idsForDeletion = objectsForUndelete
                     .Where(o => doc.Layers.FindIndex(o.Attributes.LayerIndex) != null && doc.Layers.FindIndex(o.Attributes.LayerIndex).IsDeleted == false)
-                    .Where(o => doc.Layers[o.Attributes.LayerIndex].FullPath.Contains("PELSATIX Urban Model"))
+                    .Where(o => doc.Layers[o.Attributes.LayerIndex].FullPath.Contains("AIQ Urban Model"))
                     .Select(o => o.Id).ToList();
 
                 // Tests the input list, not the filtered ids. A non-empty input whose objects all

@@ -73,8 +73,12 @@ internal class RhinoModelEditStepLibrary
 
             // Each floor outline is assigned to whichever mesh lies closest to its start point, so
             // an outline is never left unassigned while at least one mesh exists, even if it sits
-            // outside every mass.
+            // outside every mass. With no mesh at all, the outline is skipped.
             var parentMesh = meshes.MinBy(m => ((Mesh)m.Geometry).ClosestPoint(testPoint).DistanceTo(testPoint));
+            if (parentMesh is null)
+            {
+                continue;
+            }
 
             if (buildingFloorMapping.ContainsKey(parentMesh))
             {
@@ -121,7 +125,7 @@ internal class RhinoModelEditStepLibrary
             return studyData;
         }
 
-        var studyAreaChildIndices = doc.Layers[studyAreaLayers].GetChildren().Select(lay => lay.Index).ToList();
+        var studyAreaChildIndices = (doc.Layers[studyAreaLayers].GetChildren() ?? new Layer[0]).Select(lay => lay.Index).ToList();
 
         foreach (var index in studyAreaChildIndices)
         {
@@ -145,7 +149,7 @@ internal class RhinoModelEditStepLibrary
     {
         var data = new List<TransitData>();
         var roadLayerParent = doc.Layers.FindByFullPath("AIQ Urban Model::Roads::CL", RhinoMath.UnsetIntIndex);
-        if (roadLayerParent == -1)
+        if (roadLayerParent == RhinoMath.UnsetIntIndex)
         {
             return data;
         }
@@ -202,7 +206,10 @@ internal class RhinoModelEditStepLibrary
         OutputRoadsToRhino(doc);
         OutputParcelsToRhino(doc);
         OutputStudyAreasToRhino(doc);
-        BakeRhinoBuilding(doc);
+        if (includingBuildings)
+        {
+            BakeRhinoBuilding(doc);
+        }
         // Runs after all the output steps, so it only removes layers that are still empty once
         // everything has been written.
         RemoveEmptyAppLayers(doc);
@@ -216,7 +223,7 @@ internal class RhinoModelEditStepLibrary
         // Creating the root first guarantees the lookup below finds it.
         LayerHelpers.CreateOrGetLayerIndex(doc, "AIQ Urban Model");
         var appLayerIndex = doc.Layers.FindByFullPath("AIQ Urban Model", RhinoMath.UnsetIntIndex);
-        if (appLayerIndex == -1)
+        if (appLayerIndex == RhinoMath.UnsetIntIndex)
         {
             return;
         }
@@ -268,7 +275,7 @@ internal class RhinoModelEditStepLibrary
     {
         // Remove existing floor outlines or mass
         var bldgLayerIndex = doc.Layers.FindByFullPath("AIQ Urban Model::Buildings", RhinoMath.UnsetIntIndex);
-        if (bldgLayerIndex == -1)
+        if (bldgLayerIndex == RhinoMath.UnsetIntIndex)
         {
             return;
         }
@@ -403,10 +410,9 @@ internal class RhinoModelEditStepLibrary
             // Comapre with existing use
             var indexNeedsReplacement = landuses.FindIndex(u => u.Name == useData.Name);
 
-            // FindIndex returns -1 when nothing matches, the same value as UnsetIntIndex. A layer
-            // whose name matches a built-in use overrides it, keeping that use's name but taking a
-            // fresh id.
-            if (indexNeedsReplacement != RhinoMath.UnsetIntIndex)
+            // FindIndex returns -1 when nothing matches. A layer whose name matches a built-in use
+            // overrides it, keeping that use's name but taking a fresh id.
+            if (indexNeedsReplacement != -1)
             {
                 landuses[indexNeedsReplacement] = useData;
                 continue;
@@ -420,8 +426,14 @@ internal class RhinoModelEditStepLibrary
         var zone1Data = landuses.Find(u => u.Name == AppLanduses.Undefined.Name);
         foreach (var parcelObj in parcelObjs)
         {
-            // Each parcel contributes one point, its area centroid, tagged with its land use.
-            var centroid = AreaMassProperties.Compute(parcelObj.Geometry as Brep).Centroid;
+            // Each parcel contributes one point, its area centroid, tagged with its land use. A brep
+            // whose area properties can't be computed (null) is skipped.
+            var areaProperties = AreaMassProperties.Compute(parcelObj.Geometry as Brep);
+            if (areaProperties is null)
+            {
+                continue;
+            }
+            var centroid = areaProperties.Centroid;
             var layerName = doc.Layers[parcelObj.Attributes.LayerIndex].Name;
             // A parcel on a layer whose name matches no land use is given the Undefined use, which
             // can itself be null if no such use exists.

@@ -19,6 +19,8 @@ namespace QuaveNex.RhinoInterface.HTML_UI
     {
         static HttpListener _httpListener = new HttpListener();
         private static bool _serverRunning = false;
+        /// <summary>The origin of the page this server serves, the only one that may post to it.</summary>
+        internal static string Origin { get; private set; }
 
         public static void StartServer(int port)
         {
@@ -26,7 +28,8 @@ namespace QuaveNex.RhinoInterface.HTML_UI
             _serverRunning = true;
 
             _httpListener = new HttpListener();
-            _httpListener.Prefixes.Add($"http://localhost:{port}/");
+            Origin = $"http://localhost:{port}";
+            _httpListener.Prefixes.Add($"{Origin}/");
             _httpListener.Start();
 
             Task.Run(() => HandleRequestsAsync());
@@ -71,6 +74,14 @@ namespace QuaveNex.RhinoInterface.HTML_UI
                     }
                     else if (request.HttpMethod == "POST" || request.HttpMethod == "post")
                     {
+                        // A page from another origin may not post messages.
+                        if (request.Headers["Origin"] is string origin && origin != Origin)
+                        {
+                            response.StatusCode = 403;
+                            response.Close();
+                            continue;
+                        }
+
                         using (var reader = new System.IO.StreamReader(request.InputStream, request.ContentEncoding))
                         {
                             string receivedText = await reader.ReadToEndAsync();
@@ -171,7 +182,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI
 
         private static HttpListenerResponse AddCORSHeaders(HttpListenerResponse response)
         {
-            response.AddHeader("Access-Control-Allow-Origin", "*");
+            response.AddHeader("Access-Control-Allow-Origin", Origin);
             response.AddHeader("Access-Control-Allow-Methods", "POST, GET, OPTIONS");
             response.AddHeader("Access-Control-Allow-Headers", "Content-Type");
             return response;

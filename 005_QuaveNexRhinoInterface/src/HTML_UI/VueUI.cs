@@ -60,7 +60,9 @@ namespace QuaveNex.RhinoInterface.HTML_UI
 
 
             
+            form.Closed += ToggleWindowOpenVariable;
             form.Show();
+            WindowIsOpen = true;
             return form;
         }
 

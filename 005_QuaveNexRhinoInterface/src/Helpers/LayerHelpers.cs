@@ -70,7 +70,7 @@ namespace QuaveNex.RhinoInterface.Helpers
             {
                 return new List<Layer>();
             }
-            return doc.Layers[parcelLayerParentIndex].GetChildren().ToList();
+            return doc.Layers[parcelLayerParentIndex].GetChildren()?.ToList() ?? new List<Layer>();
         }
 
         internal static void SetLayerColour(RhinoDoc doc, int layerIndex, Color color)
@@ -133,7 +133,7 @@ namespace QuaveNex.RhinoInterface.Helpers
         internal static void DeleteLayerAndChildren(RhinoDoc doc, Layer layer)
         {
             var layerIndicesToDelete = new List<int>(1) { layer.Index };
-            layer.GetChildren(true).ToList().ForEach(lay => layerIndicesToDelete.Add(lay.Index));
+            layer.GetChildren(true)?.ToList().ForEach(lay => layerIndicesToDelete.Add(lay.Index));
 
             // The query is copied to a list first so the object table is not changed while being
             // enumerated.

@@ -98,7 +98,7 @@ namespace QuaveNex.RhinoInterface.Models
             switch (obj.Geometry)
             {
                 case Mesh mesh:
-                    iGeom = mesh;
+                    iGeom = mesh.DuplicateMesh();
                     break;
                 case Brep brep:
                     iGeom = GeometryHelpers.ConvertToMesh(brep);
@@ -110,9 +110,9 @@ namespace QuaveNex.RhinoInterface.Models
                     return null;
             }
 
-            // The mesh is scaled to the full height, for example 6 floors at 3 give 18.
+            // The mesh is scaled to the full height, for example 6 floors at 3 give 18. For mesh
+            // input a copy is rescaled, so the document's own mesh stays as it was.
             GeometryHelpers.RescaleMesh(iGeom, floorCount *floorHeight);
-            // For mesh input, the document's own mesh instance is the one rescaled.
             return new RhinoBuildingData(iGeom,floorHeight, obj.Id);
         }
 

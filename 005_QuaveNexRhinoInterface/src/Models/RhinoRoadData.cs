@@ -57,10 +57,9 @@ namespace QuaveNex.RhinoInterface.Models
             if (!(obj.Geometry is Curve curveGeom))
                 return null;
 
-            // A curve above degree 2 is rejected only when it has no self-intersections. A
-            // self-intersecting one passes on.
-            if (curveGeom.Degree > 2 &&
-                Intersection.CurveSelf(curveGeom, 1e-06).Count == 0)
+            // A curve above degree 2, or one that intersects itself, is rejected.
+            if (curveGeom.Degree > 2 ||
+                Intersection.CurveSelf(curveGeom, 1e-06).Count > 0)
                 return null;
 
             var existingRoad =

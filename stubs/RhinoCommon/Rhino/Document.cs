@@ -15,7 +15,7 @@ namespace Rhino
 
     public static class RhinoMath
     {
-        public const int UnsetIntIndex = -1;
+        public const int UnsetIntIndex = -2147483647; // as in Rhino: not -1
     }
 
     public class RhinoDoc

@@ -40,7 +40,7 @@ namespace Rhino.Geometry
         /// <summary>
         /// One brep per outer region: closed planar curves, largest first, become holes of the
         /// coplanar brep whose outer loop holds them (and no hole of it does), else outer loops.
-        /// An empty array when none can be built.
+        /// Null when none can be built, as in Rhino.
         /// </summary>
         public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops, double tolerance)
         {
@@ -55,7 +55,7 @@ namespace Rhino.Geometry
                 if (host != null) host.L.Add(c.Copy());
                 else breps.Add(new Brep { L = new() { c.Copy() }, Pl = pl });
             }
-            return breps.ToArray();
+            return breps.Count == 0 ? null : breps.ToArray();
         }
 
         internal static List<(double u, double v)> Uv(Curve c, Plane pl) => Curve.Distinct(c.Sample()).Select(pl.Uv).ToList();
@@ -155,6 +155,7 @@ namespace Rhino.Geometry
         internal override ObjectType Kind => ObjectType.Mesh;
         internal override IEnumerable<List<Point3d>> PointLists() { yield return Vertices.L; }
         internal override GeometryBase Dup() { var m = new Mesh(); m.Append(this); return m; }
+        public Mesh DuplicateMesh() => (Mesh)Dup();
 
         IEnumerable<Point3d[]> Triangles() => Faces.L.SelectMany(f => f.C == f.D
             ? new[] { new[] { f.A, f.B, f.C } } : new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } })

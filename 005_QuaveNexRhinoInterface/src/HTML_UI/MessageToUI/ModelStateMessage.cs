@@ -58,11 +58,12 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
         }
 
         /// <summary>
-        /// Writes each channel as its byte value, e.g. opaque red gives rgba(255, 0, 0, 255).
+        /// Writes each colour channel as its byte value and alpha from 0 to 1, e.g. opaque red gives
+        /// rgba(255, 0, 0, 1).
         /// </summary>
         private static string ColorToRGBA(System.Drawing.Color color)
         {
-            return $"rgba({color.R}, {color.G}, {color.B}, {color.A})";
+            return $"rgba({color.R}, {color.G}, {color.B}, {(color.A / 255d).ToString(System.Globalization.CultureInfo.InvariantCulture)})";
         }
 
         private static List<GraphData> ExtractBuiltUseGraphData(Core.Metrics.StudyAreaMetrics metrics)

@@ -13,6 +13,12 @@ namespace QuaveNex.RhinoInterface.HTML_UI.Websockets
     {
         private bool _isProcessing;
 
+        public RhinoWebSocketBehavior()
+        {
+            // Only the page the HTTP server serves may connect; a page from another origin is refused.
+            OriginValidator = origin => origin == null || origin == HttpServerComms.Origin;
+        }
+
         protected override void OnMessage(MessageEventArgs e)
         {
             RhinoApp.WriteLine("Received message from Vue UI: " + e.Data);
@@ -22,13 +28,26 @@ namespace QuaveNex.RhinoInterface.HTML_UI.Websockets
                 {
                     return;
                 }
-
+                _isProcessing = true;
 
                 var receivedMessage = e.Data;
 
                 var messageObj = MessageConverter.ConvertMessageToJson(receivedMessage);
 
-                var returnMessageObj = messageObj.HandleMessage();
+                // Handled on the UI thread, as the HTTP server does, since handlers use the document and dialogs.
+                var tcs = new TaskCompletionSource<IMessageToUI>();
+                RhinoApp.InvokeOnUiThread(() =>
+                {
+                    try
+                    {
+                        tcs.SetResult(messageObj.HandleMessage());
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.SetException(ex);
+                    }
+                });
+                var returnMessageObj = tcs.Task.GetAwaiter().GetResult();
 
                 SendMessage(returnMessageObj);
             }

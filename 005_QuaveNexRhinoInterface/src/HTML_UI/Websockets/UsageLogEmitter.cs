@@ -24,10 +24,17 @@ namespace QuaveNex.RhinoInterface.HTML_UI.Websockets
             {
                 var fileName = FilePathConstants.GetUsageLogPath();
 
-                if (System.IO.File.Exists(fileName))
+                // A log that can't be read is skipped for this tick, so the emitter keeps running.
+                try
                 {
-                    var fileMessage = JsonConvert.DeserializeObject<UsageStatsMessage>(System.IO.File.ReadAllText(fileName));
-                    RhinoEventHandler.UseStatsMessage.Combine(fileMessage);
+                    if (System.IO.File.Exists(fileName))
+                    {
+                        var fileMessage = JsonConvert.DeserializeObject<UsageStatsMessage>(System.IO.File.ReadAllText(fileName));
+                        RhinoEventHandler.UseStatsMessage.Combine(fileMessage);
+                    }
+                }
+                catch (Exception)
+                {
                 }
 
                 WebSocketComms.BroadcastMessage(RhinoEventHandler.UseStatsMessage);

@@ -66,13 +66,15 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
                 case Constants.Enums.BuildingGeneratorStartPoint.WithinParcel:
 
                     var insideParcel = rhinoObjs.Where(x =>
-                        x.ObjectType == ObjectType.Extrusion ||
+                        (x.ObjectType == ObjectType.Extrusion ||
                         x.ObjectType == ObjectType.Brep &&
-                        (x.Geometry as Brep).Surfaces[0].IsPlanar() &&
+                        (x.Geometry as Brep).Surfaces[0].IsPlanar()) &&
                         CoreModelSingelton.Instance.Parcels.Any(parcel => parcel.ClientModelId == x.Id)
                         ).ToList();
 
-                    invalidInputCount = insideParcel.Count - rhinoObjs.Count;
+                    invalidInputCount = rhinoObjs.Count - insideParcel.Count;
+                    if (invalidInputCount > 0)
+                        invalidInputMessage += $"\nSkipped {invalidInputCount} selected objects that are not parcels";
 
                     rhinoObjs = insideParcel;
 

@@ -29,13 +29,15 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
             if (rhinoObjs.Count == 0)
                 return new DividerInputValidationResult(validObjs, ValidationResult.EmptyInput, $"Empty input\n{UIMessages.AddDividerInstruction}");
 
+            var inputCount = rhinoObjs.Count;
+
             //Get objects on open curve layer
             if (_checkCorrectLayer)
             {
                 var dividerLayerIndex = RhDoc.Layers.FindByFullPath("AIQ Urban Model::ParcelDivider", -1);
 
                 if (dividerLayerIndex == -1)
-                    rhinoObjs.Clear();
+                    rhinoObjs = new List<RhinoObject>();
                 else
                     rhinoObjs = rhinoObjs
                                     .Where(obj => obj.Attributes.LayerIndex == dividerLayerIndex)
@@ -54,7 +56,7 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
                 return true;
             }).ToList();
 
-            var numRemovedObjs = rhinoObjs.Count - validObjs.Count;
+            var numRemovedObjs = inputCount - validObjs.Count;
             var errorMessage = string.Empty;
 
             ValidationResult result;

@@ -13,7 +13,7 @@ namespace QuaveNex.RhinoInterface.RhinoOSM.Areas
             var geomCurve = osmInput.Boundary.ToOSMRhino();
             // Only the first planar brep is kept. A boundary that cannot form a planar surface
             // gives null, and nothing is added.
-            _geometry = Brep.CreatePlanarBreps(geomCurve, 1e-05).FirstOrDefault();
+            _geometry = Brep.CreatePlanarBreps(geomCurve, 1e-05)?.FirstOrDefault();
             var layerName = $"PELSATIX Map Import::Closed Ways::Landuse::{osmInput.Type}";
 
             SetObjectAttributes(layerName, osmInput.Color, osmInput.Id);

@@ -8,10 +8,10 @@ namespace QuaveNex.RhinoInterface.RhinoOSM.Areas
     {
         public NaturalClosedRhOsm(NaturalClosedOsm osmInput, RhinoDoc doc) : base(doc)
         {
-            // Natural areas share the Buildings layer branch, with a sublayer per Type.
+            // Natural areas go on their own Natural layer branch, with a sublayer per Type.
             _geometry = osmInput.Boundary.ToOSMRhino();
             
-            var layerName = $"PELSATIX Map Import::Closed Ways::Buildings::{osmInput.Type}";
+            var layerName = $"PELSATIX Map Import::Closed Ways::Natural::{osmInput.Type}";
             SetObjectAttributes(layerName, osmInput.Color, osmInput.Id);
         }
     }
