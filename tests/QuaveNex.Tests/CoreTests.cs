@@ -9,6 +9,7 @@ using ClosedXML.Excel;
 using QuaveNex.BHoM.Geometry.Extensions;
 using QuaveNex.Core.Factories;
 using QuaveNex.Core.Factories.Models;
+using QuaveNex.Core.Metrics;
 using QuaveNex.Core.ModelEditActions;
 using QuaveNex.Core.Models;
 using QuaveNex.Core.Pipeline;
@@ -211,6 +212,20 @@ namespace QuaveNex.Tests
                 Assert.InRange(gfa, asked / 2, asked + 1e-6);
             }
             Assert.Equal(M.Buildings.Count, M.Buildings.Count(b => b.HostParcelCoreModelId == west.CoreModelId || b.HostParcelCoreModelId == east.CoreModelId));
+            // Each row building is one width (12) along the axis and at most the maximum length (40) across it.
+            Assert.All(row.Buildings, b => Assert.InRange(Math.Max(b.Envelope.Vertices.Max(p => p.X) - b.Envelope.Vertices.Min(p => p.X), b.Envelope.Vertices.Max(p => p.Y) - b.Envelope.Vertices.Min(p => p.Y)), 0, 40 + 1e-6));
+        }
+
+        [Fact]
+        public void BuildingsAlongRoadStopAtTheAskedFloorArea()
+        {
+            // One-floor 8 x 8 buildings (64 each) set every 10 along the site's bottom edge; 150 asked.
+            var definition = BuildingDefinition.FromFootprint(Create.PolyCurve(new[] { Rect(-4, 1, 4, 9) }), 1, 3, 10);
+            var factory = new BuildingsAlongRoadFactory(new BuildingAlongRoadConfig(new List<BuildingDefinition> { definition }, BuildingTargetMode.GFA, 150, null, 1));
+
+            BuildingLayout layout = factory.Generate(Create.PolyCurve(new[] { Rect(0, 0, 100, 100) }), Create.PolyCurve(new[] { Create.Line(P(0, 0), P(100, 0)) }));
+
+            Assert.Equal(2, layout.Buildings.Count);
         }
 
         [Fact]
@@ -230,12 +245,42 @@ namespace QuaveNex.Tests
             Assert.Equal((8100.0, 800.0), landuses["Retail"]);
             Assert.Equal((8100.0, 0.0), landuses["Undefined"]);
             Assert.Equal(16200, sheet.Cell(9, 3).GetDouble(), 6);
+            Assert.Equal(800.0 / 16200, sheet.Cell(9, 7).GetDouble(), 6);
             Assert.Equal("Road - 10m", sheet.Cell(13, 1).GetString());
             Assert.Equal(1200, sheet.Cell(13, 3).GetDouble(), 6);
             Assert.Equal(12000, sheet.Cell(13, 5).GetDouble(), 6);
             Assert.Equal("All", sheet.Cell(18, 1).GetString());
             Assert.Equal(16200, sheet.Cell(18, 4).GetDouble(), 6);
             File.Delete(path);
+        }
+
+        [Fact]
+        public void ExcelReportTakesShareOfTheWholeProjectStudyWhereverItIsListed()
+        {
+            AddRoads(TwoBlocks());
+            CoreModelEditStepLibrary.AddOrUpdateStudyArea(new List<StudyData> { new(Rect(2, 2, 98, 98), Guid.NewGuid(), "West") });
+            Rebuild();
+            CoreModelEditStepLibrary.RefreshStudyAreaMetrics();
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "_Excel Export.xlsx");
+
+            new ProjectReport(path, M.ProjectWideStudy().Metrics, M.Studies.AsEnumerable().Reverse().ToList()).WriteExcelFile();
+
+            using var workbook = new XLWorkbook(path);
+            IXLWorksheet sheet = workbook.Worksheet(1);
+            Assert.Equal("West", sheet.Cell(17, 1).GetString());
+            Assert.Equal(0.5, sheet.Cell(17, 5).GetDouble(), 6);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void ExcelReportTakesManyRoadWidths()
+        {
+            var roads = Enumerable.Range(1, 27).Select(w => new Road(Create.PolyCurve(new[] { Create.Line(P(0, w * 100), P(100, w * 100)) }), Guid.NewGuid(), w)).ToList();
+            var all = new StudyArea(null, Guid.NewGuid(), "All", new List<Parcel>(), new List<Building>(), roads);
+
+            var error = Record.Exception(() => new ProjectReport("unused.xlsx", all.Metrics, new List<StudyArea> { all }));
+
+            Assert.Null(error);
         }
 
         [Fact]
@@ -289,6 +334,7 @@ namespace QuaveNex.Tests
         {
             var tooSmall = new PeripheralBuildingFactory(new AutoPeripheralBuildingData(12, 12, BuildingTargetMode.GFA, 3000, 0, 5, 20, 40, 12, 3));
             Assert.Null(tooSmall.Generate(Rect(0, 0, 8, 8)));
+            Assert.Null(tooSmall.Generate(Rect(0, 0, 14, 14)));
 
             var tinyTarget = new PrimarySiteAxisBuildingFactory(new PrimaryAxisBuildingData(12, BuildingTargetMode.GFA, 10, 0, 5, 20, 40, 12, 3));
             Assert.Empty(tinyTarget.Generate(Rect(0, 0, 90, 90)).Buildings);
@@ -301,6 +347,49 @@ namespace QuaveNex.Tests
             Assert.Throws<NotImplementedException>(() => new DividerAction().Run(new(), EditType.Divide));
             Assert.Throws<NotImplementedException>(() => StudyAreaAction.Run(new(), EditType.Divide));
             Assert.Throws<NotImplementedException>(() => new ParcelAction().Run(EditType.ClearAll));
+        }
+
+        [Fact]
+        public void ParcelEditsLeaveUnlistedParcelsAlone()
+        {
+            AddRoads(TwoBlocks());
+
+            new ParcelAction().Run(EditType.Divide, null, new List<Guid> { ParcelAt(50).ClientModelId }, null, new List<ICurve> { Create.Line(P(50, -10), P(50, 110)) });
+            Assert.Equal(new List<double> { 4050, 4050, 8100 }, Areas(M.Parcels));
+
+            new ParcelAction().Run(EditType.Add, null, new List<Guid> { ParcelAt(150).CoreModelId });
+            Assert.Equal(3, M.Parcels.Count);
+        }
+
+        [Fact]
+        public void MetricsTakeBuildingsWithoutFloorPlates()
+        {
+            var plateless = new Building(BuildingLayoutFactoryBase.CreateEnvelopeMesh(Create.PolyCurve(new[] { Rect(0, 0, 10, 10) }), 1, 3), new List<PlanarSurface>(), 3);
+
+            Assert.Equal(0, new StudyAreaMetrics(null, new List<Parcel>(), new List<Building> { plateless }, new List<Road>()).BuiltCoverageArea);
+        }
+
+        [Fact]
+        public void RoadNetworkGivesEachRoadItsRightOfWay()
+        {
+            var road = new Road(Create.PolyCurve(new[] { Create.Line(P(0, 0), P(100, 0)) }), Guid.NewGuid(), 10);
+
+            var network = new RoadNetwork(new List<Road> { road });
+
+            Assert.True(road.IsValid());
+            Assert.Equal(1000, Assert.Single(network.CombinedRoWs).Area(), 6);
+        }
+
+        [Fact]
+        public void SecondBoundaryCalculationSkipsRoadsWithoutRightOfWay()
+        {
+            var cleared = new Road(Create.PolyCurve(new[] { Create.Line(P(0, 0), P(100, 0)) }), Guid.NewGuid(), 10);
+            cleared.ResetRoW();
+            var roads = new List<Road> { cleared, new(Create.PolyCurve(new[] { Create.Line(P(0, 50), P(100, 50)) }), Guid.NewGuid(), 10) };
+
+            CoreModelEditStepLibrary.CalculateParcelAndRoadBoundaries2(roads, out List<PlanarSurface> roadSrfs, out _);
+
+            Assert.Single(roadSrfs);
         }
     }
 }

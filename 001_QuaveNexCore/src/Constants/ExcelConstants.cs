@@ -5,6 +5,6 @@ namespace QuaveNex.Core.Constants
         /// <summary>
         /// Number format id for cells shown to two decimal places.
         /// </summary>
-        internal const int _2dp_NumberFormatId = 0;
+        internal const int _2dp_NumberFormatId = 2;
     }
 }

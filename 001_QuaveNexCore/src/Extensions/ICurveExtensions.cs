@@ -119,9 +119,9 @@ namespace QuaveNex.Core.Extensions
         public static List<BoundaryCurve> SplitIntoClosedCurves2(this BoundaryCurve curve, List<ICurve> splitters, double tolerance = Tolerance.Distance)
         {
             // 0. 1. Get rid of pathological cases (i.e. Splitters which are contained [coincident or not] in or contain their boundary and defective splitters)
-            splitters = splitters.Where(splitter => !curve.IIsContaining(splitter, false) && !splitter.IIsContaining(curve))
-                                 .Where(splitter => !splitter.IIsSelfIntersecting())
-                                 .Where(c => c != null).ToList();
+            splitters = splitters.Where(c => c != null)
+                                 .Where(splitter => !curve.IIsContaining(splitter, false) && !splitter.IIsContaining(curve))
+                                 .Where(splitter => !splitter.IIsSelfIntersecting()).ToList();
 
             // 2. Get rid of useless inputs for result which will persist regardless
             int splitterCount = splitters.Count;
@@ -136,25 +136,24 @@ namespace QuaveNex.Core.Extensions
             for (int i = 0; i < splitterCount; i++)
             {
                 var currentSplitter = splitters[i];
+                // The result list is restarted for every splitter and gathers the pieces of all
+                // boundaries, which the next splitter then cuts.
+                boundariesToReturn = new List<BoundaryCurve>();
 
                 // Iterate through all boundaries generated so far
                 for (int j = 0; j < upcomingBoundaries.Count; j++)
                 {
-                    // The result list is restarted for every boundary, so only the last boundary's
-                    // pieces reach the next splitter.
-                    boundariesToReturn = new List<BoundaryCurve>();
+                    List<BoundaryCurve> pieces = new List<BoundaryCurve>();
                     var boundary = upcomingBoundaries[j];
 
-                    // Intersections are taken against the input curve, not the current boundary
-                    // piece.
-                    List<Point> intersections = curve.ICurveIntersections(currentSplitter);
+                    // Intersections are taken against the current boundary piece.
+                    List<Point> intersections = boundary.ICurveIntersections(currentSplitter);
                     List<ICurve> splitterFragments = currentSplitter.ISplitAtPoints(intersections).Where(crv => boundary.IIsContaining(crv)).ToList();
 
                     List<ICurve> boundaryFragments = boundary.ISplitAtPoints(intersections);
 
-                    // A boundary not cut into at least two fragments is passed on with all the
-                    // current boundaries.
-                    if (boundaryFragments.Count < 2) boundariesToReturn = upcomingBoundaries;
+                    // A boundary not cut into at least two fragments is passed on as it is.
+                    if (boundaryFragments.Count < 2) pieces.Add(boundary);
                     else
                     {
                         foreach (ICurve fragment in boundaryFragments)
@@ -177,15 +176,17 @@ namespace QuaveNex.Core.Extensions
 
                                 var result = new List<ICurve>() { fragment, matchingSplitter };
 
-                                boundariesToReturn.Add(Engine.Geometry.Create.BoundaryCurve(result));
+                                pieces.Add(Engine.Geometry.Create.BoundaryCurve(result));
                             }
                         }
 
                         // Whatever the new loops do not cover is added back as further boundaries.
-                        var difference1 = Engine.Geometry.Compute.BooleanDifference(boundary, boundariesToReturn).Select(pCrv => Engine.Geometry.Create.BoundaryCurve(pCrv.Curves)).ToList();
+                        var difference1 = Engine.Geometry.Compute.BooleanDifference(boundary, pieces).Select(pCrv => Engine.Geometry.Create.BoundaryCurve(pCrv.Curves)).ToList();
 
-                        boundariesToReturn.AddRange(difference1);
+                        pieces.AddRange(difference1);
                     }
+
+                    boundariesToReturn.AddRange(pieces);
                 }
 
                 upcomingBoundaries = boundariesToReturn;

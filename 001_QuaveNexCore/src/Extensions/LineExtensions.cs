@@ -31,7 +31,7 @@ public static class LineExtensions
         }
 
         // Make line bisecting line segments
-        var midVec = (Engine.Geometry.Modify.Reverse(Engine.Geometry.Query.Direction(a)) + Engine.Geometry.Query.Direction(b)) / 2;
+        var midVec = Engine.Geometry.Modify.Normalise(Engine.Geometry.Modify.Reverse(Engine.Geometry.Query.Direction(a)) + Engine.Geometry.Query.Direction(b));
 
         // The arc midpoint lies on the bisector, one radius back from the arc centre toward the
         // corner.

@@ -98,6 +98,7 @@ namespace QuaveNex.Core.Factories
                     // in the site is checked.
                     buildingInstances.Add(buildingInstance);
                     accumulatedOuterFrontage += semiOuterFrontage;
+                    accumulatedGFA += buildingInstance.Definition.Building.BUA();
                     continue;
                 }
                 // if sampled point in site and buildings are clashing...

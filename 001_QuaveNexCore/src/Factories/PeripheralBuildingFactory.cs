@@ -30,8 +30,13 @@ namespace QuaveNex.Core.Factories
 
             // Offsets to the centreline of the building band, Setback plus half the width, then
             // thickens both sides by half the width so the outer face sits on the setback line.
-            // The gap between pieces is fixed at 10.
-            List<PolyCurve> buildingFootprints = ApplySolidVoidPattern(site.OffsetAndMaintainClosure(-(_config.Setback + _config.BuildingWidth / 2))!, _config.MaxLength, 10)
+            // The gap between pieces is fixed at 10. A site too narrow for the band gives null too.
+            var buildingCentreline = site.OffsetAndMaintainClosure(-(_config.Setback + _config.BuildingWidth / 2));
+
+            if (buildingCentreline is null)
+                return null;
+
+            List<PolyCurve> buildingFootprints = ApplySolidVoidPattern(buildingCentreline, _config.MaxLength, 10)
                 .Select(f => f.Thicken((_config.BuildingWidth) / 2, QuaveNex.BHoM.Geometry.Extensions.EndCapType.Butt, Vector.ZAxis))
                 .Cast<PolyCurve>().ToList();
 

@@ -85,7 +85,7 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
 
             // Each side is clamped to half the maximum only when both sides exceed it, so depth
             // stays centred on the axis.
-            if (topIntersect / 2 > maxLengthOfTwoSides && botIntersect / 2 > maxLengthOfTwoSides)
+            if (topIntersect > maxLengthOfTwoSides && botIntersect > maxLengthOfTwoSides)
             {
                 topIntersect = botIntersect = maxLengthOfTwoSides;
             }

@@ -38,8 +38,8 @@ namespace QuaveNex.Core.Factories
             var footprints = GenerateFootprints(primarySiteAxis, setbackSite).Select(x => BH.Engine.Geometry.Create.PolyCurve(new[] { x })).ToList();
 
 
-            // TargetGFA must have a value here; the ! turns a null into an exception.
-            var buildingSpecs = GenerateMassingForTargetGFA(footprints, (int)Math.Floor(_config.MaxHeight / _config.FloorHeight), _config.TargetGFA!.Value).Select(x => CreateBuilding(x, _config.FloorHeight)).ToList();
+            // The asked floor area follows the target mode, as in the peripheral factory.
+            var buildingSpecs = GenerateMassingForTargetGFA(footprints, (int)Math.Floor(_config.MaxHeight / _config.FloorHeight), GetRequiredGFA(_config.TargetMode, _config.TargetGFA, _config.TargetFAR, site.IArea())).Select(x => CreateBuilding(x, _config.FloorHeight)).ToList();
 
 
             return new Factories.Models.BuildingLayout(site, setbackSite, buildingSpecs, siteId ?? Guid.NewGuid());
@@ -81,7 +81,7 @@ namespace QuaveNex.Core.Factories
 
                 // Lengths are clamped to half the max only when both sides exceed it, so one long
                 // side with one short side is kept as found.
-                if (hitFromUpLength / 2 > maxHitLength && hitFromDownLength / 2 > maxHitLength)
+                if (hitFromUpLength > maxHitLength && hitFromDownLength > maxHitLength)
                 {
                     hitFromUpLength = hitFromDownLength = maxHitLength;
                 }

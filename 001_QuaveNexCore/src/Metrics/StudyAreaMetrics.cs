@@ -50,13 +50,12 @@ namespace QuaveNex.Core.Metrics
         }
 
         /// <summary>
-        /// MinBy needs every building to have at least one floor plate; a building with none
-        /// contributes nothing to the sum.
+        /// A building with no floor plate contributes nothing to the sum.
         /// </summary>
         private double SetBuiltCoverage(List<Building> buildings)
         {
             // The lowest floor plate of each building defines its coverage
-            return buildings.Select(x => x.FloorPlates.MinBy(f => f.Item1.ExternalBoundary.IStartPoint().Z))
+            return buildings.Where(x => x.FloorPlates.Count > 0).Select(x => x.FloorPlates.MinBy(f => f.Item1.ExternalBoundary.IStartPoint().Z))
                             .Sum(floor => floor.Item1.ExternalBoundary.IArea());
         }
 

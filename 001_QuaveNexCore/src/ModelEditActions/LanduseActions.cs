@@ -13,10 +13,10 @@ namespace QuaveNex.Core.ModelEditActions
     public class LanduseActions
     {
         /// <summary>
-        /// Read once when the type is first used, so a later swap of the model instance, as Undo or
-        /// Redo does, leaves this pointing at the old undefined use.
+        /// Read from the current model on each use, so it follows a swap of the model instance, as
+        /// Undo or Redo does.
         /// </summary>
-        private static Landuse _undefined = CoreModelSingelton.Instance.GetUndefinedUse();
+        private static Landuse _undefined => CoreModelSingelton.Instance.GetUndefinedUse();
 
         public static void Run(List<LanduseData> landuseData, EditType editType)
         {

@@ -35,8 +35,7 @@ namespace QuaveNex.Core.ModelEditActions
                 case Enums.EditType.Add:
                     if (clientIdsToModifyOrRemove != null && parcelsToAdd != null)
                         RemoveFromCoreModel(clientIdsToModifyOrRemove);
-                    // Runs even when parcelsToAdd is null, so Add must be given surfaces.
-                    AddToCoreModel(parcelsToAdd, existingUsesAndCenters);
+                    if (parcelsToAdd != null) AddToCoreModel(parcelsToAdd, existingUsesAndCenters);
                     break;
 
                 case Enums.EditType.Divide:
@@ -83,9 +82,8 @@ namespace QuaveNex.Core.ModelEditActions
                 divided.AddRange(newParcels);
             }
 
-            // Replaces the whole parcel list with the split pieces, so parcels not listed for
-            // division are no longer in the model after this step.
-            CoreModelSingelton.Instance.Parcels = divided;
+            // The listed parcels are replaced by their split pieces; parcels not listed stay.
+            CoreModelSingelton.Instance.Parcels = CoreModelSingelton.Instance.Parcels.Except(parcels).Concat(divided).ToList();
         }
 
         private static void AddToCoreModel(List<PlanarSurface> parcelSurfaces,

@@ -47,11 +47,13 @@ namespace QuaveNex.Core.ModelEditActions
                             p.Boundary.ControlPointCentroid()
                         })).ToList();
 
+                // The origin, at Z = 0, is projected onto the horizontal plane through the
+                // boundary's start point, so a boundary at any elevation is tested in its own plane.
                 var containedBuildings = CoreModelSingelton.Instance.Buildings
                     .Where(bldg => data.Item1.IIsContaining(
                         new List<BH.oM.Geometry.Point>
                         {
-                            bldg.Origin
+                            bldg.Origin.Project(BH.Engine.Geometry.Create.Plane(data.Item1.IStartPoint(), Vector.ZAxis))
                         })).ToList();
 
                 // A road counts as inside when the point at parameter 0.5 of its centerline lies

@@ -68,10 +68,9 @@ namespace QuaveNex.Core.Models
 
         private void BuildStudyAreasData(List<StudyArea> studies)
         {
-            // This matches the first study whose name contains "All". The exact-name lookup in the
-            // constructor can find a different study.
-            var totalBuiltAreaEntireProject = studies.First(s => s.Name.Contains("All")).Metrics.BuiltArea;
-            var totalDevelopableAreaEntireProject = studies.First(s => s.Name.Contains("All")).Metrics.DevelopableArea;
+            // The whole-project study is the one named exactly "All", as in the constructor.
+            var totalBuiltAreaEntireProject = studies.First(s => s.Name == "All").Metrics.BuiltArea;
+            var totalDevelopableAreaEntireProject = studies.First(s => s.Name == "All").Metrics.DevelopableArea;
 
             _studyAreasSummary = new List<StudySummaryDataRow>();
             foreach (var study in studies)
@@ -98,10 +97,9 @@ namespace QuaveNex.Core.Models
 
             foreach (var transit in transitData)
             {
-                // The colour is black with alpha rising by 10 per row: 0, 10, 20 and so on.
-                // Color.FromArgb throws ArgumentException once alpha passes 255, which happens
-                // from the 27th transit row on.
-                var summaryRow = new TransitSummaryDataRow($"{transit.Type.ToString()} - {transit.RoadWidth}m", Color.FromArgb(_transitSummary.Count * 10, 0, 0, 0), transit.RunningLength, transit.RunningLength / totalTransitLength, transit.Area, transit.Area / totalTransitArea);
+                // The colour is black with alpha rising by 10 per row: 10, 20, 30 and so on, up
+                // to 255 from the 26th transit row on.
+                var summaryRow = new TransitSummaryDataRow($"{transit.Type.ToString()} - {transit.RoadWidth}m", Color.FromArgb(Math.Min(255, (_transitSummary.Count + 1) * 10), 0, 0, 0), transit.RunningLength, transit.RunningLength / totalTransitLength, transit.Area, transit.Area / totalTransitArea);
                 _transitSummary.Add(summaryRow);
             }
         }
@@ -204,9 +202,8 @@ namespace QuaveNex.Core.Models
             sheet.Cell(startingRow, 4).SetContents("", TableSubHeadingStyle_Pctg_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 4));
             sheet.Cell(startingRow, 5).SetContents("", TableSubHeadingStyle_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 5));
             sheet.Cell(startingRow, 6).SetContents("", TableSubHeadingStyle_Pctg_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 6));
-            // This sums the per-row FAR formulas, so the cell holds a sum of ratios rather than
-            // the project FAR.
-            sheet.Cell(startingRow, 7).SetContents("", TableSubHeadingStyle_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 7));
+            // The project FAR: total built area over total land area on this row.
+            sheet.Cell(startingRow, 7).SetContents("", TableSubHeadingStyle_LandUse, BuildRatioFormula(startingRow, 5, startingRow, 3));
 
             //empty row
             startingRow += totalsRowPadding;
@@ -282,9 +279,8 @@ namespace QuaveNex.Core.Models
             for (int i = 0; i < _studyAreasSummary.Count; i++)
             {
                 var realI = i + startingRow;
-                // Every percentage in this table divides by the first study row written, so the
-                // row order in the study list sets the reference.
-                var totalRow = startingRow;
+                // Every percentage in this table divides by the row of the whole-project study.
+                var totalRow = startingRow + _studyAreasSummary.FindIndex(s => s.StudyName == "All");
                 sheet.Cell(realI, 1).Value = _studyAreasSummary[i].StudyName;
                 sheet.Cell(realI, 2).Style.Fill.SetBackgroundColor(XLColor.FromColor(_studyAreasSummary[i].Colour));
 

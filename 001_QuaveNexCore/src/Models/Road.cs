@@ -21,7 +21,7 @@ namespace QuaveNex.Core.Models
         // ------------------------------
         public Guid CenterLineId { get; set;}
         public PolyCurve Centerline { get; init; }
-        public PlanarSurface RoW { get; private set; }
+        public PlanarSurface RoW { get; internal set; }
         public double Width { get; private set; }
 
         // ------------------------------

@@ -17,8 +17,9 @@ namespace QuaveNex.Core.Models
             Roads = roads;
 
             // Every road's RoW is reset on construction, so no outline carried in from elsewhere
-            // is used.
+            // is used, then rebuilt within the network.
             ResetROWs();
+            CalculateRoWInNetwork();
         }
 
         private void ResetROWs()
@@ -32,6 +33,7 @@ namespace QuaveNex.Core.Models
         /// </summary>
         private void CalculateRoWInNetwork()
         {
+            CombinedRoWs = new List<PlanarSurface>();
             for(int i = 0; i < Roads.Count; i++)
             {
                 Road currentRoad = Roads[i];
@@ -70,7 +72,7 @@ namespace QuaveNex.Core.Models
                 if (associatedRoadIntersections.Any())
                 {
                     double minDistToEnd = associatedRoadIntersections.Min(pt => pt.Distance(endPt));
-                    offsetCenterlineFromEnd = offsetCenterlineFromEnd.Extend(minDistToEnd, 0);
+                    offsetCenterlineFromEnd = offsetCenterlineFromEnd.Extend(0, minDistToEnd);
                 }
 
                 // The vertex order walks start, one offset side, end, then the other side
@@ -84,6 +86,8 @@ namespace QuaveNex.Core.Models
                     offsetCenterlineFromEnd.EndPoint(),
                     offsetCenterlineFromEnd.StartPoint()
                 }), new List<ICurve>());
+                currentRoad.RoW = row;
+                CombinedRoWs.Add(row);
             }
         }
 

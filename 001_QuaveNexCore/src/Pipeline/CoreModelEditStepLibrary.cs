@@ -138,8 +138,7 @@ namespace QuaveNex.Core.Pipeline
 
         public static void CalculateParcelAndRoadBoundaries2(List<Road> roads, out List<PlanarSurface> roadSrfs, out List<PlanarSurface> parcelSrfs)
         {
-            // Only roads passing IsValid are used for boundaries, but the later passes read RoW
-            // from the full roads list.
+            // Only roads passing IsValid are used, as a road that is not valid may have no RoW.
             List<Road> validRoads = roads.Where(r => r.IsValid()).ToList();
             List<ICurve> roadOuterBoundaries = validRoads.Select(r => r.RoW.ExternalBoundary).ToList();
             List<ICurve> roadInnerBoundaries = validRoads.SelectMany(r => r.RoW.InternalBoundaries).ToList();
@@ -172,7 +171,7 @@ namespace QuaveNex.Core.Pipeline
             // A merged outline counts as road only when a road's boundary segment midpoint lies on
             // it and that road's centerline midpoint lies inside it; any other merged outline is
             // treated as a parcel.
-            List<PolyCurve> roadCrvs = roadUnions.Select(x => (crv: x, road: FindOneRoadThatCreatedThisBoundary(x, roads))).Where(x => x.road != null && BH.Engine.Geometry.Query.IIsContaining(x.crv, new List<Point>() { x.road.Centerline.Mid() })).Select(x => x.crv).ToList();
+            List<PolyCurve> roadCrvs = roadUnions.Select(x => (crv: x, road: FindOneRoadThatCreatedThisBoundary(x, validRoads))).Where(x => x.road != null && BH.Engine.Geometry.Query.IIsContaining(x.crv, new List<Point>() { x.road.Centerline.Mid() })).Select(x => x.crv).ToList();
             List<ICurve> parcelCrvs = roadUnions.Where(pCrv => !roadCrvs.Contains(pCrv)).Where(crv => crv != null).Cast<ICurve>().ToList();
             parcelCrvs.AddRange(parcelBoundaries);
 
@@ -181,7 +180,7 @@ namespace QuaveNex.Core.Pipeline
 
             // Roads lying wholly inside a resulting parcel are solved again with the
             // single-network method and their surfaces appended.
-            List<Road> allOtherRoadsWithinParcels = roads.Where(x=>IsWithinAnyCurve(x.RoW.ExternalBoundary, parcelCrvs)).ToList();
+            List<Road> allOtherRoadsWithinParcels = validRoads.Where(x=>IsWithinAnyCurve(x.RoW.ExternalBoundary, parcelCrvs)).ToList();
             if (allOtherRoadsWithinParcels.Count > 0)
             {
                 CalculateParcelAndRoadBoundaries(allOtherRoadsWithinParcels, out List<PlanarSurface> newRoadSrfs, out List<PlanarSurface> parcels);

@@ -6,11 +6,10 @@ namespace QuaveNex.Core.Pipeline.CreationData
     public record AutoUShapedBuildingData
     {
         /// <summary>
-        /// Get-only and not set here, so every instance carries the values its initializer gives
-        /// it.
+        /// Init-only, so every instance carries the values its initializer gives it.
         /// </summary>
-        public double MaxXYRatio { get; }
-        public double FloorPlateDepth { get; }
-        public double CourtyardDepth { get; }
+        public double MaxXYRatio { get; init; }
+        public double FloorPlateDepth { get; init; }
+        public double CourtyardDepth { get; init; }
     }
 }

@@ -74,23 +74,23 @@ public record AutoPeripheralBuildingData(double BuildingWidth, double MinFloorPl
 public record AutoLShapedBuildingData()
 {
     /// <summary>
-    /// These properties are get-only and this record takes no parameters, so they can be assigned
-    /// only inside this type; an object initializer cannot set them.
+    /// This record takes no parameters, so these init-only properties are set by an object
+    /// initializer.
     /// </summary>
-    public double ArmRatio { get; }           // 街仓形状控制比例
-    public double FloorPlateDepth { get; } // 设计深度
+    public double ArmRatio { get; init; }           // 街仓形状控制比例
+    public double FloorPlateDepth { get; init; } // 设计深度
 }
 
 // 0型 托定数据
 public record AutoOShapedBuildingData()
 {
     /// <summary>
-    /// Same as the L-shaped settings: get-only with no parameters, so callers cannot supply these
-    /// values through construction or an object initializer.
+    /// Same as the L-shaped settings: init-only with no parameters, so callers supply these values
+    /// through an object initializer.
     /// </summary>
-    public double MaxXYRatio { get; }         // 港仓形状控制比例
-    public double FloorPlateDepth { get; } // 设计深度
-    public double CourtyardDepth { get; }     // 庭院的深度
+    public double MaxXYRatio { get; init; }         // 港仓形状控制比例
+    public double FloorPlateDepth { get; init; } // 设计深度
+    public double CourtyardDepth { get; init; }     // 庭院的深度
 }
 
 

@@ -6,12 +6,12 @@ namespace QuaveNex.Core.Pipeline.CreationData
     public record UnionedBoxesBuildingData
     {
         /// <summary>
-        /// Get-only like the rest of this record, so the values are fixed once the instance is
+        /// Init-only, so the values are set by an object initializer and fixed once the instance is
         /// built.
         /// </summary>
-        public double Length { get; }
-        public double Width { get; }
-        public double LengthWidthVariation { get; }
-        public double HeightVariation { get; }
+        public double Length { get; init; }
+        public double Width { get; init; }
+        public double LengthWidthVariation { get; init; }
+        public double HeightVariation { get; init; }
     }
 }
