@@ -55,6 +55,7 @@ public class GeometryTests
         Assert.Equal(2, union.Count);
         var big = union.Single(s => s.InternalBoundaries.Count == 1);
         Assert.Equal(8100 - 900, Area(big), 6);
+        Assert.Single(new List<PlanarSurface> { Surface(Square(10, 10, 10)), Surface(Square(0, 0, 50)) }.BooleanUnion());
     }
 
     [Fact]
@@ -143,6 +144,18 @@ public class GeometryTests
     }
 
     [Fact]
+    public void OffsettingTheLastSegmentMovesTheFirstVertexWithoutKeepingIt()
+    {
+        var last = Create.Polygon(new List<Point> { P(0, 0), P(10, 0), P(10, 10), P(3, 10) });
+        var first = Create.Polygon(new List<Point> { P(3, 10), P(0, 0), P(10, 0), P(10, 10) });
+
+        Assert.True(last.TryOffsetSegment(2, 3, out var moved));
+        Assert.True(first.TryOffsetSegment(2, 0, out var expected));
+        Assert.Equal(4, moved.Vertices.Count);
+        Assert.Equal(Query.IArea(expected), Query.IArea(moved), 6);
+    }
+
+    [Fact]
     public void InsertVerticesKeepsOnlyPointsOnTheOutlineInOrder()
     {
         var square = Square(0, 0, 10);
@@ -161,5 +174,53 @@ public class GeometryTests
 
         Assert.Equal(20, across.LineBooleanIntersection(u).Sum(l => Query.Length(l)), 6);
         Assert.Equal(3, across.LineBooleanDifference(u).Count);
+    }
+
+    // ---- curve helpers: offsets, divisions, fillets, rectangles, extrusions ----
+
+    [Fact]
+    public void VerticalLineOffsetsSidewaysWithoutAGivenNormal()
+    {
+        var vertical = Create.Line(Create.Point(0, 0, 0), Create.Point(0, 0, 10));
+
+        var offset = (Line)vertical.IOffsetSafe(1);
+
+        Assert.Equal(1, Query.Distance(vertical.Start, offset.Start), 6);
+    }
+
+    [Fact]
+    public void DivisionsGiveTheAskedCountAndTheEndPointOnce()
+    {
+        var line = Create.Line(P(0, 0), P(10, 0));
+
+        Assert.Equal(10, line.IDivideByCount(10).Count);
+        Assert.Equal(new[] { 0.0, 2.5, 5, 7.5, 10 }, line.IDivideByLength(2.5).Select(p => Math.Round(p.X, 6)));
+    }
+
+    [Fact]
+    public void FilletRoundsCornersWithTheRadiusAndKeepsEachSideOnce()
+    {
+        var corner = Create.Line(P(0, 0), P(10, 0)).ArcBetweenLinesThatMeet(Create.Line(P(10, 0), P(10, 10)), 2);
+        var filleted = Create.Polyline(new List<Point> { P(0, 0), P(10, 0), P(10, 10), P(0, 10) }).Fillet(2);
+
+        Assert.Equal(Math.PI, Query.ILength(corner.Curves[1]), 6);
+        Assert.Equal(22, filleted.Curves.OfType<Line>().Sum(l => Query.Length(l)), 6);
+    }
+
+    [Fact]
+    public void RotatedRectangleMovesWholeAndContoursAcrossItsWidth()
+    {
+        var rect = new Rectangle(40, 10);
+
+        Assert.Equal(400, Query.IArea(rect.Rotate(P(0, 0), Vector.ZAxis, Math.PI / 6).Moved(5, 0)), 6);
+        Assert.Equal(new[] { (40.0, -5.0), (40, 0), (40, 5) }, rect.Contour(3, false).Select(l => (Math.Round(Query.Length(l), 6), Math.Round(l.Mid().Y, 6))));
+    }
+
+    [Fact]
+    public void VerticalExtrusionIsAsTallAsItsHeight()
+    {
+        var mesh = BH.Engine.Representation.Compute.RenderMesh(new VerticalExtrusion(Square(0, 0, 10), 3));
+
+        Assert.Equal(3, mesh.Vertices.Max(v => v.Point.Z), 6);
     }
 }

@@ -19,11 +19,10 @@ namespace AIQ.Primitives.Extensions
         public static Color Darken(this Color color, double ratio)
         {
             ratio = 1 - Math.Clamp(ratio, 0, 1);
-            // Clamping to 254.999 before truncating keeps each channel within 0 to 254 for
-            // FromArgb.
-            int redRat = (int)Math.Clamp(color.R * ratio, 0.001, 254.999);
-            int greenRat = (int)Math.Clamp(color.G * ratio, 0.001, 254.999);
-            int blueRat = (int)Math.Clamp(color.B * ratio, 0.001, 254.999);
+            // Clamping to 255 before truncating keeps each channel within 0 to 255 for FromArgb.
+            int redRat = (int)Math.Clamp(color.R * ratio, 0.001, 255);
+            int greenRat = (int)Math.Clamp(color.G * ratio, 0.001, 255);
+            int blueRat = (int)Math.Clamp(color.B * ratio, 0.001, 255);
 
             return Color.FromArgb(color.A, redRat, greenRat, blueRat);
         }

@@ -59,7 +59,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             var divisionParams = new List<double>();
             var param = 0.0;
 
-            while (param <= 1) {
+            while (!param.GreaterThanORAlmostEquals(1, 1e-5)) {
                 divisionParams.Add(param);
                 param += segmentDivideFraction;
             }
@@ -135,10 +135,10 @@ namespace QuaveNex.BHoM.Geometry.Extensions
         private static Vector AssumeLineNormal(Line line)
         {
             var lineDir = line.Direction();
-            if (!lineDir.IsEqual(Vector.ZAxis)) {
+            if (!lineDir.IsEqual(Vector.ZAxis) && !lineDir.IsEqual(Vector.ZAxis.Reverse())) {
                 return Vector.ZAxis;
             }
-            return lineDir.Rotate(Math.PI / 2, Vector.ZAxis);
+            return lineDir.Rotate(Math.PI / 2, Create.Vector(1, 0, 0));
         }
 
         public static List<ICurve> IDivideByCount(this ICurve curve, int count)
@@ -153,7 +153,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             var divisionParams = new List<double>();
 
             double t = increment;
-            while (t < 1) {
+            while (t < 1 - increment / 2) {
                 divisionParams.Add(t);
                 t += increment;
             }
@@ -465,10 +465,10 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             // Splitters that lie wholly inside the boundary, wholly contain it, or cross
             // themselves are dropped before any splitting starts. Null entries are filtered out as
             // well.
-            splitters = splitters.Where(
+            splitters = splitters.Where(c => c != null).Where(
                 splitter => !Query.IIsContaining(curve, splitter, false, eTolerance) &&
                             !Query.IIsContaining(splitter, curve, true, eTolerance)).Where(
-                splitter => !Query.IIsSelfIntersecting(splitter, eTolerance)).Where(c => c != null).ToList();
+                splitter => !Query.IIsSelfIntersecting(splitter, eTolerance)).ToList();
 
             if (splitters.Count == 0) {
                 return new List<BoundaryCurve> { curve };

@@ -109,7 +109,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             }
             else
             {
-                Vector bisector = (a.Direction().Reverse() + b.Direction()) / 2;
+                Vector bisector = (a.Direction().Reverse() + b.Direction()).Unitized();
                 // The center step and the radius step back along the bisector give a point between
                 // corner and center that lies on the arc, used as the arc's middle point.
                 Point center = a.End + (bisector * distanceToCenter) + (bisector.Reverse() * radius);

@@ -85,7 +85,8 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                 {
                     if (groups[j].Any(x => testSurface.ExternalBoundary.ICurveIntersections(x.ExternalBoundary, BH.oM.Geometry.Tolerance.Angle).Count > 0
                                               || testSurface.ExternalBoundary.ICurveIntersections(x.InternalBoundaries, BH.oM.Geometry.Tolerance.Angle).Count > 0
-                                              || x.IsContainingAll(testSurface.ExternalBoundary.IControlPoints())))
+                                              || x.IsContainingAll(testSurface.ExternalBoundary.IControlPoints())
+                                              || testSurface.IsContainingAll(x.ExternalBoundary.IControlPoints())))
                     {
                         groupsItClashesWith.Add(j);
                     }
@@ -171,7 +172,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
 
             // Holes in the subtracted set, clipped to this surface, remain as solid areas.
             IEnumerable<PolyCurve> newHoles2 = interiors.SelectMany(x => Compute.BooleanIntersection(x, surface.ExternalBoundary));
-            return externals.Concat(newHoles2).ToList().Select(x => Create.PlanarSurface(x, holes)).ToList();
+            return externals.Concat(newHoles2).ToList().Select(x => Create.PlanarSurface(x, holes)).Where(x => x != null).ToList();
 
         }
 
@@ -188,7 +189,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             SeparateExternalsAndContainedCurves(Compute.BooleanDifference(surface.ExternalBoundary, subtractors, tolerance).Cast<ICurve>().ToList(), out List<ICurve> externals, out List<ICurve> internals);
             List<ICurve> holes = surface.InternalBoundaries.Concat(internals).ToList();
 
-            return externals.Select(x => Create.PlanarSurface(x, holes)).ToList();
+            return externals.Select(x => Create.PlanarSurface(x, holes)).Where(x => x != null).ToList();
 
         }
 

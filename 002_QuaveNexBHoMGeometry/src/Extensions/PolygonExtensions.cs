@@ -141,6 +141,11 @@ public static class PolygonExtensions
         var newOutInPoint = outPoint + perpendicular * amount;
         
         var beginningOfPoints = points.Take(index).ToList();
+        // On the last segment the end point is the first vertex, which its moved copy replaces.
+        if (index == points.Count - 1)
+        {
+            beginningOfPoints.RemoveAt(0);
+        }
 
         // If the neighbouring edge is in line with this one, the old vertex is kept so that edge
         // still reaches the moved segment with a step instead of tilting.

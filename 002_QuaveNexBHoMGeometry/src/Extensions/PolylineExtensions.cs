@@ -44,12 +44,14 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             var lineSegments = polyline.Segments();
 
             // Only interior corners are filleted, so a closed polyline's start/end corner stays
-            // sharp and the straight segment parts are left out of the result.
+            // sharp. Each segment is added once, trimmed at both of its rounded corners: the next
+            // segment's trimmed copy is carried on to its own corner.
             for (int i = 0; i < lineSegments.Count - 1; i++)
             {
                 var arc = lineSegments[i].ArcBetweenLinesThatMeet(
                     lineSegments[i + 1], radius);
-                curves.AddRange(arc.Curves);
+                curves.AddRange(i < lineSegments.Count - 2 ? arc.Curves.Take(arc.Curves.Count - 1) : arc.Curves);
+                lineSegments[i + 1] = (Line)arc.Curves.Last();
             }
 
             return Create.PolyCurve(curves);

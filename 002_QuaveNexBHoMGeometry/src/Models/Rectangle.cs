@@ -84,13 +84,15 @@ public class Rectangle : Polygon
 
     public List<Line> Contour(int count, bool cutAlongLength = true)
     {
-        var longestSegment = this.LongestSegment();
-        // Takes the side that starts where the longest one ends and scales its direction to the
-        // short side's length. This gives the cross-line vector.
-        var dirVector = this.ISubParts().Cast<Line>().ToList().Find(x => x.Start.AlmostEquals(longestSegment.End))
-            .Direction().Unitized() * this.ShortestSegment().Length();
-        var startLine = BH.Engine.Geometry.Create.Line(longestSegment.Start,
-            BH.Engine.Geometry.Modify.Translate(longestSegment.Start, dirVector));
+        // Cutting along the length spreads the lines along the longest side; otherwise along the
+        // shortest side, so each line then runs the full length.
+        var alongSegment = cutAlongLength ? this.LongestSegment() : this.ShortestSegment();
+        // Takes the side that starts where that one ends and scales its direction to the other
+        // side's length. This gives the cross-line vector.
+        var dirVector = this.ISubParts().Cast<Line>().ToList().Find(x => x.Start.AlmostEquals(alongSegment.End))
+            .Direction().Unitized() * (cutAlongLength ? this.ShortestSegment() : this.LongestSegment()).Length();
+        var startLine = BH.Engine.Geometry.Create.Line(alongSegment.Start,
+            BH.Engine.Geometry.Modify.Translate(alongSegment.Start, dirVector));
 
         // With one line there is no spacing. Keeping this check first also avoids dividing by zero
         // at count - 1.
@@ -99,9 +101,9 @@ public class Rectangle : Polygon
             return new List<Line>(1) { startLine };
         }
 
-        // Lines are spread from the start to the end of the longest side. For example, length 10
-        // with count 3 gives offsets 0, 5 and 10.
-        var increment = longestSegment.Direction().Unitized() * (longestSegment.Length() / (count - 1));
+        // Lines are spread from the start to the end of that side. For example, length 10 with
+        // count 3 gives offsets 0, 5 and 10.
+        var increment = alongSegment.Direction().Unitized() * (alongSegment.Length() / (count - 1));
 
         var lines = new List<Line>();
 
@@ -120,8 +122,8 @@ public class Rectangle : Polygon
 
     public Rectangle Moved(Vector mover)
     {
-        // Rebuilds the rectangle from Min and Max only, so a rotated rectangle becomes
-        // axis-aligned.
-        return new Rectangle(BH.Engine.Geometry.Modify.Translate(Min, mover), BH.Engine.Geometry.Modify.Translate(Max, mover));
+        // Every corner is moved, so a rotated rectangle keeps its shape.
+        var corners = this.Vertices.Select(x => BH.Engine.Geometry.Modify.Translate(x, mover)).ToList();
+        return new Rectangle(corners[0], corners[1], corners[2], corners[3]);
     }
 }

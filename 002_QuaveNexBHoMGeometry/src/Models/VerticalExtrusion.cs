@@ -3,7 +3,7 @@ using BH.oM.Geometry;
 namespace QuaveNex.BHoM.Geometry.Models;
 
 /// <summary>
-/// Extrusion whose direction is always +Z; assignments to Direction are ignored.
+/// Extrusion whose direction is always +Z, Height long; assignments to Direction are ignored.
 /// </summary>
 public class VerticalExtrusion : Extrusion
 {
@@ -11,7 +11,7 @@ public class VerticalExtrusion : Extrusion
     {
         get
         {
-            return Vector.ZAxis;
+            return Vector.ZAxis * Height;
         }
 
         set
