@@ -581,7 +581,7 @@ namespace QuaveNex.UI
                 var wasExpanderOpen = AppMode != AppMode.None;
                 AppMode = AppMode.None;
                 SetAppMode(AppMode, wasExpanderOpen);
-                if (!AppEnabled || AppMode == AppMode.None)
+                if (!AppEnabled)
                 {
                     LayerManager.ToggleLockModelLayers(doc, true);
                     return;
@@ -853,9 +853,9 @@ namespace QuaveNex.UI
                 var rhinoBuildingDatas = validationResult.ValidObjects.Select(
                     o => RhinoBuildingData.FromRhinoObject(o, ActiveBuildingFloorCount, ActiveBuildingFloorHeight)).ToList();
 
-                // All filtered selected objects are removed, including ones the validator
-                // rejected.
-                DocObjectHelpers.DeleteRhinoObjectsIfPresent(doc, activeDocumentRhinoObjects.Select(r => r.Id));
+                // Only the objects the validator accepted are removed; rejected ones stay in the
+                // document.
+                DocObjectHelpers.DeleteRhinoObjectsIfPresent(doc, validationResult.ValidObjects.Select(r => r.Id));
 
                 Actions.RhinoEventHandler.UpdateSelectedBuildingsPosition(rhinoBuildingDatas);
 
@@ -966,10 +966,11 @@ namespace QuaveNex.UI
 
                     // Every road in this batch gets the width currently shown in the panel.
                     transits.Add(new TransitData(bhomCrv, rObj.Id, RoadWidth));
-                    LayerHelpers.ChangeLayer(rObj, roadLayerIndex);
                 }
 
                 if (!transits.Any()) { return; }
+                // The curves move to the road layer only once the whole batch has passed.
+                activeDocumentRhinoObjects.ForEach(rObj => LayerHelpers.ChangeLayer(rObj, roadLayerIndex));
                 // The pipeline adds new roads and updates existing ones by object id, then the
                 // charts are refreshed.
                 ModelBuilderPipelines.AddOrUpdateRoadPipeline(doc, transits, AppMode);

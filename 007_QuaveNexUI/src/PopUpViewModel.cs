@@ -15,9 +15,9 @@ namespace QuaveNex.UI
         private static readonly int _roundingDigits = 2;
         public static void ConfigureRoadsInPopUp(TestPopUp popUp, List<Road> roads)
         {
-            // The width shows as one number only when every right-of-way area, rounded to 3
-            // digits, is the same; equal areas are taken as equal widths.
-            bool widthIsStatic = roads.GroupBy(r => r.RoW.Area(3)).Count() == 1;
+            // The width shows as one number only when every road width, rounded as it is shown,
+            // is the same.
+            bool widthIsStatic = roads.GroupBy(r => Math.Round(r.Width, _roundingDigits)).Count() == 1;
 
 
 
@@ -127,8 +127,9 @@ namespace QuaveNex.UI
             popUp.DataContent3.Text = Math.Round(Area, roundThisMuch).ToString();
 
             popUp.DataTitle4.Text = "Coverage";
-            // Coverage is the sum of each parcel's value, not a ratio over the combined area.
-            double coverage = parcels.Sum(p => p.Coverage());
+            // Coverage is the selection's ratio over the combined area: each parcel's percentage
+            // is weighted by its area.
+            double coverage = parcels.Sum(p => p.Coverage() * p.Area()) / Area;
             popUp.DataContent4.Text = Math.Round(coverage, roundThisMuch).ToString() + " %";
 
             popUp.DataTitle5.Text = "FAR";

@@ -98,9 +98,10 @@ namespace QuaveNex.UI.Actions
 
             // A moved or edited object can also raise add and delete events in the same tick;
             // dropping anything queued for replacement keeps it from also being handled as a new
-            // or removed object.
-            _objectsForAddition = _objectsForAddition.Where(id => !_objectsForReplace.Contains(id)).ToList();
-            _objectsForRemoval = _objectsForRemoval.Where(id => !_objectsForReplace.Contains(id)).ToList();
+            // or removed object. The delete event carries the old instance, so objects are matched
+            // by id.
+            _objectsForAddition = _objectsForAddition.Where(obj => !_objectsForReplace.Any(r => r.Id == obj.Id)).ToList();
+            _objectsForRemoval = _objectsForRemoval.Where(obj => !_objectsForReplace.Any(r => r.Id == obj.Id)).ToList();
 
             // Order matters: replacements first, then removals, then additions, then undeletes.
             // The queues are cleared afterwards whether or not each step ran.

@@ -5,8 +5,8 @@ using Rhino.DocObjects;
 namespace QuaveNex.UI.Constants;
 
 /// <summary>
-/// Each field is built on first use of this class. Its layer is created in the then-active
-/// document, so the index may not match a document opened later.
+/// Each property is built anew on every read. Its layer is created or found in the document
+/// active at that moment, so the index follows the document the user has open.
 /// </summary>
 public static class RhinoObjAttributeConstants
 {
@@ -14,13 +14,13 @@ public static class RhinoObjAttributeConstants
   /// The layer index comes from CreateOrGetLayerIndex on the divider layer path and colour.
   /// </summary>
   public static ObjectAttributes
-    ParcelDividerGeometryAttributes = new ObjectAttributes
+    ParcelDividerGeometryAttributes => new ObjectAttributes
     {
       LayerIndex = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.ParcelDividerLayer, LayerConstants.ParcelDividerColour)
     };
 
   public static ObjectAttributes
-    RoadGeometryAttributes = new ObjectAttributes
+    RoadGeometryAttributes => new ObjectAttributes
     {
       LayerIndex = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.RoadLayer, LayerConstants.RoadColour)
     };
@@ -29,13 +29,13 @@ public static class RhinoObjAttributeConstants
   /// Building geometry goes on the Mass sublayer, not the parent Buildings layer.
   /// </summary>
   public static ObjectAttributes
-    BuildingGeometryAttributes = new ObjectAttributes
+    BuildingGeometryAttributes => new ObjectAttributes
     {
       LayerIndex = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.BuildingMassLayer, LayerConstants.BuildingMassColour)
     };
 
   public static ObjectAttributes
-    BuildingFloorPlateAttributes = new ObjectAttributes
+    BuildingFloorPlateAttributes => new ObjectAttributes
     {
       LayerIndex = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.BuildingFloorOutlineLayer, LayerConstants.BuildingFloorOutlineColour)
     };

@@ -109,8 +109,9 @@ namespace QuaveNex.UI.CoreModelInterface
             if (removed)
             {
 
-                // Parcels are not recalculated here. Only the divider split is redone on the
-                // parcels already held.
+                // As when dividers are added, parcels are recalculated so the removed divider's
+                // cut goes.
+                CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
                 CoreModelEditStepLibrary.DivideParcelsAndTransit();
                 CoreModelEditStepLibrary.RefreshBuildingUse();
                 // recalculate study area metrics
@@ -229,6 +230,9 @@ namespace QuaveNex.UI.CoreModelInterface
             CoreModelEditStepLibrary.AddDivders(dividerData);
             // Divider divide
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
+            // The buildings were added before the parcels existed, so their use is set from the
+            // parcels now.
+            CoreModelEditStepLibrary.RefreshBuildingUse();
 
             // Rebuild Rhino
             RhinoModelEditStepLibrary.ReplaceRhinoModel(doc, true);
@@ -249,9 +253,10 @@ namespace QuaveNex.UI.CoreModelInterface
             
             // recalculate all parcels -new road width woks might eect results
             CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
-            // Building use is not refreshed in this pipeline, unlike the add-or-update road
-            // pipeline.
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
+            // Building use comes from the parcel land use, so it must follow the recalculated
+            // parcels, as in the add-or-update road pipeline.
+            CoreModelEditStepLibrary.RefreshBuildingUse();
             CoreModelEditStepLibrary.RefreshStudyAreaMetrics();
             //Rhino model
             RhinoModelEditStepLibrary.ReplaceRhinoModel(doc,false);

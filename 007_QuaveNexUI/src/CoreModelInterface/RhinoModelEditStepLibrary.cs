@@ -78,9 +78,13 @@ namespace QuaveNex.UI.CoreModelInterface
                 var testPoint = (floor.Geometry as Rhino.Geometry.Curve).PointAtStart;
                 // Each floor outline goes to the envelope mesh nearest its start point, so an
                 // outline drawn nearer a neighbouring mass is grouped with that building. MinBy
-                // returns null when the layer holds no meshes, and the dictionary lookup below
-                // throws on a null key.
+                // returns null when the layer holds no meshes; such an outline has no building and
+                // is skipped.
                 var matchedParent = envelopes.MinBy(m => (m.Geometry as Rhino.Geometry.Mesh).ClosestPoint(testPoint).DistanceTo(testPoint));
+                if (matchedParent == null)
+                {
+                    continue;
+                }
                 if (buildingFloorPair.ContainsKey(matchedParent))
                 {
                     buildingFloorPair[matchedParent].Add(floor);
@@ -422,8 +426,13 @@ namespace QuaveNex.UI.CoreModelInterface
             foreach (var obj in parcelObjs)
             {
                 // The area centroid stands in for the parcel, so the land use can be matched back
-                // by location. Compute returns null for a degenerate Brep.
-                var centroid = Rhino.Geometry.AreaMassProperties.Compute(obj.Geometry as Rhino.Geometry.Brep).Centroid;
+                // by location. Compute returns null for a degenerate Brep, which is skipped.
+                var areaProperties = Rhino.Geometry.AreaMassProperties.Compute(obj.Geometry as Rhino.Geometry.Brep);
+                if (areaProperties == null)
+                {
+                    continue;
+                }
+                var centroid = areaProperties.Centroid;
                 var layerName = doc.Layers[obj.Attributes.LayerIndex].Name;
                 landuseData.Add((centroid.ToBHoM(), ParseLanduse(layerName)));
             }

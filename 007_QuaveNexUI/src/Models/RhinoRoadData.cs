@@ -57,8 +57,9 @@ public class RhinoRoadData
 
         if(curve.Degree > 2)
         {
-            // For curves above degree 2, a curve that does not intersect itself is dropped here.
-            if (Intersection.CurveSelf(curve, 0.000001).Count == 0) return null;
+            // Curves above degree 2 are dropped, as in Create, whether or not they intersect
+            // themselves.
+            return null;
         }
 
         // Only curves already registered as road centrelines in the core model produce data, and

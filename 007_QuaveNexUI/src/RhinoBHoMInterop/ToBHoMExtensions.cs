@@ -84,7 +84,8 @@ namespace QuaveNex.UI.RhinoBHoMInterop
 
         public static BH.oM.Geometry.PolyCurve ToBHoM(this Rhino.Geometry.PolyCurve polyCurve)
         {
-            // Each segment is converted on its own; null segments are skipped.
+            // Each segment is converted on its own; null segments are skipped. A segment that does
+            // not convert, such as a free-form spline, makes the whole result null.
             var curves = polyCurve.DuplicateSegments();
             var bhomCurves = new List<BH.oM.Geometry.ICurve>();
             foreach (var crv in curves)
@@ -93,7 +94,12 @@ namespace QuaveNex.UI.RhinoBHoMInterop
                 {
                     continue;
                 }
-                bhomCurves.Add(crv.ToBHoM());
+                var bhomCrv = crv.ToBHoM();
+                if (bhomCrv == null)
+                {
+                    return null;
+                }
+                bhomCurves.Add(bhomCrv);
             }
             return BH.Engine.Geometry.Create.PolyCurve(bhomCurves);
 
