@@ -1,5 +1,6 @@
 using AIQ.Primitives;
 using AIQ.Primitives.Extensions;
+using QuaveNex.Core.Constants;
 using QuaveNex.Core.Extensions;
 using QuaveNex.Core.Helpers;
 using QuaveNex.Core.Metrics;
@@ -8,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection.PortableExecutable;
 
 namespace QuaveNex.Core.Models
 {
@@ -29,21 +29,21 @@ namespace QuaveNex.Core.Models
         private List<StudySummaryDataRow> _studyAreasSummary { get; set; }
 
 
-        IXLStyleData TableSubHeadingStyle_LandUse = new IXLStyleData(2, Color.PeachPuff, null, true, true, XLAlignmentHorizontalValues.Center);
+        IXLStyleData TableSubHeadingStyle_LandUse = new IXLStyleData(ExcelConstants._2dp_NumberFormatId, Color.PeachPuff, null, true, true, XLAlignmentHorizontalValues.Center);
         IXLStyleData TableSubHeadingStyle_Pctg_LandUse = new IXLStyleData(10, Color.PeachPuff, null, true, true, XLAlignmentHorizontalValues.Center);
         IXLStyleData TableHeadingStyle_LandUse = new IXLStyleData(XLPredefinedFormat.General, Color.PeachPuff, 16, true, true, XLAlignmentHorizontalValues.Left);
 
-        IXLStyleData TableSubHeadingStyle_StudyArea = new IXLStyleData(2, Color.LightPink, null, true, true, XLAlignmentHorizontalValues.Center);
+        IXLStyleData TableSubHeadingStyle_StudyArea = new IXLStyleData(ExcelConstants._2dp_NumberFormatId, Color.LightPink, null, true, true, XLAlignmentHorizontalValues.Center);
         IXLStyleData TableSubHeadingStyle_Pctg_StudyArea = new IXLStyleData(9, Color.LightPink, null, true, true, XLAlignmentHorizontalValues.Center);
         IXLStyleData TableHeadingStyle_StudyArea = new IXLStyleData(XLPredefinedFormat.General, Color.LightPink, 16, true, true, XLAlignmentHorizontalValues.Left);
 
-        IXLStyleData TableSubHeadingStyle_Transit = new IXLStyleData(2, Color.Silver, null, true, true, XLAlignmentHorizontalValues.Center);
+        IXLStyleData TableSubHeadingStyle_Transit = new IXLStyleData(ExcelConstants._2dp_NumberFormatId, Color.Silver, null, true, true, XLAlignmentHorizontalValues.Center);
         IXLStyleData TableSubHeadingStyle_Pctg_Transit = new IXLStyleData(9, Color.Silver, null, true, true, XLAlignmentHorizontalValues.Center);
         IXLStyleData TableHeadingStyle_Transit = new IXLStyleData(XLPredefinedFormat.General, Color.Silver, 16, true, true, XLAlignmentHorizontalValues.Left);
 
 
         IXLStyleData AreaLengthDataStyle = new IXLStyleData(4, Color.Empty, null, false, true, XLAlignmentHorizontalValues.Left);
-        IXLStyleData PercentageDatasStyle = new IXLStyleData(10, Color.Empty, null, false, true, XLAlignmentHorizontalValues.Left);
+        IXLStyleData PercentageDataStyle = new IXLStyleData(10, Color.Empty, null, false, true, XLAlignmentHorizontalValues.Left);
 
 
 
@@ -117,20 +117,20 @@ namespace QuaveNex.Core.Models
 
             foreach (var grp in landuseGroupings)
             {
-                var areaFotThisLanduse = grp.Sum(grp => grp.Area);
+                var areaForThisLanduse = grp.Sum(grp => grp.Area);
                 var builtAreaForThisLanduse = grp.Sum(grp => grp.BUA);
 
                 // Math.Clamp passes NaN through, so a zero project total (0/0) still needs the NaN
                 // check on the next line. A non-zero area over a zero total gives infinity, which
                 // Clamp caps at 1.
-                var landAreaPctg = Math.Clamp(areaFotThisLanduse / totalLandAreaOfEntireProject, 0, 1);
+                var landAreaPctg = Math.Clamp(areaForThisLanduse / totalLandAreaOfEntireProject, 0, 1);
                 landAreaPctg = double.IsNaN(landAreaPctg) ? 0.0 : landAreaPctg;
 
                 var builtAreaPctg = Math.Clamp(builtAreaForThisLanduse / totalBuiltAreaOfEntireProject, 0, 1);
                 builtAreaPctg = double.IsNaN(builtAreaPctg) ? 0.0 : builtAreaPctg;
                 // The FAR column holds project-wide built area over land area, so every row gets
                 // the same number. The sheet replaces it with a per-row formula in column 7.
-                var row = new LandUseSummaryDataRow(grp.Key.Name, areaFotThisLanduse, grp.Key.Color, landAreaPctg, builtAreaForThisLanduse, builtAreaPctg, totalBuiltAreaOfEntireProject / totalLandAreaOfEntireProject);
+                var row = new LandUseSummaryDataRow(grp.Key.Name, areaForThisLanduse, grp.Key.Color, landAreaPctg, builtAreaForThisLanduse, builtAreaPctg, totalBuiltAreaOfEntireProject / totalLandAreaOfEntireProject);
 
                 _landUseSummary.Add(row);
             }
@@ -179,9 +179,9 @@ namespace QuaveNex.Core.Models
 
                 sheet.Cell(realI, 3).SetContents(_landUseSummary[i].Area, AreaLengthDataStyle);
                 sheet.Cell(realI, 3).GetFormattedString();
-                sheet.Cell(realI, 4).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 3, startingRow, endTotalI, 3));
+                sheet.Cell(realI, 4).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 3, startingRow, endTotalI, 3));
                 sheet.Cell(realI, 5).SetContents(_landUseSummary[i].BuiltArea, AreaLengthDataStyle);
-                sheet.Cell(realI, 6).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 5, startingRow, endTotalI, 5));
+                sheet.Cell(realI, 6).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 5, startingRow, endTotalI, 5));
                 // The ratio is built area over land area on the same row. A zero land area gives a
                 // spreadsheet division error here, because this formula has no IFERROR.
                 sheet.Cell(realI, 7).SetContents("", AreaLengthDataStyle, BuildRatioFormula(realI, 5, realI, 3));
@@ -189,19 +189,19 @@ namespace QuaveNex.Core.Models
 
             //add Landuse total summary
             startingRow += _landUseSummary.Count;
-            // Despite its name, this is the first data row of the table just written, and the row
+            // This is the first data row of the table just written, and the row
             // above is the last. Both are reused below as the bounds of the transit table.
-            var LanduseTotalRow = startingRow - _landUseSummary.Count;
-            var LanduseTotalSummaryRow = startingRow - 1;
+            var firstDataRow = startingRow - _landUseSummary.Count;
+            var lastDataRow = startingRow - 1;
 
             sheet.Cell(startingRow, 1).SetContents("Total", TableSubHeadingStyle_LandUse);
             sheet.Cell(startingRow, 2).SetContents("", TableSubHeadingStyle_LandUse);
-            sheet.Cell(startingRow, 3).SetContents("", TableSubHeadingStyle_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 3));
+            sheet.Cell(startingRow, 3).SetContents("", TableSubHeadingStyle_LandUse, BuildTotalFormula(firstDataRow, lastDataRow, 3));
             // Summing the percentage column should give about 1 (100%) when the total is non-zero.
             // IFERROR gives 0 when it is zero.
-            sheet.Cell(startingRow, 4).SetContents("", TableSubHeadingStyle_Pctg_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 4));
-            sheet.Cell(startingRow, 5).SetContents("", TableSubHeadingStyle_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 5));
-            sheet.Cell(startingRow, 6).SetContents("", TableSubHeadingStyle_Pctg_LandUse, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 6));
+            sheet.Cell(startingRow, 4).SetContents("", TableSubHeadingStyle_Pctg_LandUse, BuildTotalFormula(firstDataRow, lastDataRow, 4));
+            sheet.Cell(startingRow, 5).SetContents("", TableSubHeadingStyle_LandUse, BuildTotalFormula(firstDataRow, lastDataRow, 5));
+            sheet.Cell(startingRow, 6).SetContents("", TableSubHeadingStyle_Pctg_LandUse, BuildTotalFormula(firstDataRow, lastDataRow, 6));
             // The project FAR: total built area over total land area on this row.
             sheet.Cell(startingRow, 7).SetContents("", TableSubHeadingStyle_LandUse, BuildRatioFormula(startingRow, 5, startingRow, 3));
 
@@ -234,9 +234,9 @@ namespace QuaveNex.Core.Models
                 sheet.Cell(realI, 2).Style.Fill.SetBackgroundColor(XLColor.FromColor(_transitSummary[i].Colour));
 
                 sheet.Cell(realI, 3).SetContents(_transitSummary[i].RunningLength, AreaLengthDataStyle);
-                sheet.Cell(realI, 4).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 3, endTotalI, endTotalI, 3));
+                sheet.Cell(realI, 4).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 3, endTotalI, endTotalI, 3));
                 sheet.Cell(realI, 5).SetContents(_transitSummary[i].TransitArea, AreaLengthDataStyle);
-                sheet.Cell(realI, 6).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 5, endTotalI, endTotalI, 5));
+                sheet.Cell(realI, 6).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 5, endTotalI, endTotalI, 5));
 
             }
 
@@ -244,15 +244,15 @@ namespace QuaveNex.Core.Models
             startingRow += _transitSummary.Count;
             // These now bound the transit data rows, from the first to the one just above the
             // transit Total row.
-            LanduseTotalRow = startingRow - _transitSummary.Count;
-            LanduseTotalSummaryRow = startingRow - 1;
+            firstDataRow = startingRow - _transitSummary.Count;
+            lastDataRow = startingRow - 1;
 
             sheet.Cell(startingRow, 1).SetContents("Total", TableSubHeadingStyle_Transit);
             sheet.Cell(startingRow, 2).SetContents("", TableSubHeadingStyle_Transit);
-            sheet.Cell(startingRow, 3).SetContents("", TableSubHeadingStyle_Transit, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 3));
-            sheet.Cell(startingRow, 4).SetContents("", TableSubHeadingStyle_Pctg_Transit, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 4));
-            sheet.Cell(startingRow, 5).SetContents("", TableSubHeadingStyle_Transit, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 5));
-            sheet.Cell(startingRow, 6).SetContents("", TableSubHeadingStyle_Pctg_Transit, BuildTotalFormula(LanduseTotalRow, LanduseTotalSummaryRow, 6));
+            sheet.Cell(startingRow, 3).SetContents("", TableSubHeadingStyle_Transit, BuildTotalFormula(firstDataRow, lastDataRow, 3));
+            sheet.Cell(startingRow, 4).SetContents("", TableSubHeadingStyle_Pctg_Transit, BuildTotalFormula(firstDataRow, lastDataRow, 4));
+            sheet.Cell(startingRow, 5).SetContents("", TableSubHeadingStyle_Transit, BuildTotalFormula(firstDataRow, lastDataRow, 5));
+            sheet.Cell(startingRow, 6).SetContents("", TableSubHeadingStyle_Pctg_Transit, BuildTotalFormula(firstDataRow, lastDataRow, 6));
             sheet.Cell(startingRow, 7).SetContents("", TableSubHeadingStyle_Transit);
 
             //empty row
@@ -286,11 +286,11 @@ namespace QuaveNex.Core.Models
 
                 sheet.Cell(realI, 3).SetContents(_studyAreasSummary[i].BoundedArea, AreaLengthDataStyle);
                 sheet.Cell(realI, 4).SetContents(_studyAreasSummary[i].ParcelArea, AreaLengthDataStyle);
-                sheet.Cell(realI, 5).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 4, totalRow, totalRow, 4));
+                sheet.Cell(realI, 5).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 4, totalRow, totalRow, 4));
                 sheet.Cell(realI, 6).SetContents(_studyAreasSummary[i].TransitArea, AreaLengthDataStyle);
-                sheet.Cell(realI, 7).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 6, totalRow, totalRow, 6));
+                sheet.Cell(realI, 7).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 6, totalRow, totalRow, 6));
                 sheet.Cell(realI, 8).SetContents(_studyAreasSummary[i].BuiltArea, AreaLengthDataStyle);
-                sheet.Cell(realI, 9).SetContents("", PercentageDatasStyle, BuildPercentageFormula(realI, 8, totalRow, totalRow, 8));
+                sheet.Cell(realI, 9).SetContents("", PercentageDataStyle, BuildPercentageFormula(realI, 8, totalRow, totalRow, 8));
                 sheet.Cell(realI, 10).SetContents(_studyAreasSummary[i].FAR, AreaLengthDataStyle);
 
                 // The ratio is built-area column 8 over parcel-area column 4 of the same row.
@@ -329,8 +329,7 @@ namespace QuaveNex.Core.Models
         {
             // The value is interpolated with the current culture's ToString. 0.0 prints as "0",
             // which is valid in a formula.
-            formula = $"IFERROR({formula},{returnValue})";
-            return formula;
+            return $"IFERROR({formula},{returnValue})";
         }
 
         private string BuildTotalFormula(int startRow, int endRow, int column)
