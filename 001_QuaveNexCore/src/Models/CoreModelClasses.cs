@@ -162,8 +162,7 @@ namespace QuaveNex.Core.Models
         public List<Building> FindBuildingsInParcels(List<Parcel> parcels)
         {
             var parcelGuids = parcels.Select(p => p.CoreModelId).ToList();
-            var buildings = Buildings.Where(b => parcelGuids.Contains(b.HostParcelCoreModelId)).ToList();
-            return buildings;
+            return Buildings.Where(b => parcelGuids.Contains(b.HostParcelCoreModelId)).ToList();
         }
         public void ClearModel()
         {
@@ -195,7 +194,7 @@ namespace QuaveNex.Core.Models
         {
             var sortedWidths = Roads
                 .GroupBy(r => r.Width, new DoubleAsDecimalComparer(3))
-                .Select(x => x.Key).OrderBy(x => x).ToList(); ;
+                .Select(x => x.Key).OrderBy(x => x).ToList();
 
             Dictionary<double/*road width*/, Color> dict = new();
             for (int i = 0; i < sortedWidths.Count; i++)
@@ -203,7 +202,6 @@ namespace QuaveNex.Core.Models
                 // Once widths outnumber the standard colours, every extra width reuses the last
                 // colour, so colours stop being unique.
                 int index = Math.Min(i, AppColours.StandardColors.Count - 1);
-                var c = AppColours.StandardColors[index];
                 dict.Add(sortedWidths[i], AppColours.StandardColors[index]);
             }
 
@@ -265,9 +263,7 @@ namespace QuaveNex.Core.Models
         public Guid Id { get; set; }
         public Color GetBuildingColor(int transparency = 150, double darkenPctg = 0.3)
         {
-            var c = Color.SetTransparency(transparency);
-            c = c.Darken(darkenPctg);
-            return c;
+            return Color.SetTransparency(transparency).Darken(darkenPctg);
         }
     }
 
@@ -317,9 +313,7 @@ namespace QuaveNex.Core.Models
 
         public double BUA()
         {
-            var bldgs = this.GetParcelsBuildings();
-
-            return bldgs.Sum(b => b.BUA());
+            return this.GetParcelsBuildings().Sum(b => b.BUA());
         }
     }
     public class ParcelDivider
