@@ -22,7 +22,7 @@ namespace QuaveNex.Core.Models
         /// Copy with new geometry. Keeps height, IDs and use, but HostParcelCoreModelId falls back
         /// to its empty default.
         /// </summary>
-        public Building(Building building, Mesh envelope, List<(PlanarSurface footupRint, Guid floorId)> floorPlates)
+        public Building(Building building, Mesh envelope, List<(PlanarSurface footprint, Guid floorId)> floorPlates)
             : this(envelope, floorPlates, building.FloorToFloorHeight, building.EnvelopeId, building.Use, building.FootprintId) { }
 
         public Building(Mesh envelope, List<PlanarSurface> floorPlates, double floorToFloorHeight, Guid envelopeId = default, Landuse use = default, Guid footprintId = default)
@@ -31,7 +31,7 @@ namespace QuaveNex.Core.Models
         }
 
         [JsonConstructor]
-        public Building(Mesh envelope, List<(PlanarSurface footupRint, Guid floorId)> floorPlates, double floorToFloorHeight, Guid envelopeId = default, Landuse use = default, Guid footprintId = default)
+        public Building(Mesh envelope, List<(PlanarSurface footprint, Guid floorId)> floorPlates, double floorToFloorHeight, Guid envelopeId = default, Landuse use = default, Guid footprintId = default)
         {
             Use = use;
 
@@ -40,9 +40,9 @@ namespace QuaveNex.Core.Models
             // Drops null and near-zero-area plates and sorts by centroid Z, so the first entry is
             // the lowest real floor.
             FloorPlates = floorPlates
-                .Where(p => p.footupRint != null && Math.Abs(p.footupRint.Area()) > 1e-6)
-                .OrderBy(p => p.footupRint.ControlPointCentroid().Z)
-                .Select(f => (footupRint: f.footupRint, floorId: f.floorId))
+                .Where(p => p.footprint != null && Math.Abs(p.footprint.Area()) > 1e-6)
+                .OrderBy(p => p.footprint.ControlPointCentroid().Z)
+                .Select(f => (footprint: f.footprint, floorId: f.floorId))
                 .ToList();
             FootprintId = footprintId;
             EnvelopeId = envelopeId;
@@ -56,7 +56,7 @@ namespace QuaveNex.Core.Models
         public Building Transformed(TransformMatrix transform)
         {
             Mesh transformedEnvelope = Envelope.Transform(transform);
-            List<(PlanarSurface footupRint, Guid floorId)> transformedFootprints = FloorPlates.Select(x => (x.footprint.Transform(transform), x.floorId)).ToList();
+            List<(PlanarSurface footprint, Guid floorId)> transformedFootprints = FloorPlates.Select(x => (x.footprint.Transform(transform), x.floorId)).ToList();
 
             return new Building(this, transformedEnvelope, transformedFootprints);
         }
