@@ -80,16 +80,13 @@ namespace QuaveNex.Core.Models
             {
                 var largestPline = offsetPlines[0];
 
-                var surface = BH.Engine.Geometry.Create.PlanarSurface(largestPline,
+                return BH.Engine.Geometry.Create.PlanarSurface(largestPline,
                     offsetPlines.Skip(1).Cast<ICurve>().ToList(), tolerance: Tolerance.Distance);
-
-                return surface;
             }
 
             // An open centerline uses only the longest offset curve with no holes; the other
             // offsets are dropped.
-            var planarSurface = BH.Engine.Geometry.Create.PlanarSurface(offsetPlines[0], new List<ICurve>(), tolerance: Tolerance.Distance);
-            return planarSurface;
+            return BH.Engine.Geometry.Create.PlanarSurface(offsetPlines[0], new List<ICurve>(), tolerance: Tolerance.Distance);
         }
 
         public void ResetRoW()
@@ -110,8 +107,7 @@ namespace QuaveNex.Core.Models
 
         public TransitData ToTransitData()
         {
-            TransitData newTransit = new TransitData(this.Centerline, CenterLineId, this.Width);
-            return newTransit;
+            return new TransitData(this.Centerline, CenterLineId, this.Width);
         }
     }
 }

@@ -108,9 +108,9 @@ namespace QuaveNex.Core.Models
         /// The result includes the road itself, because its own start or end always lies at the
         /// connection point.
         /// </summary>
-        private List<Road> GetAdjacentRoads(Road road, RoadEnd start, double tolerance = 0.00001)
+        private List<Road> GetAdjacentRoads(Road road, RoadEnd end, double tolerance = 0.00001)
         {
-            Point connectionPt = start switch
+            Point connectionPt = end switch
             {
                 RoadEnd.Start => road.Centerline.StartPoint(),
                 RoadEnd.End => road.Centerline.EndPoint()
