@@ -41,22 +41,22 @@ namespace QuaveNex.Core.Metrics
             BoundedArea = Math.Abs(boundary != null ? boundary.IArea() : 0);
             DevelopableArea = ParcelMetrics.Sum(p => p.Area);
             BuiltArea = buildings.SelectMany(b => b.FloorPlates)
-                                 .Sum(flr => Math.Abs(flr.Item1.Area()));
+                                 .Sum(flr => Math.Abs(flr.footprint.Area()));
             // The ratios use the summed parcel area, not the bounded area; with no parcels the
             // divisor is 0.
             FAR = BuiltArea / DevelopableArea;
-            BuiltCoverageArea = SetBuiltCoverage(buildings);
+            BuiltCoverageArea = CalculateBuiltCoverage(buildings);
             CoverageRatio = BuiltCoverageArea / DevelopableArea;
         }
 
         /// <summary>
         /// A building with no floor plate contributes nothing to the sum.
         /// </summary>
-        private double SetBuiltCoverage(List<Building> buildings)
+        private double CalculateBuiltCoverage(List<Building> buildings)
         {
             // The lowest floor plate of each building defines its coverage
-            return buildings.Where(x => x.FloorPlates.Count > 0).Select(x => x.FloorPlates.MinBy(f => f.Item1.ExternalBoundary.IStartPoint().Z))
-                            .Sum(floor => floor.Item1.ExternalBoundary.IArea());
+            return buildings.Where(x => x.FloorPlates.Count > 0).Select(x => x.FloorPlates.MinBy(f => f.footprint.ExternalBoundary.IStartPoint().Z))
+                            .Sum(floor => floor.footprint.ExternalBoundary.IArea());
         }
 
         private void CalculateParcelMetrics(List<Parcel> parcels, List<Building> buildings)
