@@ -24,7 +24,7 @@ namespace QuaveNex.Core.Pipeline
             foreach (Parcel parcel in CoreModelSingelton.Instance.Parcels)
             {
                 (Point point, Landuse landuse) closestData = datas.MinBy(data => data.point.Distance(parcel.Boundary.ControlPointCentroid()));
-                parcel.LandUse = closestData.Item2;
+                parcel.LandUse = closestData.landuse;
             }
         }
         public static void ClearCoreModel()
@@ -56,9 +56,9 @@ namespace QuaveNex.Core.Pipeline
         public static void DivideParcelsAndTransit()
         {
             // Dividers and study boundaries together form the cutting curves; null curves are
-            // dropped before the cast.
+            // dropped.
             List<ICurve> divisionBounds = CoreModelSingelton.Instance.Dividers.Select(d => d.Curve).Concat(
-                                                    CoreModelSingelton.Instance.Studies.Select(s => s.Boundary)).Where(x => x != null).Cast<ICurve>().ToList();
+                                                    CoreModelSingelton.Instance.Studies.Select(s => s.Boundary)).Where(x => x != null).ToList();
             // With no cutting curves there is nothing to divide, so the parcel action is not run.
             if (divisionBounds.Count == 0)
                 return;
@@ -111,7 +111,7 @@ namespace QuaveNex.Core.Pipeline
             // Rights-of-way are unioned so that touching roads form one surface; the holes of that
             // union are the blocks that become internal parcels. Roads with a null RoW contribute
             // nothing.
-            roadSrfs = roads.Select(x => x.RoW).Where(x=>x!=null).Cast<PlanarSurface>().ToList().BooleanUnion();
+            roadSrfs = roads.Select(x => x.RoW).Where(x=>x!=null).ToList().BooleanUnion();
 
             List<ICurve> innerBounds = roadSrfs.SelectMany(x => x.InternalBoundaries).ToList();
             List<ICurve> outerBounds = roadSrfs.Select(x=>x.ExternalBoundary).ToList();
@@ -154,10 +154,10 @@ namespace QuaveNex.Core.Pipeline
                     List<ICurve> overlappingRoadOuterBoundaries = overlappingRoads.Select(x => x.RoW.ExternalBoundary).ToList();
                     List<ICurve> overlappingRoadInnerBoundaries = overlappingRoads.SelectMany(x => x.RoW.InternalBoundaries).ToList();
 
-                    List<PolyCurve> bounds1 = BH.Engine.Geometry.Compute.BooleanDifference(innerBoundary, overlappingRoadOuterBoundaries, Tolerance.Distance).ToList();
+                    List<PolyCurve> trimmedBounds = BH.Engine.Geometry.Compute.BooleanDifference(innerBoundary, overlappingRoadOuterBoundaries, Tolerance.Distance).ToList();
 
-                    List<PolyCurve> bounds2 = overlappingRoadInnerBoundaries.SelectMany(x => BH.Engine.Geometry.Compute.BooleanIntersection(x, innerBoundary, Tolerance.Distance)).ToList();
-                    List<PolyCurve> boundaries = BH.Engine.Geometry.Compute.BooleanUnion(bounds1.Concat(bounds2 ?? new List<PolyCurve>()), Tolerance.Distance);
+                    List<PolyCurve> overlappingHoleParts = overlappingRoadInnerBoundaries.SelectMany(x => BH.Engine.Geometry.Compute.BooleanIntersection(x, innerBoundary, Tolerance.Distance)).ToList();
+                    List<PolyCurve> boundaries = BH.Engine.Geometry.Compute.BooleanUnion(trimmedBounds.Concat(overlappingHoleParts ?? new List<PolyCurve>()), Tolerance.Distance);
                     parcelBoundaries.AddRange(boundaries);
                 }
                 else
