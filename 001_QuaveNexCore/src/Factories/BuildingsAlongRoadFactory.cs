@@ -58,11 +58,11 @@ namespace QuaveNex.Core.Factories
                 currentBuildingDefinitionIndex = currentBuildingDefinitionIndex < _config.Definitions.Count ? currentBuildingDefinitionIndex : 0;
                 BuildingDefinition currentBuildingDefinition = _config.Definitions[currentBuildingDefinitionIndex];
 
-                BuildingDefinition nextNextBuildingDefinition = GetNextNextDefinition(currentBuildingDefinitionIndex);
+                BuildingDefinition nextBuildingDefinition = GetNextDefinition(currentBuildingDefinitionIndex);
 
                 // Half the current frontage plus half of the following definition's frontage, i.e.
                 // centre-to-centre spacing. Frontages 20 and 20 give 20.
-                var semiOuterFrontage = (currentBuildingDefinition.FrontageWidth + nextNextBuildingDefinition.FrontageWidth) / 2;
+                var semiOuterFrontage = (currentBuildingDefinition.FrontageWidth + nextBuildingDefinition.FrontageWidth) / 2;
 
                 // Stops once the sample point would fall past the edge end, which also ends loops
                 // where every candidate is rejected.
@@ -142,10 +142,10 @@ namespace QuaveNex.Core.Factories
         }
 
         /// <summary>
-        /// Despite the name, returns the definition right after currentIndex, wrapping to 0 after
+        /// Returns the definition right after currentIndex, wrapping to 0 after
         /// the last.
         /// </summary>
-        private BuildingDefinition GetNextNextDefinition(int currentIndex)
+        private BuildingDefinition GetNextDefinition(int currentIndex)
         {
             int nextIndex = currentIndex < _config.Definitions.Count - 1 ? currentIndex + 1 : 0;
 

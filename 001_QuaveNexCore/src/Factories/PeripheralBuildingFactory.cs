@@ -49,7 +49,7 @@ namespace QuaveNex.Core.Factories
             // The floor cap rounds down, e.g. MaxHeight 20 with FloorHeight 3.6 gives 5 floors.
             var buildingSpecsWithFloorCount = GenerateMassingForTargetGFA(buildingFootprints, (int)Math.Floor(_config.MaxHeight / _config.FloorHeight), requiredGFA);
 
-            List<Building> buildings = buildingSpecsWithFloorCount.Select(spec => CreateBuilding(spec, _config.FloorHeight)).Where(x => x != null).Cast<Building>().ToList();
+            List<Building> buildings = buildingSpecsWithFloorCount.Select(spec => CreateBuilding(spec, _config.FloorHeight)).Where(x => x != null).ToList();
 
             return new Factories.Models.BuildingLayout(site, innerSetbackEdge, buildings, siteId ?? Guid.NewGuid());
         }

@@ -24,17 +24,17 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
     public BuildingLayout? Generate(ICurve site, Guid? siteId = null)
     {
         // A negative offset shrinks the site inward by the setback to give the buildable zone.
-        var bz = site.OffsetAndMaintainClosure(-_config.Setback);
+        var buildableZone = site.OffsetAndMaintainClosure(-_config.Setback);
         
-        if (bz == null)
+        if (buildableZone == null)
             return null;
 
         var primaryAxis = GeneratePrimarySiteAxis(site);
 
-        if (primaryAxis == null || bz == null)
+        if (primaryAxis == null || buildableZone == null)
             return null;
 
-        List<PolyCurve> footprints = GenerateFootprints(primaryAxis, bz)
+        List<PolyCurve> footprints = GenerateFootprints(primaryAxis, buildableZone)
             .Select(x => BH.Engine.Geometry.Create.PolyCurve(new List<ICurve> { x })).ToList();
 
         // The asked floor area follows the target mode, as in the peripheral factory. Floors per
@@ -45,7 +45,7 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             GetRequiredGFA(_config.TargetMode, _config.TargetGFA, _config.TargetFAR, site.IArea()))
             .Select(x => CreateBuilding(x, _config.FloorHeight)).ToList();
 
-        return new BuildingLayout(site, bz, buildings, siteId);
+        return new BuildingLayout(site, buildableZone, buildings, siteId);
     }
 
     private List<Polygon> GenerateFootprints(Polyline primaryAxis, ICurve buildableZone)
@@ -69,7 +69,7 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             // The strip direction points back along the axis; rotating it 90 degrees about Z gives
             // the depth direction.
             var offsetDirVector = BH.Engine.Geometry.Create.Vector(firstPoint) - BH.Engine.Geometry.Create.Vector(secondPoint);
-            var primLndUnitPerpVec = offsetDirVector.Rotate(((double)90).DegreesToRadians(), Vector.ZAxis).Unitized();
+            var primLndUnitPerpVec = offsetDirVector.Rotate(90.0.DegreesToRadians(), Vector.ZAxis).Unitized();
 
             var topPoint = firstPoint.Translate(primLndUnitPerpVec * _config.MaxLength);
             // The longest overlap with the zone is the usable depth on that side; no overlap

@@ -42,10 +42,9 @@ namespace QuaveNex.Core.Factories.Models
         /// </summary>
         public static BuildingDefinition FromFootprint(PolyCurve buildingFootprint, int floorCount, double floorHeight, double frontageWidth)
         {
-            Mesh envelopMesh = BuildingLayoutFactoryBase.CreateEnvelopeMesh(buildingFootprint, floorCount, floorHeight);
+            Mesh envelopeMesh = BuildingLayoutFactoryBase.CreateEnvelopeMesh(buildingFootprint, floorCount, floorHeight);
 
-            var element1D = buildingFootprint;
-            PlanarSurface mainFloorSurface = Create.PlanarSurface(element1D);
+            PlanarSurface mainFloorSurface = Create.PlanarSurface(buildingFootprint);
             List<PlanarSurface> floorSurfaces = new List<PlanarSurface>();
 
             for (double i = 0; i < floorCount; i++)
@@ -54,7 +53,7 @@ namespace QuaveNex.Core.Factories.Models
             }
 
 
-            return new BuildingDefinition(new Building(envelopMesh, floorSurfaces, floorHeight), frontageWidth);
+            return new BuildingDefinition(new Building(envelopeMesh, floorSurfaces, floorHeight), frontageWidth);
         }
     }
 }
