@@ -50,7 +50,7 @@ namespace QuaveNex.Core.ModelEditActions
 
                 var use = parcel != null ? parcel.LandUse : AppLanduses.Undefined;
 
-                var building = new Building(c.EnvelopeMesh, c.FloorPlates, c.FlootToFloorHt, c.EnvelopeId, use, c.FootprintId);
+                var building = new Building(c.EnvelopeMesh, c.FloorPlates, c.FloorToFloorHt, c.EnvelopeId, use, c.FootprintId);
                 // Nothing is removed first, so a repeated envelope id adds a second building.
                 CoreModelSingelton.Instance.Buildings.Add(building);
             }

@@ -80,7 +80,7 @@ namespace QuaveNex.Core.ModelEditActions
 
                 var use = parcel != null ? parcel.LandUse : AppLanduses.Undefined;
                 
-                var building = new Building(c.EnvelopeMesh, c.FloorPlates, c.FlootToFloorHt, c.EnvelopeId, use, c.FootprintId);
+                var building = new Building(c.EnvelopeMesh, c.FloorPlates, c.FloorToFloorHt, c.EnvelopeId, use, c.FootprintId);
                 CoreModelSingelton.Instance.Buildings.Add(building);
             }
         }

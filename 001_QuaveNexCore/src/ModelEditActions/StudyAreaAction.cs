@@ -35,7 +35,7 @@ namespace QuaveNex.Core.ModelEditActions
 
         private static void AddToCoreModel(List<(ICurve, Guid, string)> studyData)
         {
-            var rs = new List<StudyArea>();
+            var newStudies = new List<StudyArea>();
             foreach (var data in studyData)
             {
                 // A parcel counts as inside when the centroid of its boundary control points lies
@@ -70,10 +70,10 @@ namespace QuaveNex.Core.ModelEditActions
                 StudyArea study = new(data.Item1, data.Item2, data.Item3, containedParcels,
                     containedBuildings, containedRoads);
 
-                rs.Add(study);
+                newStudies.Add(study);
             }
 
-            CoreModelSingelton.Instance.Studies.AddRange(rs);
+            CoreModelSingelton.Instance.Studies.AddRange(newStudies);
         }
 
         private static void RemoveFromCoreModel(List<Guid> ids)

@@ -11,7 +11,7 @@ namespace QuaveNex.Core.ModelEditActions.Configs
         public Mesh EnvelopeMesh;
         public Guid EnvelopeId;
         public Guid FootprintId;
-        public double FlootToFloorHt;
+        public double FloorToFloorHt;
         public int FloorCount;
         public List<PlanarSurface> FloorPlates;
 
@@ -19,14 +19,14 @@ namespace QuaveNex.Core.ModelEditActions.Configs
             Mesh envelopeMesh,
             Guid envelopeId,
             Guid footprintId,
-            double flootToFloorHt,
+            double floorToFloorHt,
             int floorCount,
             List<PlanarSurface> floorPlates)
         {
             EnvelopeMesh = envelopeMesh;
             EnvelopeId = envelopeId;
             FootprintId = footprintId;
-            FlootToFloorHt = flootToFloorHt;
+            FloorToFloorHt = floorToFloorHt;
             FloorPlates = floorPlates;
             FloorCount = floorCount;
         }
