@@ -21,7 +21,7 @@ namespace QuaveNex.Core.ModelEditActions
         {
             // A missing or unmatched use name resolves to the model's undefined use, so Edit never
             // assigns null.
-            var useOrNull = FindCoreModelUse(useName);
+            var use = FindCoreModelUse(useName);
             dividers ??= new List<ICurve>();
             existingUsesAndCenters ??= new List<(Landuse, BH.oM.Geometry.Point)>();
             switch (editType)
@@ -46,7 +46,7 @@ namespace QuaveNex.Core.ModelEditActions
                 case Enums.EditType.Edit:
                     // Matches on ClientModelId, while removal matches on CoreModelId; the id lists
                     // passed to each must use the matching kind.
-                    if (clientIdsToModifyOrRemove != null) ModifyLanduse(clientIdsToModifyOrRemove, useOrNull);
+                    if (clientIdsToModifyOrRemove != null) ModifyLanduse(clientIdsToModifyOrRemove, use);
                     break;
 
                 default:
