@@ -5,12 +5,8 @@ using System.Numerics;
 
 namespace QuaveNex.Core.Pipeline.CreationData;
 
-using System.Collections.Generic;
-using static QuaveNex.Core.Constants.Enums;
-using QuaveNex.Core.Factories.Models;
 
-
-// 1. 用于自动拟形的参数对象 (UI 生成的条件)
+// 用于自动拟形的参数对象 (UI 生成的条件)
 // 这是对定义的“施工蓝图”
 /// <summary>
 /// 空间拟合关系的配置类
