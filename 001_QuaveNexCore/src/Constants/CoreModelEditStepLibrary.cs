@@ -120,26 +120,26 @@ namespace QuaveNex.Core.Constants
         {
             const double tolerance = 1e-06;
             // Deferred query over current roads; it is re-enumerated on each use below.
-            IEnumerable<ICurve> roadSteinerBoundaries = CoreModel.Roads.Select((r) => r.RoW.ExternalBoundary);
+            IEnumerable<ICurve> roadOuterBoundaries = CoreModel.Roads.Select((r) => r.RoW.ExternalBoundary);
             List<ICurve> roadInnerBoundaries = CoreModel.Roads.SelectMany((r) => r.RoW.InternalBoundaries).ToList();
-            var tempInner = new List<ICurve>();
+            var trimmedInnerBoundaries = new List<ICurve>();
             foreach (var innerBoundary in roadInnerBoundaries)
             {
                 // An inner boundary touching any road outline is cut back by those outlines so the
                 // road area is not counted twice.
-                var itx = roadSteinerBoundaries.Where(b => BH.Engine.Geometry.Query.ICurveIntersections(b, innerBoundary, tolerance).Count > 0).ToList();
-                if (itx.Count > 0)
+                var touchingOutlines = roadOuterBoundaries.Where(b => BH.Engine.Geometry.Query.ICurveIntersections(b, innerBoundary, tolerance).Count > 0).ToList();
+                if (touchingOutlines.Count > 0)
                 {
-                    var diffs =BH.Engine.Geometry.Compute.BooleanDifference(innerBoundary, itx, tolerance).ToList();
-                    tempInner.AddRange(diffs);
+                    var diffs =BH.Engine.Geometry.Compute.BooleanDifference(innerBoundary, touchingOutlines, tolerance).ToList();
+                    trimmedInnerBoundaries.AddRange(diffs);
                 }
                 else
-                    tempInner.Add(innerBoundary);
+                    trimmedInnerBoundaries.Add(innerBoundary);
             }
-            roadInnerBoundaries = tempInner;
+            roadInnerBoundaries = trimmedInnerBoundaries;
             // Merged road outlines may also enclose non-road regions; the midpoint test below
             // tells them apart.
-            List<PolyCurve> roadUnion = BH.Engine.Geometry.Compute.BooleanUnion(roadSteinerBoundaries, tolerance).ToList();
+            List<PolyCurve> roadUnion = BH.Engine.Geometry.Compute.BooleanUnion(roadOuterBoundaries, tolerance).ToList();
             List<Point> roadPoints = CoreModel.Roads.Select((r) => BH.Engine.Geometry.Query.PointAtParameter(r.Centerline, 0.5)).ToList();
             // A merged region counts as road only if it contains the midpoint of at least one
             // centreline.
