@@ -44,7 +44,7 @@ namespace QuaveNex.Core.Models
                 Point startPt = currentRoad.Centerline.StartPoint();
 
                 // Get the boundaries of the roads that meet the currentRoad
-                List<ICurve> associatedBoundaries = associatedRoads.Select(r => r.RoW == null ? (ICurve)r.Centerline : r.RoW.ExternalBoundary).ToList();
+                List<ICurve> associatedBoundaries = associatedRoads.Select(r => r.RoW == null ? r.Centerline : r.RoW.ExternalBoundary).ToList();
                 // Find intersections between above roads' boundaries and currentRoad centerline offset by its ROW
                 PolyCurve offsetCenterline = currentRoad.Centerline.Offset(currentRoad.Width / 2, Vector.ZAxis);
                 List<Point> associatedRoadIntersections = IntersectsICurves(offsetCenterline, associatedBoundaries);
@@ -63,7 +63,7 @@ namespace QuaveNex.Core.Models
 
                 Point endPt = currentRoad.Centerline.EndPoint();
 
-                associatedBoundaries = associatedRoadsFromEnd.Select(r => r.RoW == null ? (ICurve)r.Centerline : r.RoW.ExternalBoundary).ToList();
+                associatedBoundaries = associatedRoadsFromEnd.Select(r => r.RoW == null ? r.Centerline : r.RoW.ExternalBoundary).ToList();
                 // The negative half-width offsets to the other side, giving the second long edge
                 // of the outline.
                 PolyCurve offsetCenterlineFromEnd = currentRoad.Centerline.Offset(-currentRoad.Width / 2, Vector.ZAxis);
