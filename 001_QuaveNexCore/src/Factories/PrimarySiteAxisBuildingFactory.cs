@@ -69,15 +69,15 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             // The strip direction points back along the axis; rotating it 90 degrees about Z gives
             // the depth direction.
             var offsetDirVector = BH.Engine.Geometry.Create.Vector(firstPoint) - BH.Engine.Geometry.Create.Vector(secondPoint);
-            var primLndUnitPerpVec = offsetDirVector.Rotate(90.0.DegreesToRadians(), Vector.ZAxis).Unitized();
+            var unitPerpendicular = offsetDirVector.Rotate(90.0.DegreesToRadians(), Vector.ZAxis).Unitized();
 
-            var topPoint = firstPoint.Translate(primLndUnitPerpVec * _config.MaxLength);
+            var topPoint = firstPoint.Translate(unitPerpendicular * _config.MaxLength);
             // The longest overlap with the zone is the usable depth on that side; no overlap
             // counts as 0.
             var topIntersect = new Line {Start = firstPoint, End = topPoint }.LineBooleanIntersection(buildableZone)
                 .MaxBy(x => x.Length())?.Length() ?? 0;
 
-            var botPoint = firstPoint.Translate(-primLndUnitPerpVec * _config.MaxLength);
+            var botPoint = firstPoint.Translate(-unitPerpendicular * _config.MaxLength);
             var botIntersect = new Line {Start = firstPoint, End = botPoint }.LineBooleanIntersection(buildableZone)
                 .MaxBy(x => x.Length())?.Length() ?? 0;
 
@@ -93,8 +93,8 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             if (topIntersect + botIntersect < _config.MinLength)
                 continue;
 
-            var topPointSecond = secondPoint.Translate(primLndUnitPerpVec * topIntersect);
-            var botPointSecond = secondPoint.Translate(-primLndUnitPerpVec * botIntersect);
+            var topPointSecond = secondPoint.Translate(unitPerpendicular * topIntersect);
+            var botPointSecond = secondPoint.Translate(-unitPerpendicular * botIntersect);
 
             var lineIntersection = new Line {Start = topPointSecond, End = botPointSecond }
                 .LineBooleanIntersection(buildableZone).MaxBy(x => x.Length());

@@ -106,13 +106,13 @@ namespace QuaveNex.Core.Factories
 
                 // Direction points from the end point back to the start, so adding it extrudes the
                 // end chord back one strip width.
-                Point boydFrameEnd = lineHitFromEnd.End + direction;
-                Point boydFrameStart = lineHitFromEnd.Start + direction;
+                Point bodyFrameEnd = lineHitFromEnd.End + direction;
+                Point bodyFrameStart = lineHitFromEnd.Start + direction;
 
-                Polygon x1 = BH.Engine.Geometry.Create.Polygon(new List<Point> { lineHitFromEnd.Start, lineHitFromEnd.End, boydFrameEnd, boydFrameStart });
+                Polygon footprint = BH.Engine.Geometry.Create.Polygon(new List<Point> { lineHitFromEnd.Start, lineHitFromEnd.End, bodyFrameEnd, bodyFrameStart });
 
-                if (!x1.ICurveIntersections(footPrints.Cast<ICurve>()).Any())
-                    footPrints.Add(x1);
+                if (!footprint.ICurveIntersections(footPrints.Cast<ICurve>()).Any())
+                    footPrints.Add(footprint);
 
                 // Together with the loop step this moves two widths per pass, leaving a strip-wide
                 // gap between rows.
