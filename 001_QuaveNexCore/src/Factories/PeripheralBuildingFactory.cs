@@ -42,8 +42,6 @@ namespace QuaveNex.Core.Factories
 
             buildingFootprints = RemoveClashes(buildingFootprints);
 
-            var total_GFA = buildingFootprints.Sum(x => x.IArea());
-
             double requiredGFA = GetRequiredGFA(_config.TargetMode, _config.TargetGFA, _config.TargetFAR, site.IArea());
 
             // The floor cap rounds down, e.g. MaxHeight 20 with FloorHeight 3.6 gives 5 floors.
