@@ -35,7 +35,7 @@ namespace QuaveNex.Core.Models
             this.Width = width;
             // RoW is rebuilt here on every construction, so a road rebuilt from JSON never carries
             // a stored surface.
-            this.RoW = CalculateRoWs(centerline, width);
+            this.RoW = CalculateRoW(centerline, width);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace QuaveNex.Core.Models
         /// <summary>
         /// Offsets width/2 each way, so a width of 10 gives curves 5 units from the centerline.
         /// </summary>
-        private static PlanarSurface CalculateRoWs(PolyCurve centerline, double width)
+        private static PlanarSurface CalculateRoW(PolyCurve centerline, double width)
         {
             var offsetPlines = centerline.OffsetBothSides(width / 2, Vector.ZAxis)
                 .OrderByDescending(c => c.Length())
