@@ -42,14 +42,12 @@ namespace QuaveNex.Core.Factories
 
             buildingFootprints = RemoveClashes(buildingFootprints);
 
-            var total_GFA = buildingFootprints.Sum(x => x.IArea());
-
             double requiredGFA = GetRequiredGFA(_config.TargetMode, _config.TargetGFA, _config.TargetFAR, site.IArea());
 
             // The floor cap rounds down, e.g. MaxHeight 20 with FloorHeight 3.6 gives 5 floors.
             var buildingSpecsWithFloorCount = GenerateMassingForTargetGFA(buildingFootprints, (int)Math.Floor(_config.MaxHeight / _config.FloorHeight), requiredGFA);
 
-            List<Building> buildings = buildingSpecsWithFloorCount.Select(spec => CreateBuilding(spec, _config.FloorHeight)).Where(x => x != null).Cast<Building>().ToList();
+            List<Building> buildings = buildingSpecsWithFloorCount.Select(spec => CreateBuilding(spec, _config.FloorHeight)).Where(x => x != null).ToList();
 
             return new Factories.Models.BuildingLayout(site, innerSetbackEdge, buildings, siteId ?? Guid.NewGuid());
         }

@@ -24,17 +24,17 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
     public BuildingLayout? Generate(ICurve site, Guid? siteId = null)
     {
         // A negative offset shrinks the site inward by the setback to give the buildable zone.
-        var bz = site.OffsetAndMaintainClosure(-_config.Setback);
+        var buildableZone = site.OffsetAndMaintainClosure(-_config.Setback);
         
-        if (bz == null)
+        if (buildableZone == null)
             return null;
 
         var primaryAxis = GeneratePrimarySiteAxis(site);
 
-        if (primaryAxis == null || bz == null)
+        if (primaryAxis == null || buildableZone == null)
             return null;
 
-        List<PolyCurve> footprints = GenerateFootprints(primaryAxis, bz)
+        List<PolyCurve> footprints = GenerateFootprints(primaryAxis, buildableZone)
             .Select(x => BH.Engine.Geometry.Create.PolyCurve(new List<ICurve> { x })).ToList();
 
         // The asked floor area follows the target mode, as in the peripheral factory. Floors per
@@ -45,7 +45,7 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             GetRequiredGFA(_config.TargetMode, _config.TargetGFA, _config.TargetFAR, site.IArea()))
             .Select(x => CreateBuilding(x, _config.FloorHeight)).ToList();
 
-        return new BuildingLayout(site, bz, buildings, siteId);
+        return new BuildingLayout(site, buildableZone, buildings, siteId);
     }
 
     private List<Polygon> GenerateFootprints(Polyline primaryAxis, ICurve buildableZone)
@@ -69,15 +69,15 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             // The strip direction points back along the axis; rotating it 90 degrees about Z gives
             // the depth direction.
             var offsetDirVector = BH.Engine.Geometry.Create.Vector(firstPoint) - BH.Engine.Geometry.Create.Vector(secondPoint);
-            var primLndUnitPerpVec = offsetDirVector.Rotate(((double)90).DegreesToRadians(), Vector.ZAxis).Unitized();
+            var unitPerpendicular = offsetDirVector.Rotate(90.0.DegreesToRadians(), Vector.ZAxis).Unitized();
 
-            var topPoint = firstPoint.Translate(primLndUnitPerpVec * _config.MaxLength);
+            var topPoint = firstPoint.Translate(unitPerpendicular * _config.MaxLength);
             // The longest overlap with the zone is the usable depth on that side; no overlap
             // counts as 0.
             var topIntersect = new Line {Start = firstPoint, End = topPoint }.LineBooleanIntersection(buildableZone)
                 .MaxBy(x => x.Length())?.Length() ?? 0;
 
-            var botPoint = firstPoint.Translate(-primLndUnitPerpVec * _config.MaxLength);
+            var botPoint = firstPoint.Translate(-unitPerpendicular * _config.MaxLength);
             var botIntersect = new Line {Start = firstPoint, End = botPoint }.LineBooleanIntersection(buildableZone)
                 .MaxBy(x => x.Length())?.Length() ?? 0;
 
@@ -93,8 +93,8 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             if (topIntersect + botIntersect < _config.MinLength)
                 continue;
 
-            var topPointSecond = secondPoint.Translate(primLndUnitPerpVec * topIntersect);
-            var botPointSecond = secondPoint.Translate(-primLndUnitPerpVec * botIntersect);
+            var topPointSecond = secondPoint.Translate(unitPerpendicular * topIntersect);
+            var botPointSecond = secondPoint.Translate(-unitPerpendicular * botIntersect);
 
             var lineIntersection = new Line {Start = topPointSecond, End = botPointSecond }
                 .LineBooleanIntersection(buildableZone).MaxBy(x => x.Length());

@@ -35,7 +35,7 @@ namespace QuaveNex.Core.Models
             this.Width = width;
             // RoW is rebuilt here on every construction, so a road rebuilt from JSON never carries
             // a stored surface.
-            this.RoW = CalculateRoWs(centerline, width);
+            this.RoW = CalculateRoW(centerline, width);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace QuaveNex.Core.Models
         /// <summary>
         /// Offsets width/2 each way, so a width of 10 gives curves 5 units from the centerline.
         /// </summary>
-        private static PlanarSurface CalculateRoWs(PolyCurve centerline, double width)
+        private static PlanarSurface CalculateRoW(PolyCurve centerline, double width)
         {
             var offsetPlines = centerline.OffsetBothSides(width / 2, Vector.ZAxis)
                 .OrderByDescending(c => c.Length())
@@ -80,16 +80,13 @@ namespace QuaveNex.Core.Models
             {
                 var largestPline = offsetPlines[0];
 
-                var surface = BH.Engine.Geometry.Create.PlanarSurface(largestPline,
+                return BH.Engine.Geometry.Create.PlanarSurface(largestPline,
                     offsetPlines.Skip(1).Cast<ICurve>().ToList(), tolerance: Tolerance.Distance);
-
-                return surface;
             }
 
             // An open centerline uses only the longest offset curve with no holes; the other
             // offsets are dropped.
-            var planarSurface = BH.Engine.Geometry.Create.PlanarSurface(offsetPlines[0], new List<ICurve>(), tolerance: Tolerance.Distance);
-            return planarSurface;
+            return BH.Engine.Geometry.Create.PlanarSurface(offsetPlines[0], new List<ICurve>(), tolerance: Tolerance.Distance);
         }
 
         public void ResetRoW()
@@ -110,8 +107,7 @@ namespace QuaveNex.Core.Models
 
         public TransitData ToTransitData()
         {
-            TransitData newTransit = new TransitData(this.Centerline, CenterLineId, this.Width);
-            return newTransit;
+            return new TransitData(this.Centerline, CenterLineId, this.Width);
         }
     }
 }
