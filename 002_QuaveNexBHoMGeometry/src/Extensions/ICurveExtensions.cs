@@ -39,18 +39,18 @@ namespace QuaveNex.BHoM.Geometry.Extensions
         }
         public static List<Point> IDivideByLength(this ICurve curve, double divisionSize)
         {
-            var pt1 = curve.IStartPoint();
-            var pt2 = curve.IEndPoint();
+            var startPoint = curve.IStartPoint();
+            var endPoint = curve.IEndPoint();
 
             // A size of zero or less, or one at least as long as the curve, returns just the two
             // end points.
             if (divisionSize.LessThanORAlmostEquals(0, 1e-5)) {
-                return new List<Point> { pt1, pt2 };
+                return new List<Point> { startPoint, endPoint };
             }
 
             var curveLength = curve.ILength();
             if (divisionSize.GreaterThanORAlmostEquals(curveLength, 1e-5)) {
-                return new List<Point> { pt1, pt2 };
+                return new List<Point> { startPoint, endPoint };
             }
 
             // Example: a length of 10 and a size of 3 give a step of 0.3, so the parameters are 0,
@@ -89,9 +89,8 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             foreach (var intersector in surfaces) {
                 // Each surface's outer boundary is intersected with the curve, and then the
                 // surface's holes are subtracted from every piece.
-                var results = Compute.BooleanIntersection(intersector.ExternalBoundary, curve, eTolerance).ToList().SelectMany(x =>
-                Compute.BooleanDifference(x, intersector.InternalBoundaries, eTolerance)).ToList();
-                result.AddRange(results);
+                result.AddRange(Compute.BooleanIntersection(intersector.ExternalBoundary, curve, eTolerance).ToList().SelectMany(x =>
+                Compute.BooleanDifference(x, intersector.InternalBoundaries, eTolerance)).ToList());
             }
 
             return result;
@@ -122,8 +121,8 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             var polyCurve = curve as PolyCurve;
             if (polyCurve != null && polyCurve.Curves.All(x => x is Line)) {
                 if (normal == null) {
-                    var _line = Create.Line(polyCurve.StartPoint(), polyCurve.EndPoint());
-                    normal = AssumeLineNormal(_line);
+                    var startToEnd = Create.Line(polyCurve.StartPoint(), polyCurve.EndPoint());
+                    normal = AssumeLineNormal(startToEnd);
                 }
 
                 return curve.IOffset(offset, normal, tangentExtensions, distTol, angleTol);
@@ -258,9 +257,9 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                     distTol, angleTol)).Select(
                     x =>
                     {
-                        var _polyline = x as Polyline;
-                        if (_polyline != null) {
-                            return _polyline.ClosedPolylineToPolygon();
+                        var polyline = x as Polyline;
+                        if (polyline != null) {
+                            return polyline.ClosedPolylineToPolygon();
                         }
 
                         return x;
@@ -336,18 +335,18 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             // The closing line from the end point back to the start point goes first, followed by
             // the original parts.
             var line = Create.Line(curve.IEndPoint(), curve.IStartPoint());
-            var _curves = new List<ICurve> { line };
-            _curves.AddRange(curve.ISubParts());
-            return Create.PolyCurve(_curves);
+            var curves = new List<ICurve> { line };
+            curves.AddRange(curve.ISubParts());
+            return Create.PolyCurve(curves);
         }
 
         public static bool IsPoint(this ICurve curve)
         {
             // Returns true when every control point lies within tolerance of the first one.
             var pts = curve.IControlPoints();
-            var _pt1 = pts[0];
+            var firstPoint = pts[0];
             for (var i = 1; i < pts.Count; i++) {
-                if (!pts[i].AlmostEquals(_pt1, eTolerance)) {
+                if (!pts[i].AlmostEquals(firstPoint, eTolerance)) {
                     return false;
                 }
             }
@@ -392,8 +391,8 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                 // For polygon input, polyline results are turned back into polygons.
                 if (curve is Polygon) {
                     for (int i = 0; i < offsetCurves.Count; i++) {
-                        if (offsetCurves[i] is Polyline _poly) {
-                            offsetCurves[i] = _poly.ClosedPolylineToPolygon();
+                        if (offsetCurves[i] is Polyline polyline) {
+                            offsetCurves[i] = polyline.ClosedPolylineToPolygon();
                         }
                     }
                 }
@@ -402,8 +401,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                     return offsetCurves[0];
                 }
 
-                var pCrv = Create.PolyCurve(offsetCurves);
-                return pCrv;
+                return Create.PolyCurve(offsetCurves);
             }
             else {
                 pline1 = curve.IOffsetSafe(offset, normal, tangentExtensions, tolerance);
@@ -412,10 +410,10 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                 pline2 = curve.IOffsetSafe(-offset, normal, tangentExtensions, tolerance).IFlip();
 
                 // Create a third and fourth line to make a closed curve
-                var _lineTerminus1 = Create.Line(pline1.IEndPoint(), pline2.IStartPoint());
-                var _lineTerinus2 = Create.Line(pline2.IEndPoint(), pline1.IStartPoint());
+                var lineTerminus1 = Create.Line(pline1.IEndPoint(), pline2.IStartPoint());
+                var lineTerminus2 = Create.Line(pline2.IEndPoint(), pline1.IStartPoint());
 
-                return Create.PolyCurve(new[] { pline1, _lineTerminus1, pline2, _lineTerinus2 });
+                return Create.PolyCurve(new[] { pline1, lineTerminus1, pline2, lineTerminus2 });
             }
         }
 
@@ -439,14 +437,14 @@ namespace QuaveNex.BHoM.Geometry.Extensions
 
         private static ICurve RemoveTerminalPointsRecursive(ICurve curve, BoundaryCurve bounds)
         {
-            var _pts = curve.IControlPoints();
+            var pts = curve.IControlPoints();
 
             if (curve.IIsClosed(eTolerance)) {
                 return curve;
             }
 
-            for (var i = 0; i < _pts.Count; i++) {
-                bounds.IIsContaining(new List<Point> { _pts[i] }, true);
+            for (var i = 0; i < pts.Count; i++) {
+                bounds.IIsContaining(new List<Point> { pts[i] }, true);
             }
 
             return curve;
@@ -474,20 +472,20 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                 return new List<BoundaryCurve> { curve };
             }
 
-            var result = new List<BoundaryCurve> { curve };
-            // _result gathers the regions produced by the current splitter. result holds the
+            var regions = new List<BoundaryCurve> { curve };
+            // newRegions gathers the regions produced by the current splitter. regions holds the
             // regions that the next splitter will cut.
-            var _result = new List<BoundaryCurve> { curve };
+            var newRegions = new List<BoundaryCurve> { curve };
 
             // Each splitter is applied to every region made so far, so later splitters can
             // subdivide the pieces cut by earlier ones.
             for (int i = 0; i < splitters.Count(); i++) {
                 var splitter = splitters[i];
-                _result = new List<BoundaryCurve> { };
+                newRegions = new List<BoundaryCurve> { };
 
-                for (int c = 0; c < result.Count; c++) {
-                    var boundary = result[c];
-                    var _toAdd = new List<BoundaryCurve>();
+                for (int c = 0; c < regions.Count; c++) {
+                    var boundary = regions[c];
+                    var toAdd = new List<BoundaryCurve>();
 
                     var intersections = boundary.ICurveIntersections(splitter, eTolerance);
 
@@ -499,7 +497,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                     // A region split into fewer than two fragments is not cut by this splitter, so
                     // it is carried forward unchanged.
                     if (fragments.Count < 2) {
-                        _result.Add(boundary);
+                        newRegions.Add(boundary);
                         continue;
                     }
 
@@ -523,22 +521,22 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                             }
 
                             var crvs = new List<ICurve> { fragment, match };
-                            _toAdd.Add(Create.BoundaryCurve(crvs, eTolerance));
+                            toAdd.Add(Create.BoundaryCurve(crvs, eTolerance));
                         }
                     }
                     
                     // Whatever part of the region no new loop covers is recovered by subtracting
                     // those loops, so the split regions still fill the region they came from.
-                    var boolDifferenceResult = Compute.BooleanDifference(boundary, _toAdd, eTolerance).Select(pCrv => Create.BoundaryCurve(pCrv.Curves, eTolerance)).ToList();
-                    _toAdd.AddRange(boolDifferenceResult);
-                    _result.AddRange(_toAdd);
+                    var boolDifferenceResult = Compute.BooleanDifference(boundary, toAdd, eTolerance).Select(pCrv => Create.BoundaryCurve(pCrv.Curves, eTolerance)).ToList();
+                    toAdd.AddRange(boolDifferenceResult);
+                    newRegions.AddRange(toAdd);
                 }
 
                 // If this splitter produced nothing, the regions from before it are kept.
-                result = _result.Count > 0 ? _result : result;
+                regions = newRegions.Count > 0 ? newRegions : regions;
             }
 
-            return _result;
+            return newRegions;
         }
 
         /// <summary>
