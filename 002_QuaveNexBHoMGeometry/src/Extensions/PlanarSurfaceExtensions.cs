@@ -39,12 +39,12 @@ namespace QuaveNex.BHoM.Geometry.Extensions
         public static List<PlanarSurface> BooleanUnion(this List<PlanarSurface> surfaces, double tolerance = BH.oM.Geometry.Tolerance.Angle)
         {
             List<List<PlanarSurface>> surfaceGroups = surfaces.GroupClashingSurfaces(tolerance);
-            List<PlanarSurface> intersecters = new List<PlanarSurface>();
+            List<PlanarSurface> unions = new List<PlanarSurface>();
             foreach (List<PlanarSurface> group in surfaceGroups)
             {
-                intersecters.AddRange(BooleanUnionGrouped(group, tolerance));
+                unions.AddRange(BooleanUnionGrouped(group, tolerance));
             }
-            return intersecters;
+            return unions;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                 PolyCurve crv = externals[i];
                 // A union loop lying inside another union loop is an enclosed gap, so it becomes a
                 // hole instead of a surface.
-                if (externals.Where(x => x != crv).ToList().Exists(x => (x).IIsContaining(crv, true, BH.oM.Geometry.Tolerance.Angle)))
+                if (externals.Where(x => x != crv).ToList().Exists(x => x.IIsContaining(crv, true, BH.oM.Geometry.Tolerance.Angle)))
                 {
                     externals.RemoveAt(i);
                     // Step back after removal so the next curve, now at index i, is not skipped.
@@ -149,9 +149,9 @@ namespace QuaveNex.BHoM.Geometry.Extensions
 
             // The subtracted set is unioned first so that overlapping subtractors are cut only
             // once.
-            List<PlanarSurface> subjectSetUnion = secondSet.BooleanUnion(tolerance);
-            List<ICurve> subtractors = subjectSetUnion.Select(x => x.ExternalBoundary).ToList();
-            List<PolyCurve> interiors = Compute.BooleanUnion(subjectSetUnion.SelectMany(x => x.InternalBoundaries)).ToList();
+            List<PlanarSurface> secondSetUnion = secondSet.BooleanUnion(tolerance);
+            List<ICurve> subtractors = secondSetUnion.Select(x => x.ExternalBoundary).ToList();
+            List<PolyCurve> interiors = Compute.BooleanUnion(secondSetUnion.SelectMany(x => x.InternalBoundaries)).ToList();
             List<PolyCurve> result = Compute.BooleanDifference(surface.ExternalBoundary, subtractors, BH.oM.Geometry.Tolerance.Angle);
             List<ICurve> externals = new List<ICurve>();
             List<ICurve> holes = new List<ICurve>();
@@ -160,7 +160,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             foreach (PolyCurve external in result)
             {
                 // Difference loops lying inside another result loop are kept as holes.
-                if (!result.Except(new[] { external }).Any(x => ((ICurve)x).IIsContaining(external, true, BH.oM.Geometry.Tolerance.Angle)))
+                if (!result.Except(new[] { external }).Any(x => x.IIsContaining(external, true, BH.oM.Geometry.Tolerance.Angle)))
                 {
                     externals.Add(external);
                 }
@@ -171,8 +171,8 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             }
 
             // Holes in the subtracted set, clipped to this surface, remain as solid areas.
-            IEnumerable<PolyCurve> newHoles2 = interiors.SelectMany(x => Compute.BooleanIntersection(x, surface.ExternalBoundary));
-            return externals.Concat(newHoles2).ToList().Select(x => Create.PlanarSurface(x, holes)).Where(x => x != null).ToList();
+            IEnumerable<PolyCurve> clippedInteriors = interiors.SelectMany(x => Compute.BooleanIntersection(x, surface.ExternalBoundary));
+            return externals.Concat(clippedInteriors).ToList().Select(x => Create.PlanarSurface(x, holes)).Where(x => x != null).ToList();
 
         }
 
@@ -222,8 +222,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             foreach (PlanarSurface s in intersectedAreaSet)
             {
                 // Holes of both operands are cut from every intersected area.
-                List<PlanarSurface> intersection = s.BooleanDifference(holes, BH.oM.Geometry.Tolerance.Angle);
-                intersections.AddRange(intersection);
+                intersections.AddRange(s.BooleanDifference(holes, BH.oM.Geometry.Tolerance.Angle));
             }
 
             return intersections;
