@@ -20,11 +20,11 @@ namespace AIQ.Primitives.Extensions
         {
             ratio = 1 - Math.Clamp(ratio, 0, 1);
             // Clamping to 255 before truncating keeps each channel within 0 to 255 for FromArgb.
-            int redRat = (int)Math.Clamp(color.R * ratio, 0.001, 255);
-            int greenRat = (int)Math.Clamp(color.G * ratio, 0.001, 255);
-            int blueRat = (int)Math.Clamp(color.B * ratio, 0.001, 255);
+            int red = (int)Math.Clamp(color.R * ratio, 0.001, 255);
+            int green = (int)Math.Clamp(color.G * ratio, 0.001, 255);
+            int blue = (int)Math.Clamp(color.B * ratio, 0.001, 255);
 
-            return Color.FromArgb(color.A, redRat, greenRat, blueRat);
+            return Color.FromArgb(color.A, red, green, blue);
         }
 
         /// <summary>

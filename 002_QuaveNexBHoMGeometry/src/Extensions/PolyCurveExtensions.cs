@@ -42,8 +42,8 @@ public static class PolyCurveExtensions
         var minBox = new MinBox(double.MaxValue, 0, new BoundingBox());
         for (var angle = 0d; angle < 360d; angle++)
         {
-            var rCurve = curve.IRotate(Point.Origin, Vector.ZAxis, angle.DegreesToRadians());
-            var box = rCurve.IBounds();
+            var rotatedCurve = curve.IRotate(Point.Origin, Vector.ZAxis, angle.DegreesToRadians());
+            var box = rotatedCurve.IBounds();
             var area = (box.Max.X - box.Min.X) * (box.Max.Y - box.Min.Y);
 
             if (minBox.Area > area)
@@ -86,9 +86,9 @@ public static class PolyCurveExtensions
         // polygon is offset directly; other shapes go through the general polycurve offset.
         if (curve.Curves.Count == 1 && curve.Curves[0].IIsLinear())
         {
-            var line = curve.Curves[0];
-            var l = BH.Engine.Geometry.Create.Line(line.IStartPoint(), line.IEndPoint());
-            return BH.Engine.Geometry.Create.PolyCurve(new[] { BH.Engine.Geometry.Modify.Offset(l, distance, normal) });
+            var segment = curve.Curves[0];
+            var line = BH.Engine.Geometry.Create.Line(segment.IStartPoint(), segment.IEndPoint());
+            return BH.Engine.Geometry.Create.PolyCurve(new[] { BH.Engine.Geometry.Modify.Offset(line, distance, normal) });
         }
         
         if (curve.Curves.Count == 1 && curve.Curves[0] is Polygon polygon)
@@ -123,14 +123,14 @@ public static class PolyCurveExtensions
 
         // These two lines join the ends of the two offsets into one closed loop; outer, join,
         // reversed inner, join is the order the loop needs.
-        var baseLine = BH.Engine.Geometry.Create.Line(outOffset.EndPoint(), flippedIn.StartPoint());
-        var baseLine1 = BH.Engine.Geometry.Create.Line(flippedIn.EndPoint(), outOffset.StartPoint());
+        var endJoin = BH.Engine.Geometry.Create.Line(outOffset.EndPoint(), flippedIn.StartPoint());
+        var startJoin = BH.Engine.Geometry.Create.Line(flippedIn.EndPoint(), outOffset.StartPoint());
                 
         var result = new PolyCurve();
         result.Curves.AddRange(outOffset.Curves);
-        result.Curves.Add(baseLine);
+        result.Curves.Add(endJoin);
         result.Curves.AddRange(flippedIn!.Curves);
-        result.Curves.Add(baseLine1);
+        result.Curves.Add(startJoin);
         
         return new List<PolyCurve> { result };
     }
