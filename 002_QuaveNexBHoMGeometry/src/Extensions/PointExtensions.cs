@@ -16,7 +16,7 @@ public static class PointExtensions
 
         // Points are flattened to Z = 0 and sorted by X then Y, which is the order the
         // monotone-chain hull needs; ties on X are broken by Y so the chain turns consistently.
-        var array = points
+        var sortedPoints = points
             .Select(p => BH.Engine.Geometry.Create.Point(p.X, p.Y, 0))    // flatten on X-Y plane
             .OrderBy(p => p.X)
             .ThenBy(p => p.Y)
@@ -26,13 +26,13 @@ public static class PointExtensions
 
         // True only for a strict left turn, so collinear points are popped and never kept on the
         // hull, e.g. (0,0),(1,0),(2,0) keeps only the two ends.
-        Func<Point, Point, Point, bool> cross = (a, b, c) =>
+        Func<Point, Point, Point, bool> isLeftTurn = (a, b, c) =>
             (b.X - a.X) * (c.Y - a.Y) > (b.Y - a.Y) * (c.X - a.X);
 
         // Lower hull
-        foreach (var point in array)
+        foreach (var point in sortedPoints)
         {
-            while (hull.Count >= 2 && !cross(hull[^2], hull[^1], point))
+            while (hull.Count >= 2 && !isLeftTurn(hull[^2], hull[^1], point))
             {
                 hull.RemoveAt(hull.Count - 1);
             }
@@ -42,12 +42,12 @@ public static class PointExtensions
 
         // Upper hull
         var lowerHullCount = hull.Count + 1;
-        for (int i = array.Length - 1; i >= 0; i--)
+        for (int i = sortedPoints.Length - 1; i >= 0; i--)
         {
-            var point = array[i];
+            var point = sortedPoints[i];
             // The bound of lower count plus one stops the upper pass from popping points that
             // belong to the finished lower hull.
-            while (hull.Count >= lowerHullCount && !cross(hull[^2], hull[^1], point))
+            while (hull.Count >= lowerHullCount && !isLeftTurn(hull[^2], hull[^1], point))
             {
                 hull.RemoveAt(hull.Count - 1);
             }
@@ -66,7 +66,7 @@ public static class PointExtensions
     /// Builds a pure translation matrix by the point's coordinates: identity rotation with X, Y, Z
     /// in the last column.
     /// </summary>
-    public static TransformMatrix ToTransform(this Point v)
+    public static TransformMatrix ToTransform(this Point point)
     {
         var mat = new double[4, 4];
 
@@ -74,9 +74,9 @@ public static class PointExtensions
         mat[1, 1] = 1;
         mat[2, 2] = 1;
         mat[3, 3] = 1;
-        mat[0, 3] = v.X;
-        mat[1, 3] = v.Y;
-        mat[2, 3] = v.Z;
+        mat[0, 3] = point.X;
+        mat[1, 3] = point.Y;
+        mat[2, 3] = point.Z;
         mat[3, 3] = 1;
 
         return new TransformMatrix
@@ -94,10 +94,10 @@ public static class PointExtensions
 
     public static IEnumerable<Point> OrderAlong(this IEnumerable<Point> points, Line line)
     {
-        return points.OrderBy(x =>
+        return points.OrderBy(point =>
         {
-            var y = BH.Engine.Geometry.Modify.Project(x, line);
-            return BH.Engine.Geometry.Query.ParameterAtPoint(line, y);
+            var projected = BH.Engine.Geometry.Modify.Project(point, line);
+            return BH.Engine.Geometry.Query.ParameterAtPoint(line, projected);
         });
     }
 
@@ -125,7 +125,7 @@ public static class PointExtensions
             var p2 = pointsList[i + 1];
             var p3 = pointsList[i + 2];
 
-            if (!((p2.X - p1.X) * (p3.Y - p1.Y))!.AlmostEquals((p2.Y - p1.Y) * (p3.X - p1.X), 1E-5))
+            if (!((p2.X - p1.X) * (p3.Y - p1.Y)).AlmostEquals((p2.Y - p1.Y) * (p3.X - p1.X), 1E-5))
             {
                 return false;
             }
