@@ -93,14 +93,14 @@ public static class PolygonExtensions
 
     public static int ClosestSegmentIndex(this Polygon polygon, Point point)
     {
-        var exits = polygon.ISubParts().Cast<Line>()
+        var closest = polygon.ISubParts().Cast<Line>()
             .Select((line, index) => new
             {
                 Segment = line,
                 Index = index
             }).MinBy(s => BH.Engine.Geometry.Query.Distance(point, s.Segment));
 
-        return exits.Index;
+        return closest.Index;
     }
 
     public static Vector GetOutwardPerpendicularAtSegment(this Polygon polygon, int segmentIndex)
@@ -138,35 +138,35 @@ public static class PolygonExtensions
         var perpendicular = polygon.GetOutwardPerpendicularAtSegment(index);
 
         var newInPoint = inPoint + perpendicular * amount;
-        var newOutInPoint = outPoint + perpendicular * amount;
+        var newOutPoint = outPoint + perpendicular * amount;
         
-        var beginningOfPoints = points.Take(index).ToList();
+        var newPoints = points.Take(index).ToList();
         // On the last segment the end point is the first vertex, which its moved copy replaces.
         if (index == points.Count - 1)
         {
-            beginningOfPoints.RemoveAt(0);
+            newPoints.RemoveAt(0);
         }
 
         // If the neighbouring edge is in line with this one, the old vertex is kept so that edge
         // still reaches the moved segment with a step instead of tilting.
         if (new List<Point> { prevInPoint, inPoint, outPoint }.AreColinear2D())
         {
-            beginningOfPoints.Add(inPoint);
+            newPoints.Add(inPoint);
         }
         
-        beginningOfPoints.Add(newInPoint);
-        beginningOfPoints.Add(newOutInPoint);
+        newPoints.Add(newInPoint);
+        newPoints.Add(newOutPoint);
 
         if (new List<Point> { inPoint, outPoint, nextOutPoint }.AreColinear2D())
         {
-            beginningOfPoints.Add(outPoint);
+            newPoints.Add(outPoint);
         }
 
         // Vertices after the segment's end are appended; the old start and end points are replaced
         // by their moved copies.
-        beginningOfPoints.AddRange(points.Skip(index + 2));
+        newPoints.AddRange(points.Skip(index + 2));
 
-        var resultPolygon = BH.Engine.Geometry.Create.Polygon(beginningOfPoints.ToList());
+        var resultPolygon = BH.Engine.Geometry.Create.Polygon(newPoints.ToList());
 
         if (resultPolygon == null)
         {

@@ -80,10 +80,10 @@ public static class MeshBuilder
     /// Returns three vertex indices, or an empty list when the polyline is not a triangle or a
     /// corner has no matching vertex.
     /// </summary>
-    private static List<int> FindTriangleVertexIndices(Polyline polylineTriangles, List<Point> vertices)
+    private static List<int> FindTriangleVertexIndices(Polyline triangle, List<Point> vertices)
     {
         List<int> vertexIndices = new List<int>();
-        List<Point> triangleVertices = polylineTriangles.Vertices();
+        List<Point> triangleVertices = triangle.Vertices();
 
         if (triangleVertices.Count != 3)
         {
@@ -94,9 +94,9 @@ public static class MeshBuilder
         // If all three vertices of polyline are in vertices, we add a new face based on these indices
         // When all polylines have processed the mesh should be complete
 
-        foreach (var triangleVertice in triangleVertices)
+        foreach (var triangleVertex in triangleVertices)
         {
-            var vertexIndex = vertices.FindIndex(x => triangleVertice.AlmostEquals(x));
+            var vertexIndex = vertices.FindIndex(x => triangleVertex.AlmostEquals(x));
 
             if (vertexIndex == -1)
             {
@@ -117,7 +117,7 @@ public static class MeshBuilder
         List<Line> baseCrvParts = baseCurve.SubParts();
         // Each outline segment becomes one quad: start and end at the base, then end and start at
         // the extruded height.
-        List<Polyline> baseOutlines = new List<Polyline>();
+        List<Polyline> sideOutlines = new List<Polyline>();
         // Each outline adds to the total area of each exterior extruded surface of the base curve.
         foreach (var baseCrvPart in baseCrvParts)
         {
@@ -129,9 +129,9 @@ public static class MeshBuilder
             var surfaceOutline = BH.Engine.Geometry.Create.Polygon(
                 new List<Point>() { startLine.Start, startLine.End, endLine.End, endLine.Start });
 
-            baseOutlines.Add(surfaceOutline);
+            sideOutlines.Add(surfaceOutline);
         }
 
-        return baseOutlines;
+        return sideOutlines;
     }
 }
