@@ -112,10 +112,10 @@ namespace QuaveNex.BHoM.Geometry.Extensions
                 Vector bisector = (a.Direction().Reverse() + b.Direction()).Unitized();
                 // The center step and the radius step back along the bisector give a point between
                 // corner and center that lies on the arc, used as the arc's middle point.
-                Point center = a.End + (bisector * distanceToCenter) + (bisector.Reverse() * radius);
+                Point arcMid = a.End + (bisector * distanceToCenter) + (bisector.Reverse() * radius);
                 Line aShort = a.Extend(0, -distanceFromCorner);
                 Line bShort = b.Extend(-distanceFromCorner, 0);
-                Arc arc = Create.Arc(aShort.End, center, bShort.Start);
+                Arc arc = Create.Arc(aShort.End, arcMid, bShort.Start);
                 return new PolyCurve { Curves = { aShort, arc, bShort } };
             }
         }

@@ -129,7 +129,7 @@ public static class PolyCurveExtensions
         var result = new PolyCurve();
         result.Curves.AddRange(outOffset.Curves);
         result.Curves.Add(endJoin);
-        result.Curves.AddRange(flippedIn!.Curves);
+        result.Curves.AddRange(flippedIn.Curves);
         result.Curves.Add(startJoin);
         
         return new List<PolyCurve> { result };
