@@ -21,9 +21,7 @@ public class OSMFileReader
 
     var result = source.FirstOrDefault(x => x.Id == osmId);
 
-    OsmSharp.Tags.TagsCollectionBase? outp = result?.Tags;
-
-    return outp?.Select(x => (x.Key, x.Value)).ToList();
+    return result?.Tags?.Select(x => (x.Key, x.Value)).ToList();
   }
 
   /// <summary>

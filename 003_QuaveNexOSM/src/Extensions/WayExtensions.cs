@@ -36,11 +36,9 @@ namespace QuaveNex.OSM.Extensions
                 .ToList();
 
             // Project nodes to meter points
-            var projectedPoints = filteredNodes
+            return filteredNodes
                 .Select(x => x.ToMeterPointProjNet())
                 .ToList();
-
-            return projectedPoints;
         }
 
         /// <summary>

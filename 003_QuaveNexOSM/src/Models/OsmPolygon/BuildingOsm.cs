@@ -57,7 +57,7 @@ namespace QuaveNex.OSM.Models.OsmPolygon
             }
 
             // Type is never set, so it stays null; Key carries the classification.
-            var osm = new BuildingOsm()
+            return new BuildingOsm()
             {
                 Id = way.Id,
                 Boundary = b,
@@ -66,7 +66,6 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 Levels = levels,
                 Color = Colors.Building,
             };
-            return osm;
         }
     }
 }

@@ -60,14 +60,13 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 return null;
             }
 
-            var lup = new LandParcelOsm()
+            return new LandParcelOsm()
             {
                 Id = way.Id,
                 Boundary = b,
                 Type = key,
                 Color = color,
             };
-            return lup;
         }
     }
 }

@@ -29,14 +29,13 @@ namespace QuaveNex.OSM.Models.OsmPolygon
             var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
 
 
-            var osm = new MiscOsm()
+            return new MiscOsm()
             {
                 Id = way.Id,
                 Boundary = b,
                 Key = result,
                 Color = Colors.Misc
             };
-            return osm;
         }
     }
 }

@@ -26,14 +26,13 @@ namespace QuaveNex.OSM.Models.OsmPolygon
             var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
 
             // Type is the matched tag key, not its value.
-            var natOsm = new NaturalClosedOsm()
+            return new NaturalClosedOsm()
             {
                 Id = way.Id,
                 Boundary = b,
                 Type = nat.tagKey,
                 Color = nat.color
             };
-            return natOsm;
         }
     }
 }

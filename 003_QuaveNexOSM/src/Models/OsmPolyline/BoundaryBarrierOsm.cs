@@ -43,9 +43,7 @@ public partial class BoundaryBarrierOsm : IOsmPolyline
       return null;
 
     // Type holds the tag's value, for example "fence" from barrier=fence.
-    var edges = new BoundaryBarrierOsm(BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)), val, way.Id,
+    return new BoundaryBarrierOsm(BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)), val, way.Id,
       Colors.BoundaryBarrier);
-
-    return edges;
   }
 }

@@ -37,14 +37,13 @@ namespace QuaveNex.OSM.Models.OsmPolyline
             }
 
             // The way is kept open as a polyline even when its first and last node coincide.
-            var poly = new NaturalOpenOsm()
+            return new NaturalOpenOsm()
             {
                 Id = way.Id,
                 Centerline = BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)),
                 Type = result,
                 Color = color
             };
-            return poly;
         }
     }
 }

@@ -34,15 +34,13 @@ namespace QuaveNex.OSM.Models.OsmPolyline
             }
 
             // The colour is fixed, so every power subtype draws the same.
-            var osm = new PowerOsm()
+            return new PowerOsm()
             {
                 Id = way.Id,
                 Centerline = BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)),
                 Type = result,
                 Color = Colors.Power,
             };
-
-            return osm;
         }
     }
 }

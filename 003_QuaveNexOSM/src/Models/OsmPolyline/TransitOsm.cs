@@ -60,7 +60,7 @@ namespace QuaveNex.OSM.Models.OsmPolyline
             if (way.Tags.TryGetValue("width", out var widthString) && double.TryParse(widthString, out var widthValue))
             {
 
-                var osm = new TransitOsm()
+                return new TransitOsm()
                 {
                     Id = way.Id,
                     Width = widthValue,
@@ -69,11 +69,10 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                     SubType = subtype,
                     Color = color,
                 };
-                return osm;
             }
             else
             {
-                var osm = new TransitOsm()
+                return new TransitOsm()
                 {
                     Id = way.Id,
                     Centerline = centerline,
@@ -81,7 +80,6 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                     SubType = subtype,
                     Color = color,
                 };
-                return osm;
             }
         }
     }

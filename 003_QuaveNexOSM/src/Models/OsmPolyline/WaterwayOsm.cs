@@ -34,15 +34,13 @@ namespace QuaveNex.OSM.Models.OsmPolyline
             }
 
             // Every waterway uses one colour whatever its subtype.
-            var osm = new WaterwayOsm()
+            return new WaterwayOsm()
             {
                 Id = way.Id,
                 Centerline = BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)),
                 Type = result,
                 Color = Colors.WaterWay,
             };
-
-            return osm;
         }
     }
 }
