@@ -64,27 +64,27 @@ public class OsmModel
     // Each category is built independently, so one closed way can appear in several area lists
     // when its tags match more than one builder.
     var lpOsm = closedWays.Select(x => LandParcelOsm.FromOsmWay(x, nodes) as LandParcelOsm).Where(x => x != null)
-      .Cast<LandParcelOsm>().ToList();
+      .ToList();
     var buildingWaysOsm = closedWays.Select(x => BuildingOsm.FromOsmWay(x, nodes) as BuildingOsm)
-      .Where(x => x != null).Cast<BuildingOsm>().ToList();
+      .Where(x => x != null).ToList();
     var naturalWaysOsm = closedWays.Select(x => NaturalClosedOsm.FromOsmWay(x, nodes) as NaturalClosedOsm)
-      .Where(x => x != null).Cast<NaturalClosedOsm>().ToList();
+      .Where(x => x != null).ToList();
     var miscWaysOsm = closedWays.Select(x => MiscOsm.FromOsmWay(x, nodes) as MiscOsm).Where(x => x != null)
-      .Cast<MiscOsm>().ToList();
+      .ToList();
 
     // Open ways are tried against every line builder; a builder returns null for ways it does not
     // match, and those nulls are filtered out.
     var naturalOpenOsm =
       openWays.Select(x => NaturalOpenOsm.FromOsmWay(x, nodes) as NaturalOpenOsm).Where(x => x != null)
-        .Cast<NaturalOpenOsm>().ToList();
+        .ToList();
     var waterwayOsm = openWays.Select(x => WaterwayOsm.FromOsmWay(x, nodes) as WaterwayOsm).Where(x => x != null)
-      .Cast<WaterwayOsm>().ToList();
+      .ToList();
     var highwaysOsm = openWays.Select(x => TransitOsm.FromOsmWay(x, nodes) as TransitOsm).Where(x => x != null)
-      .Cast<TransitOsm>().ToList();
+      .ToList();
     var boundaryOsm = openWays.Select(x => BoundaryBarrierOsm.FromOsmWay(x, nodes) as BoundaryBarrierOsm)
-      .Where(x => x != null).Cast<BoundaryBarrierOsm>().ToList();
+      .Where(x => x != null).ToList();
     var powerOsm =
-      openWays.Select(x => PowerOsm.FromOsmWay(x, nodes) as PowerOsm).Where(x => x != null).Cast<PowerOsm>()
+      openWays.Select(x => PowerOsm.FromOsmWay(x, nodes) as PowerOsm).Where(x => x != null)
         .ToList();
 
 
