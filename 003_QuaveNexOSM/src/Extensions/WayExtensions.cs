@@ -24,14 +24,14 @@ namespace QuaveNex.OSM.Extensions
         public static List<Point> ToBHoMPoints(this Way way, List<Node> nodes)
         {
             // Pre-filter and group nodes by their IDs
-            var wayIds = way.Nodes.ToList();
+            var nodeIds = way.Nodes.ToList();
             // Nodes with a null id map to 0 and are only kept if the way references id 0.
             var filteredNodeLookup = nodes
-                .Where(node => wayIds.Contains(node.Id ?? 0))
+                .Where(node => nodeIds.Contains(node.Id ?? 0))
                 .ToLookup(node => node.Id);
 
             // Retrieve filtered nodes in the order of the way
-            var filteredNodes = wayIds
+            var filteredNodes = nodeIds
                 .SelectMany(x => filteredNodeLookup[x])
                 .ToList();
 
@@ -58,9 +58,9 @@ namespace QuaveNex.OSM.Extensions
             ProjNet.CoordinateSystems.Transformations.ICoordinateTransformation coordinateTransformation = new ProjNet.CoordinateSystems.Transformations.CoordinateTransformationFactory().CreateFromCoordinateSystems(geoCS, projCS);
 
             // ProjNet expects longitude first, so x is longitude and y is latitude.
-            var latLon = new double[] { node.Longitude.Value, node.Latitude.Value };
+            var lonLat = new double[] { node.Longitude.Value, node.Latitude.Value };
 
-            var projectedCoordinate = coordinateTransformation.MathTransform.Transform(latLon);
+            var projectedCoordinate = coordinateTransformation.MathTransform.Transform(lonLat);
 
             return BH.Engine.Geometry.Create.Point(projectedCoordinate[0], projectedCoordinate[1], 0);
         }
@@ -88,10 +88,8 @@ namespace QuaveNex.OSM.Extensions
             {
                 return null;
             }
-            double latitude = node.Latitude.Value;
-            double longitude = node.Longitude.Value;
-            double cutValueDegreeMeter = 111320;
-            double meterY = cutValueDegreeMeter * node.Latitude.Value;
+            double metersPerDegree = 111320;
+            double meterY = metersPerDegree * node.Latitude.Value;
 
             // Math.Cos takes radians, but the latitude here is in degrees.
             double oneDegreLongitudinalInMeter = 40075000 * Math.Cos(node.Latitude.Value) / 360;

@@ -63,7 +63,7 @@ public class OsmModel
 
     // Each category is built independently, so one closed way can appear in several area lists
     // when its tags match more than one builder.
-    var lpOsm = closedWays.Select(x => LandParcelOsm.FromOsmWay(x, nodes) as LandParcelOsm).Where(x => x != null)
+    var landParcelOsm = closedWays.Select(x => LandParcelOsm.FromOsmWay(x, nodes) as LandParcelOsm).Where(x => x != null)
       .ToList();
     var buildingWaysOsm = closedWays.Select(x => BuildingOsm.FromOsmWay(x, nodes) as BuildingOsm)
       .Where(x => x != null).ToList();
@@ -88,7 +88,7 @@ public class OsmModel
         .ToList();
 
 
-    return new OsmModel(highwaysOsm, lpOsm, buildingWaysOsm, naturalWaysOsm, miscWaysOsm, naturalOpenOsm, waterwayOsm,
+    return new OsmModel(highwaysOsm, landParcelOsm, buildingWaysOsm, naturalWaysOsm, miscWaysOsm, naturalOpenOsm, waterwayOsm,
       boundaryOsm, powerOsm);
   }
 }

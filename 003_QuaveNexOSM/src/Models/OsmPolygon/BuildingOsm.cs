@@ -40,7 +40,7 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 }
             }
 
-            var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
+            var boundary = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
 
             // Height and levels stay null when absent or not parseable. A value with units, such
             // as "12 m", fails double.TryParse and is dropped.
@@ -60,7 +60,7 @@ namespace QuaveNex.OSM.Models.OsmPolygon
             return new BuildingOsm()
             {
                 Id = way.Id,
-                Boundary = b,
+                Boundary = boundary,
                 Key = result,
                 Height = height,
                 Levels = levels,

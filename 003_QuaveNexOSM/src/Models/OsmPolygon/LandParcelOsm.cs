@@ -54,8 +54,8 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 key = way.Tags["amenity"];
             }
 
-            var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
-            if (b == null)
+            var boundary = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
+            if (boundary == null)
             {
                 return null;
             }
@@ -63,7 +63,7 @@ namespace QuaveNex.OSM.Models.OsmPolygon
             return new LandParcelOsm()
             {
                 Id = way.Id,
-                Boundary = b,
+                Boundary = boundary,
                 Type = key,
                 Color = color,
             };

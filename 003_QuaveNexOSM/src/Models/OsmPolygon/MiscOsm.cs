@@ -26,13 +26,13 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 return null;
             }
 
-            var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
+            var boundary = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
 
 
             return new MiscOsm()
             {
                 Id = way.Id,
-                Boundary = b,
+                Boundary = boundary,
                 Key = result,
                 Color = Colors.Misc
             };

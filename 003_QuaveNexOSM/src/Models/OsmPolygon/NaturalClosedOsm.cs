@@ -23,13 +23,13 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 return null;
             }
 
-            var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
+            var boundary = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
 
             // Type is the matched tag key, not its value.
             return new NaturalClosedOsm()
             {
                 Id = way.Id,
-                Boundary = b,
+                Boundary = boundary,
                 Type = nat.tagKey,
                 Color = nat.color
             };

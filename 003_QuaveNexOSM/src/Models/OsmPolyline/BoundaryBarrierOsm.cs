@@ -30,20 +30,19 @@ public partial class BoundaryBarrierOsm : IOsmPolyline
       return null;
     }
 
-    List<string> keyValues = Keys.BoundaryBarrier;
-    string? val = string.Empty;
-    // Stops at the first key present; a missing key sets val to null, which the check below
+    string? value = string.Empty;
+    // Stops at the first key present; a missing key sets value to null, which the check below
     // rejects.
-    foreach (string key in keyValues)
+    foreach (string key in Keys.BoundaryBarrier)
     {
-      if (way.Tags.TryGetValue(key, out val)) break;
+      if (way.Tags.TryGetValue(key, out value)) break;
     }
 
-    if (val is null || val == string.Empty)
+    if (value is null || value == string.Empty)
       return null;
 
     // Type holds the tag's value, for example "fence" from barrier=fence.
-    return new BoundaryBarrierOsm(BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)), val, way.Id,
+    return new BoundaryBarrierOsm(BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)), value, way.Id,
       Colors.BoundaryBarrier);
   }
 }

@@ -24,11 +24,9 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                 return null;
             }
 
-            string key = "power";
-
             string result;
 
-            if (!way.Tags.TryGetValue(key, out result))
+            if (!way.Tags.TryGetValue("power", out result))
             {
                 return null;
             }

@@ -24,11 +24,9 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                 return null;
             }
 
-            string key = "waterway";
-
             string result;
 
-            if (!way.Tags.TryGetValue(key, out result))
+            if (!way.Tags.TryGetValue("waterway", out result))
             {
                 return null;
             }
