@@ -7,7 +7,7 @@ using OsmSharp;
 
 namespace QuaveNex.OSM.Models.OsmPolyline;
 
-public partial class BoundaryBarrierOsm : IOsmPolyline
+public class BoundaryBarrierOsm : IOsmPolyline
 {
   public Polyline Centerline { get; init; }
   public string Type { get; init; }
