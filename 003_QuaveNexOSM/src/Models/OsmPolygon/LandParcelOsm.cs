@@ -54,20 +54,19 @@ namespace QuaveNex.OSM.Models.OsmPolygon
                 key = way.Tags["amenity"];
             }
 
-            var b = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
-            if (b == null)
+            var boundary = BH.Engine.Geometry.Create.Polygon(way.ToBHoMPoints(allNodes));
+            if (boundary == null)
             {
                 return null;
             }
 
-            var lup = new LandParcelOsm()
+            return new LandParcelOsm()
             {
                 Id = way.Id,
-                Boundary = b,
+                Boundary = boundary,
                 Type = key,
                 Color = color,
             };
-            return lup;
         }
     }
 }

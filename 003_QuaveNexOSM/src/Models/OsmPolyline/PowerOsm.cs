@@ -24,25 +24,21 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                 return null;
             }
 
-            string key = "power";
-
             string result;
 
-            if (!way.Tags.TryGetValue(key, out result))
+            if (!way.Tags.TryGetValue("power", out result))
             {
                 return null;
             }
 
             // The colour is fixed, so every power subtype draws the same.
-            var osm = new PowerOsm()
+            return new PowerOsm()
             {
                 Id = way.Id,
                 Centerline = BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)),
                 Type = result,
                 Color = Colors.Power,
             };
-
-            return osm;
         }
     }
 }

@@ -24,25 +24,21 @@ namespace QuaveNex.OSM.Models.OsmPolyline
                 return null;
             }
 
-            string key = "waterway";
-
             string result;
 
-            if (!way.Tags.TryGetValue(key, out result))
+            if (!way.Tags.TryGetValue("waterway", out result))
             {
                 return null;
             }
 
             // Every waterway uses one colour whatever its subtype.
-            var osm = new WaterwayOsm()
+            return new WaterwayOsm()
             {
                 Id = way.Id,
                 Centerline = BH.Engine.Geometry.Create.Polyline(way.ToBHoMPoints(allNodes)),
                 Type = result,
                 Color = Colors.WaterWay,
             };
-
-            return osm;
         }
     }
 }
