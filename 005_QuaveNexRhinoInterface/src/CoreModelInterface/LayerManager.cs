@@ -93,12 +93,12 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
                 var layerIndex = doc.Layers.FindByFullPath(layer, -1);
                 if (layerIndex != -1)
                 {
-                    var roadLayer = doc.Layers[layerIndex];
-                    var children = roadLayer.GetChildren(true);
+                    var namedLayer = doc.Layers[layerIndex];
+                    var children = namedLayer.GetChildren(true);
                     LayerHelpers.ToggleLockLayer(doc, layer, false);
 
-                    unlockedLayers.Add(roadLayer);
-                    roadLayer.IsLocked = false;
+                    unlockedLayers.Add(namedLayer);
+                    namedLayer.IsLocked = false;
                     if (children != null)
                     {
                         foreach (var child in children)

@@ -192,25 +192,25 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                 if (OsmId != null && OsmId != "")
                 {
-                    var eid = Int64.TryParse(OsmId, out var id);
+                    var parsed = Int64.TryParse(OsmId, out var id);
 
-                    if (eid == false)
+                    if (parsed == false)
                     {
                         return;
                     }
 
                     // Tags are sent only for ids found in the known file index, because they are
                     // read from the source file the id came from.
-                    var sourceFile = OSMConstants.OsmIdsByFile.TryGetValue(id, out var path);
+                    var knownId = OSMConstants.OsmIdsByFile.TryGetValue(id, out var path);
 
-                    if (sourceFile == true)
+                    if (knownId == true)
                     {
                         WebSocketComms.BroadcastMessage(new OsmTagsMessage(OSM.OSMFileReader.FindObjectTags(path, id)));
                     }
                 }
             }
 
-            var MaterialsList = args.RhinoObjects.Where(obj => 
+            var urbanModelObjects = args.RhinoObjects.Where(obj => 
             {
                 return doc.Layers[obj.Attributes.LayerIndex].FullPath.Contains("PELSATIX Urban Model");
             }).ToList();
@@ -273,9 +273,9 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             // Drops anything that is also queued as a replacement, so the same object is not also
             // handled as an addition or removal. Matching is by object reference, because these
             // lists hold RhinoObject instances, not ids.
-            _objectsForAddition = _objectsForAddition.Where(id => { return !RhinoEventHandler._objectsForReplace.Contains(id); }).ToList();
+            _objectsForAddition = _objectsForAddition.Where(obj => { return !RhinoEventHandler._objectsForReplace.Contains(obj); }).ToList();
 
-            _objectsForRemoval = _objectsForRemoval.Where(id => { return !RhinoEventHandler._objectsForReplace.Contains(id); }).ToList();
+            _objectsForRemoval = _objectsForRemoval.Where(obj => { return !RhinoEventHandler._objectsForReplace.Contains(obj); }).ToList();
 
             // Replacements take priority. If any replacement is queued, the additions and removals
             // from the same pass are never run, and they are thrown away by the reset below.
@@ -600,7 +600,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                             //Convert into core-model creation data
                             var rhinoBuildingData = RhinoBuildingData.FromExisting(removedObjectData.ValidObjects)
-                                .Select(x => x.ToCoreModelData()).Where(x => x != null).Cast<BuildingData>().ToList();
+                                .Select(x => x.ToCoreModelData()).Where(x => x != null).ToList();
 
                             //Remove buildings from core model as well as removing the buildings from the envelopes
                             ModelBuilderPipelines.DeleteBuildingPipeline(doc, rhinoBuildingData, HTMLViewModel.AppMode, true);
@@ -675,7 +675,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                     var metricsMessageBuildings = SelectedObjectMetricsMessage.FromBuildings(CoreModelSingelton.Instance.Buildings.Where(bldg => { return selectedIDs.Contains(bldg.EnvelopeId); }).ToList());
 
-                    var metricsMessageDividers = SelectedObjectMetricsMessage.FromDividers(CoreModelSingelton.Instance.Dividers.Where(bldg => { return selectedIDs.Contains(bldg.Id); }).ToList());
+                    var metricsMessageDividers = SelectedObjectMetricsMessage.FromDividers(CoreModelSingelton.Instance.Dividers.Where(divider => { return selectedIDs.Contains(divider.Id); }).ToList());
 
                     List<SelectedObjectMetricsMessage> messageList = new List<SelectedObjectMetricsMessage>();
 
