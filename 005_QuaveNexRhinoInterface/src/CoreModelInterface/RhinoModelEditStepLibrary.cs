@@ -41,8 +41,7 @@ internal class RhinoModelEditStepLibrary
                 continue;
             }
 
-            var dd = new DividerData(dividerLine.ToBHoMPolyline(), divider.Id);
-            dividerData.Add(dd);
+            dividerData.Add(new DividerData(dividerLine.ToBHoMPolyline(), divider.Id));
         }
 
         return dividerData;
@@ -118,14 +117,14 @@ internal class RhinoModelEditStepLibrary
         // drawing remain.
         CoreModelSingelton.Instance.ResetStudyAreas();
         var studyData = new List<StudyData>();
-        var studyAreaLayers = doc.Layers.FindByFullPath(LayerConstants.StudyAreaLayer, true);
+        var studyAreaLayerIndex = doc.Layers.FindByFullPath(LayerConstants.StudyAreaLayer, true);
 
-        if (studyAreaLayers == -1)
+        if (studyAreaLayerIndex == -1)
         {
             return studyData;
         }
 
-        var studyAreaChildIndices = (doc.Layers[studyAreaLayers].GetChildren() ?? new Layer[0]).Select(lay => lay.Index).ToList();
+        var studyAreaChildIndices = (doc.Layers[studyAreaLayerIndex].GetChildren() ?? new Layer[0]).Select(lay => lay.Index).ToList();
 
         foreach (var index in studyAreaChildIndices)
         {
@@ -137,9 +136,9 @@ internal class RhinoModelEditStepLibrary
                 continue;
             }
 
-            ((Curve)studyAreaInRhino.Geometry).TryGetPolyline(out var sp);
+            ((Curve)studyAreaInRhino.Geometry).TryGetPolyline(out var studyPolyline);
             // The study area takes its name from its child layer's name.
-            studyData.Add(new StudyData(sp.ToBHoMPolyline(), studyAreaInRhino.Id, doc.Layers[index].Name));
+            studyData.Add(new StudyData(studyPolyline.ToBHoMPolyline(), studyAreaInRhino.Id, doc.Layers[index].Name));
         }
 
         return studyData;
@@ -299,7 +298,7 @@ internal class RhinoModelEditStepLibrary
         var roadOutlineLayerIndex = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, "AIQ Urban Model::Roads::Outline", LayerConstants.RoadColour);
         var roadOutlineObjAttributes = new ObjectAttributes() { LayerIndex = roadOutlineLayerIndex };
 
-        var outlines = CoreModelSingelton.Instance.ROWs.Select(row => row.ToRhino()).ToList().Select(brep => brep).ToList();
+        var outlines = CoreModelSingelton.Instance.ROWs.Select(row => row.ToRhino()).ToList();
         outlines.ForEach(brep => doc.Objects.AddBrep(brep, roadOutlineObjAttributes));
 
         foreach (var road in CoreModelSingelton.Instance.Roads)
@@ -421,9 +420,9 @@ internal class RhinoModelEditStepLibrary
             landuses.Add(useData);
         }
 
-        // Step 2: Get all use mappings
+        // Get all use mappings
         useAtPoints = new List<(BH.oM.Geometry.Point, LanduseData)>();
-        var zone1Data = landuses.Find(u => u.Name == AppLanduses.Undefined.Name);
+        var undefinedUseData = landuses.Find(u => u.Name == AppLanduses.Undefined.Name);
         foreach (var parcelObj in parcelObjs)
         {
             // Each parcel contributes one point, its area centroid, tagged with its land use. A brep
@@ -437,7 +436,7 @@ internal class RhinoModelEditStepLibrary
             var layerName = doc.Layers[parcelObj.Attributes.LayerIndex].Name;
             // A parcel on a layer whose name matches no land use is given the Undefined use, which
             // can itself be null if no such use exists.
-            var useMeta = landuses.Find(u => layerName.Equals(u.Name)) ?? zone1Data;
+            var useMeta = landuses.Find(u => layerName.Equals(u.Name)) ?? undefinedUseData;
             useAtPoints.Add((centroid.ToBHoM(), useMeta));
         }
 
