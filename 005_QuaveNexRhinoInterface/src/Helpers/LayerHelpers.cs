@@ -14,11 +14,10 @@ namespace QuaveNex.RhinoInterface.Helpers
         public static int CreateOrGetLayerIndex(RhinoDoc doc, string layerName, Color? layerColor = null)
         {
             var col = layerColor ?? System.Drawing.Color.Black;
-            var path = layerName;
-            var layerIndex = doc.Layers.FindByFullPath(path, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
             if (layerIndex == -1)
             {
-                layerIndex = doc.Layers.AddPath(path, col);
+                layerIndex = doc.Layers.AddPath(layerName, col);
             }
             return layerIndex;
         }
@@ -29,8 +28,7 @@ namespace QuaveNex.RhinoInterface.Helpers
         /// </summary>
         public static void ToggleLockLayer(RhinoDoc doc, string layerName, bool lockLayer)
         {
-            var path = layerName;
-            var layerIndex = doc.Layers.FindByFullPath(path, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
 
             if (layerIndex != -1)
             {
@@ -90,8 +88,8 @@ namespace QuaveNex.RhinoInterface.Helpers
         /// </summary>
         internal static string GenerateRoadCLLayer(double width)
         {
-            var className = "AIQ Urban Model::Roads::CL::";
-            return className + width;
+            var roadLayerGeneralPath = "AIQ Urban Model::Roads::CL::";
+            return roadLayerGeneralPath + width;
         }
 
         /// <summary>
