@@ -46,7 +46,7 @@ namespace QuaveNex.RhinoInterface.Models
         public static IEnumerable<RhinoBuildingData> FromExisting(IEnumerable<RhinoObject> objs)
         {
             // Objects that are not meshes, or that have no matching core building, are dropped.
-            return objs.Select(obj => FromExisting(obj)).Where(x => x != null).Cast<RhinoBuildingData>();
+            return objs.Select(obj => FromExisting(obj)).Where(x => x != null);
         }
 
         /// <summary>
@@ -94,17 +94,17 @@ namespace QuaveNex.RhinoInterface.Models
 
         private static RhinoBuildingData FromEnvelopeRhinoObject(RhinoObject obj, int floorCount, double floorHeight)
         {
-            Mesh iGeom;
+            Mesh envelopeMesh;
             switch (obj.Geometry)
             {
                 case Mesh mesh:
-                    iGeom = mesh.DuplicateMesh();
+                    envelopeMesh = mesh.DuplicateMesh();
                     break;
                 case Brep brep:
-                    iGeom = GeometryHelpers.ConvertToMesh(brep);
+                    envelopeMesh = GeometryHelpers.ConvertToMesh(brep);
                     break;
                 case Extrusion extrusion:
-                    iGeom = GeometryHelpers.ConvertToMesh(extrusion);
+                    envelopeMesh = GeometryHelpers.ConvertToMesh(extrusion);
                     break;
                 default:
                     return null;
@@ -112,8 +112,8 @@ namespace QuaveNex.RhinoInterface.Models
 
             // The mesh is scaled to the full height, for example 6 floors at 3 give 18. For mesh
             // input a copy is rescaled, so the document's own mesh stays as it was.
-            GeometryHelpers.RescaleMesh(iGeom, floorCount *floorHeight);
-            return new RhinoBuildingData(iGeom,floorHeight, obj.Id);
+            GeometryHelpers.RescaleMesh(envelopeMesh, floorCount *floorHeight);
+            return new RhinoBuildingData(envelopeMesh,floorHeight, obj.Id);
         }
 
         private static RhinoBuildingData FromFootprintRhinoObject(RhinoObject obj, int floorCount, double floorHeight)
@@ -122,7 +122,7 @@ namespace QuaveNex.RhinoInterface.Models
                 return null;
 
             // The footprint is extruded to floorCount times floorHeight, with the ends capped.
-            var ext = Extrusion.Create(obj.Geometry as Curve, Plane.WorldXY, floorCount * floorHeight, true);
+            var ext = Extrusion.Create(curve, Plane.WorldXY, floorCount * floorHeight, true);
             var envelopeMesh = GeometryHelpers.ConvertToMesh(ext);
 
             // The id is Guid.Empty because the generated mesh is not yet a document object.

@@ -32,7 +32,7 @@ namespace QuaveNex.RhinoInterface.Models
 
         public static IEnumerable<RhinoDividerData> FromExisting(IEnumerable<RhinoObject> objs)
         {
-            return objs.Select(obj => FromExisting(obj)).Where(x => x != null).Cast<RhinoDividerData>();
+            return objs.Select(obj => FromExisting(obj)).Where(x => x != null);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace QuaveNex.RhinoInterface.Models
 
         public static IEnumerable<RhinoDividerData> Create(IEnumerable<RhinoObject> objs)
         {
-            return objs.Select(obj => Create(obj)).Where(x => x != null).Cast<RhinoDividerData>();
+            return objs.Select(obj => Create(obj)).Where(x => x != null);
         }
 
         public static RhinoDividerData Create(RhinoObject obj)

@@ -49,7 +49,7 @@ namespace QuaveNex.RhinoInterface.Models
 
         public static IEnumerable<RhinoRoadData> FromExisting(IEnumerable<RhinoObject> objs)
         {
-            return objs.Select(x => FromExisting(x)).Where(x => x != null).Cast<RhinoRoadData>();
+            return objs.Select(x => FromExisting(x)).Where(x => x != null);
         }
 
         public static RhinoRoadData FromExisting(RhinoObject obj)

@@ -57,12 +57,12 @@ namespace QuaveNex.RhinoInterface.Models
 
             foreach (var obj in rhinoObjects)
             {
-                var sa = CoreModelSingelton.Instance.Studies.Find(s => s.Id == obj.Id);
+                var existingStudy = CoreModelSingelton.Instance.Studies.Find(s => s.Id == obj.Id);
 
                 RhinoStudyData studyData = null;
-                if (sa != null && ValidateInput(obj))
+                if (existingStudy != null && ValidateInput(obj))
                 {
-                    studyData = RhinoStudyData.Create(obj, sa.Name);
+                    studyData = RhinoStudyData.Create(obj, existingStudy.Name);
                 }
 
                 if (studyData != null)

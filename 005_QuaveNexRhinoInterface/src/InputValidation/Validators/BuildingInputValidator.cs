@@ -45,9 +45,9 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
                     if (nonCurves > 0)
                         invalidInputMessage += $"\nSkipped {nonCurves} objects that are not curves";
 
-                    var removed = curves.RemoveAll(crv => crv.Item2.Degree > 2);
-                    if (removed > 0)
-                        invalidInputMessage += $"\nSkipped {removed} objects that are NURBs splines";
+                    var splines = curves.RemoveAll(crv => crv.Item2.Degree > 2);
+                    if (splines > 0)
+                        invalidInputMessage += $"\nSkipped {splines} objects that are NURBs splines";
 
                     var notClosed = curves.RemoveAll(crv => !crv.Item2.IsClosed);
                     if (notClosed > 0)
@@ -59,7 +59,7 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
 
                     rhinoObjs = curves.Select(x => x.o).ToList();
 
-                    invalidInputCount = nonCurves + removed + notClosed + selfIntersecting;
+                    invalidInputCount = nonCurves + splines + notClosed + selfIntersecting;
 
                     break;
 
