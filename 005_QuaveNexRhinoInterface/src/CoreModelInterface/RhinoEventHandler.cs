@@ -337,9 +337,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
             RhinoApp.InvokeOnUiThread(new Action(() =>
             {
-                var msg = SelectedObjectMetricsMessage.FromEmpty();
-
-                msg.BroadcastMessage();
+                SelectedObjectMetricsMessage.FromEmpty().BroadcastMessage();
             }));
         }
 
@@ -351,9 +349,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
         {
             RhinoApp.InvokeOnUiThread(new Action(() =>
             {
-                var msg = SelectedObjectMetricsMessage.FromEmpty();
-
-                msg.BroadcastMessage();
+                SelectedObjectMetricsMessage.FromEmpty().BroadcastMessage();
             }));
         }
 
