@@ -44,7 +44,7 @@ namespace QuaveNex.Tests
         // As HttpServerComms joins them: read the message, lock document events, handle it.
         protected static IMessageToUI Send(string json)
         {
-            var message = MessageConverter.ConvertMessageToJson(json);
+            var message = MessageConverter.ConvertJsonToMessage(json);
             RhinoEventHandler.EventLock = true;
             var reply = message.HandleMessage();
             RhinoEventHandler.EventLock = false;

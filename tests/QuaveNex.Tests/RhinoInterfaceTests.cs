@@ -337,7 +337,7 @@ namespace QuaveNex.Tests
         [InlineData("{\"messageType\":2}")]
         public void MessageTypeIsReadByNameOrNumberInAnyCase(string json)
         {
-            var message = MessageConverter.ConvertMessageToJson(json);
+            var message = MessageConverter.ConvertJsonToMessage(json);
 
             Assert.IsType<BuildingMessage>(message);
             Assert.Equal(TypeOfMessage.Building, message.MessageType);
@@ -349,7 +349,7 @@ namespace QuaveNex.Tests
         [InlineData("not json", "not json")]
         public void ATypeWithNoClassOrABodyThatIsNoMessageIsRejectedByName(string json, string named)
         {
-            Assert.Contains(named, Assert.ThrowsAny<Exception>(() => MessageConverter.ConvertMessageToJson(json)).Message);
+            Assert.Contains(named, Assert.ThrowsAny<Exception>(() => MessageConverter.ConvertJsonToMessage(json)).Message);
         }
 
         [Theory]

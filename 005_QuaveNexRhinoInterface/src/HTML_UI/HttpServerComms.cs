@@ -85,7 +85,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI
                         using (var reader = new System.IO.StreamReader(request.InputStream, request.ContentEncoding))
                         {
                             string receivedText = await reader.ReadToEndAsync();
-                            var messageObj = MessageConverter.ConvertMessageToJson(receivedText);
+                            var messageObj = MessageConverter.ConvertJsonToMessage(receivedText);
 
                             RhinoEventHandler.UseStatsMessage.Increment(messageObj.MessageType.ToString());
                             RhinoEventHandler.EventLock = true;

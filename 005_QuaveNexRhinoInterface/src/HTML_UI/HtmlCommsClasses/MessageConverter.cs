@@ -28,7 +28,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.HtmlCommsClasses
             [TypeOfMessage.Redo] = typeof(RedoMessage),
         };
 
-        public static IMessageFromUI<IMessageToUI> ConvertMessageToJson(string json)
+        public static IMessageFromUI<IMessageToUI> ConvertJsonToMessage(string json)
         {
             JObject body;
             try { body = JObject.Parse(json); }

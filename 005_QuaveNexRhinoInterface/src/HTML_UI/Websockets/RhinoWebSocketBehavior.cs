@@ -32,7 +32,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.Websockets
 
                 var receivedMessage = e.Data;
 
-                var messageObj = MessageConverter.ConvertMessageToJson(receivedMessage);
+                var messageObj = MessageConverter.ConvertJsonToMessage(receivedMessage);
 
                 // Handled on the UI thread, as the HTTP server does, since handlers use the document and dialogs.
                 var tcs = new TaskCompletionSource<IMessageToUI>();
