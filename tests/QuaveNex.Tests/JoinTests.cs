@@ -63,7 +63,7 @@ namespace QuaveNex.Tests
             Assert.Empty(OnPath("PELSATIX Map Import::Closed Ways::Landuse::grass")); // a parcel with no area adds nothing
             var building = Assert.Single(OnPath("PELSATIX Map Import::Closed Ways::Buildings"));
             Assert.Equal(12, building.Geometry.GetBoundingBox(true).Max.Z, 6);
-            Assert.Equal(path, OSMConstants.OsmIdsByFile[15]);
+            Assert.Equal(path, OSMConstants.FilesByOsmId[15]);
 
             Assert.True(HostHooks.Select(building, true));
             Assert.Equal("{\"Item1\":\"building\",\"Item2\":\"yes\"} {\"Item1\":\"height\",\"Item2\":\"12\"}",

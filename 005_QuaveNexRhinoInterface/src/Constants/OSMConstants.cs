@@ -12,7 +12,7 @@ namespace QuaveNex.RhinoInterface.Constants
         /// A single shared, unsynchronised dictionary keyed by OSM id that lives as long as the
         /// plugin.
         /// </summary>
-        public static Dictionary<long, string> OsmIdsByFile = new Dictionary<long, string>();
+        public static Dictionary<long, string> FilesByOsmId = new Dictionary<long, string>();
         /// <summary>
         /// Same folder as the plugin assembly, resolved once at first use.
         /// </summary>

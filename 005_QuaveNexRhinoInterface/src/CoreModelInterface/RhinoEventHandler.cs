@@ -201,7 +201,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                     // Tags are sent only for ids found in the known file index, because they are
                     // read from the source file the id came from.
-                    var sourceFile = OSMConstants.OsmIdsByFile.TryGetValue(id, out var path);
+                    var sourceFile = OSMConstants.FilesByOsmId.TryGetValue(id, out var path);
 
                     if (sourceFile == true)
                     {

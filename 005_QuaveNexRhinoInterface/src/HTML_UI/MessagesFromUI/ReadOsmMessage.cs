@@ -41,7 +41,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
             model.BoundaryBarrier.ForEach(x => new BoundaryBarrierRhOsm(x, doc).AddToDocument());
             model.Power.ForEach(x => new PowerRhOsm(x, doc).AddToDocument());
             model.Waterways.ForEach(x => new WaterwayRhOsm(x, doc).AddToDocument());
-            model.GetModelObjects().ForEach(x => OSMConstants.OsmIdsByFile[x.Id.Value] = FilePath);
+            model.GetModelObjects().ForEach(x => OSMConstants.FilesByOsmId[x.Id.Value] = FilePath);
             doc.Views.Redraw();
             return new();
         }
