@@ -60,13 +60,13 @@ namespace QuaveNex.RhinoInterface.HTML_UI
 
 
             
-            form.Closed += ToggleWindowOpenVariable;
+            form.Closed += OnWindowClosed;
             form.Show();
             WindowIsOpen = true;
             return form;
         }
 
-        private static void ToggleWindowOpenVariable(object sender,EventArgs e)
+        private static void OnWindowClosed(object sender,EventArgs e)
         {
             VueUI.WindowIsOpen = false;
             RhinoEventHandler.UnsubscribeModelEvents();
