@@ -33,8 +33,8 @@ public class LanduseListEditMessage : IMessageFromUI<ModelStateMessage>
     {
         // ColorTranslator.FromHtml accepts hex codes such as "#FF8800" and named colours, and
         // throws on text it cannot parse.
-        LanduseData connverted = new LanduseData(Name, ColorTranslator.FromHtml(Color), Id);
-        LanduseActions.Run(new List<LanduseData>() { connverted }, EditType);
+        LanduseData converted = new LanduseData(Name, ColorTranslator.FromHtml(Color), Id);
+        LanduseActions.Run(new List<LanduseData>() { converted }, EditType);
         // The model is redrawn in the current mode, because changing the list can change how
         // parcels are shown.
         ModelBuilderPipelines.RhinoOutputPipeline(RhinoDoc.ActiveDoc, RhinoEventHandler.HTMLViewModel.AppMode, true);
