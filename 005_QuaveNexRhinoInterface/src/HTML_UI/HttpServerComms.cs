@@ -96,8 +96,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI
                             {
                                 try
                                 {
-                                    var result = messageObj.HandleMessage();
-                                    tcs.SetResult(result);
+                                    tcs.SetResult(messageObj.HandleMessage());
                                 }
                                 catch (Exception ex)
                                 {

@@ -30,9 +30,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.Websockets
                 }
                 _isProcessing = true;
 
-                var receivedMessage = e.Data;
-
-                var messageObj = MessageConverter.ConvertJsonToMessage(receivedMessage);
+                var messageObj = MessageConverter.ConvertJsonToMessage(e.Data);
 
                 // Handled on the UI thread, as the HTTP server does, since handlers use the document and dialogs.
                 var tcs = new TaskCompletionSource<IMessageToUI>();
