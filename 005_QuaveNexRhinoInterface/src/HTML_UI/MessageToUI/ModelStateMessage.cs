@@ -27,7 +27,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
         {
             // Reads the singleton's current studies and land uses at construction, so the message
             // is a snapshot of the model when it was created.
-            StudyAreaDataForUI = QuaveNex.Core.Models.CoreModelSingelton.Instance.Studies.Select(x => ConvertToStudyForUI(x)).ToList();
+            StudyAreaDataForUI = CoreModelSingelton.Instance.Studies.Select(x => ConvertToStudyForUI(x)).ToList();
             Landuses = CoreModelSingelton.Instance.Landuses;
         }
 

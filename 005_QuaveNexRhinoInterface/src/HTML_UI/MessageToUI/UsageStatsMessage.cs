@@ -27,7 +27,7 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessageToUI
             ToolUseData data = ToolUseStats.Find(x => x.ToolName == messageType);
             if (data == null)
             {
-                data = new(messageType.ToString(), 1);
+                data = new(messageType, 1);
                 ToolUseStats.Add(data);
             }
             else

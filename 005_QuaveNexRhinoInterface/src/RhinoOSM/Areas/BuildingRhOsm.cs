@@ -10,7 +10,7 @@ namespace QuaveNex.RhinoInterface.RhinoOSM.Areas
     {
         private readonly double _defaultStoreyHeight;
         private readonly int _defaultLevels;
-        public System.Guid RhinoId { get; private set; } = Guid.Empty;
+        public Guid RhinoId { get; private set; } = Guid.Empty;
 
         /// <summary>
         /// By default a building is 3.5 m per storey and 4 storeys, giving 14 m before the random

@@ -7,7 +7,7 @@ namespace QuaveNex.RhinoInterface.RhinoOSM.Areas
 {
     internal class MiscRhOsm : RhinoOsm
     {
-        public System.Guid RhinoId { get; private set; } = Guid.Empty;
+        public Guid RhinoId { get; private set; } = Guid.Empty;
 
         public MiscRhOsm(MiscOsm osmInput, RhinoDoc doc) : base(doc)
         {
