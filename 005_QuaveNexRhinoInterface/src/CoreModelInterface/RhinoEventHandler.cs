@@ -201,7 +201,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
                     // Tags are sent only for ids found in the known file index, because they are
                     // read from the source file the id came from.
-                    var knownId = OSMConstants.OsmIdsByFile.TryGetValue(id, out var path);
+                    var knownId = OSMConstants.FilesByOsmId.TryGetValue(id, out var path);
 
                     if (knownId == true)
                     {
