@@ -115,9 +115,9 @@ namespace QuaveNex.RhinoBhomInterop
 
             return Rhino.Geometry.Curve.CreateControlPointCurve(curve.IControlPoints().ToRhino(),1);
         }
-        public static IEnumerable<Rhino.Geometry.Curve> ToRhino(this IEnumerable<BH.oM.Geometry.ICurve> curve)
+        public static IEnumerable<Rhino.Geometry.Curve> ToRhino(this IEnumerable<BH.oM.Geometry.ICurve> curves)
         {
-            return curve.Select(c => c.ToRhino());
+            return curves.Select(c => c.ToRhino());
         }
 
         public static Rhino.Geometry.Curve ToRhino(this BH.oM.Geometry.Circle circle)
@@ -143,11 +143,11 @@ namespace QuaveNex.RhinoBhomInterop
                     faces.Add(new MeshFace(face.A, face.B, face.C, face.D));
             }
             List<Rhino.Geometry.Point3d> pts = mesh.Vertices.Select(pt => pt.ToRhino()).ToList();
-            var meh = new Rhino.Geometry.Mesh();
+            var rhinoMesh = new Rhino.Geometry.Mesh();
             // Vertices are added before faces so face indices refer to existing vertices.
-            meh.Vertices.AddVertices(pts);
-            meh.Faces.AddFaces(faces);
-            return meh;
+            rhinoMesh.Vertices.AddVertices(pts);
+            rhinoMesh.Faces.AddFaces(faces);
+            return rhinoMesh;
         } 
     }
 }
