@@ -119,7 +119,7 @@ namespace QuaveNex.UI.Actions
             }
             if (_objectsForUndelete.Count > 0)
             {
-                RunCoreModelUndeOperations(_objectsForUndelete);
+                RunCoreModelUndeleteOperations(_objectsForUndelete);
             }
 
             // Anything queued while the Run methods edited the document under EventLock is also
@@ -150,7 +150,7 @@ namespace QuaveNex.UI.Actions
         /// which keeps plug-in layers from regaining objects through undo. Objects on missing or
         /// deleted layers are left alone.
         /// </summary>
-        private static void RunCoreModelUndeOperations(List<RhinoObject> objectsForUndelete)
+        private static void RunCoreModelUndeleteOperations(List<RhinoObject> objectsForUndelete)
         {
             try
             {
@@ -222,14 +222,14 @@ namespace QuaveNex.UI.Actions
                 }
                 else if (ViewModel.AppMode == AppMode.Transit)
                 {
-                    var obj = RhinoRoadData.ToCoreModelCreationData(RhinoRoadData.FromExisting(replacedObjects).ToList()).ToList();
+                    var roadData = RhinoRoadData.ToCoreModelCreationData(RhinoRoadData.FromExisting(replacedObjects).ToList()).ToList();
 
-                    if (obj.Count == 0)
+                    if (roadData.Count == 0)
                     {
                         EventLock = false;
                         return;
                     }
-                    ModelBuilderPipelines.AddOrUpdateRoadPipeline(doc, obj, ViewModel.AppMode);
+                    ModelBuilderPipelines.AddOrUpdateRoadPipeline(doc, roadData, ViewModel.AppMode);
                     ViewModel.RefreshActiveStudyAndMetrics();
                 }
                 else if (ViewModel.AppMode == AppMode.LandUse)
@@ -359,9 +359,9 @@ namespace QuaveNex.UI.Actions
         {
             try
             {
-                // Despite its name, this list holds object ids, not layer indexes. It is built
-                // before the lock check and used for the study area and parcel divider deletions.
-                var layerIndexList = removedObjects.Select(obj => obj.Id).ToList();
+                // The removed object ids are taken before the lock check and used for the study
+                // area and parcel divider deletions.
+                var removedIds = removedObjects.Select(obj => obj.Id).ToList();
                 if (EventLock || removedObjects.Count == 0) return;
 
                 var doc = RhinoDoc.ActiveDoc;
@@ -406,14 +406,14 @@ namespace QuaveNex.UI.Actions
 
                     // After the validity check, all removed ids are passed on, not only the valid
                     // ones.
-                    ModelBuilderPipelines.DeleteStudyAreaPipeline(doc, layerIndexList, ViewModel.AppMode);
+                    ModelBuilderPipelines.DeleteStudyAreaPipeline(doc, removedIds, ViewModel.AppMode);
                     ViewModel.RefreshActiveStudyAndMetrics();
                 }
 
                 if (ViewModel.AppMode == AppMode.LandUse)
                 {
                     // Parcel divider removal passes every removed id, with no validation.
-                    ModelBuilderPipelines.DeleteParcelDividers(doc, layerIndexList, ViewModel.AppMode);
+                    ModelBuilderPipelines.DeleteParcelDividers(doc, removedIds, ViewModel.AppMode);
                     ViewModel.RefreshActiveStudyAndMetrics();
                 }
 
@@ -488,25 +488,25 @@ namespace QuaveNex.UI.Actions
                 }
                 else if (ViewModel.AppMode == AppMode.LandUse)
                 {
-                    var resulitingParcels = CoreModel.Parcels
+                    var resultingParcels = CoreModel.Parcels
                         .Where(p => coreModelIds.Contains(p.Id))
                         .ToList();
 
-                    if (resulitingParcels.Count != 0)
+                    if (resultingParcels.Count != 0)
                     {
-                        PopUpViewModel.ConfigureLandUseInPopUp(_popUp, resulitingParcels);
+                        PopUpViewModel.ConfigureLandUseInPopUp(_popUp, resultingParcels);
                         _popUp.Show();
                     }
                 }
                 else if (ViewModel.AppMode == AppMode.Building)
                 {
-                    var resulitingBuildings = CoreModel.Buildings
+                    var resultingBuildings = CoreModel.Buildings
                         .Where(bldg => coreModelIds.Contains(bldg.EnvelopeId))
                         .ToList();
 
-                    if (resulitingBuildings.Count != 0)
+                    if (resultingBuildings.Count != 0)
                     {
-                        PopUpViewModel.ConfigureBuildingsInPopUp(_popUp, resulitingBuildings);
+                        PopUpViewModel.ConfigureBuildingsInPopUp(_popUp, resultingBuildings);
                         _popUp.Show();
                     }
                 }
@@ -616,8 +616,8 @@ namespace QuaveNex.UI.Actions
                     // A curve is only a source outline. Its result has no element id yet, and the
                     // curve's id is kept as its origin instead.
                     elementId = Guid.Empty;
-                    var test = Rhino.Geometry.Extrusion.Create(rhinoObj.Geometry as Curve, Rhino.Geometry.Plane.WorldXY, floorCount * floorToFloorHt, true);
-                    rhinoMesh = test.ConvertToMesh();
+                    var extrusion = Rhino.Geometry.Extrusion.Create(rhinoObj.Geometry as Curve, Rhino.Geometry.Plane.WorldXY, floorCount * floorToFloorHt, true);
+                    rhinoMesh = extrusion.ConvertToMesh();
                 }
                 else
                 {
