@@ -705,14 +705,14 @@ namespace QuaveNex.UI
         {
             // Roads are grouped by width rounded to one decimal, so 2.96 and 3.04 both fall in the
             // 3.0 slice. The key must match the rounding used for the colour lookup.
-            var temp = metrics.TransitMetrics.GroupBy(p => Math.Round(p.RoadWidth, 1));
+            var metricsGroupedByWidth = metrics.TransitMetrics.GroupBy(p => Math.Round(p.RoadWidth, 1));
             RoadLengthSeries = new SeriesCollection();
             var colorDict = CoreModel.SetRoadColorsByWidth();
 
-            foreach (var r in temp)
+            foreach (var widthGroup in metricsGroupedByWidth)
             {
-                var sum = Math.Round(r.Sum(p => p.RunningLength));
-                var stringTitle = "Width (" + Math.Round(r.First().RoadWidth, 1).ToString() + "m)";
+                var sum = Math.Round(widthGroup.Sum(p => p.RunningLength));
+                var stringTitle = "Width (" + Math.Round(widthGroup.First().RoadWidth, 1).ToString() + "m)";
                 var series = new PieSeries
                 {
                     Title = stringTitle,
@@ -720,7 +720,7 @@ namespace QuaveNex.UI
                 };
                 // A width with no colour entry leaves Fill unset, so the chart's own palette
                 // colour is used.
-                colorDict.TryGetValue(r.Key, out Color colorToSet);
+                colorDict.TryGetValue(widthGroup.Key, out Color colorToSet);
                 if (colorToSet != default(Color))
                 {
                     series.Fill = new SolidColorBrush(colorToSet.ToWindowsMediaColor());
@@ -733,20 +733,20 @@ namespace QuaveNex.UI
         {
             // The grouping and colours are the same as in the length chart, but the slices sum
             // area instead of running length.
-            var temp = metrics.TransitMetrics.GroupBy(p => Math.Round(p.RoadWidth, 1));
+            var metricsGroupedByWidth = metrics.TransitMetrics.GroupBy(p => Math.Round(p.RoadWidth, 1));
             RoadAreaSeries = new SeriesCollection();
             var colorDict = CoreModel.SetRoadColorsByWidth();
 
-            foreach (var r in temp)
+            foreach (var widthGroup in metricsGroupedByWidth)
             {
-                var sum = Math.Round(r.Sum(p => p.Area));
-                var stringTitle = "Width (" + Math.Round(r.First().RoadWidth, 1).ToString() + "m)";
+                var sum = Math.Round(widthGroup.Sum(p => p.Area));
+                var stringTitle = "Width (" + Math.Round(widthGroup.First().RoadWidth, 1).ToString() + "m)";
                 var series = new PieSeries
                 {
                     Title = stringTitle,
                     Values = new ChartValues<double> { sum },
                 };
-                colorDict.TryGetValue(r.Key, out Color colorToSet);
+                colorDict.TryGetValue(widthGroup.Key, out Color colorToSet);
                 if (colorToSet != default(Color))
                 {
                     series.Fill = new SolidColorBrush(colorToSet.ToWindowsMediaColor());
@@ -799,10 +799,10 @@ namespace QuaveNex.UI
                 // Only straight-segment boundaries, of degree 1, are accepted.
                 if (rhinoCrv == null || rhinoCrv.Degree > 1) { throw new System.Exception("Select closed polylines only."); }
 
-                var matchedStudies = CoreModel.Studies.Find(s => s.Name == ActiveStudyAreaName);
+                var matchedStudy = CoreModel.Studies.Find(s => s.Name == ActiveStudyAreaName);
                 // A study with the same name is allowed only when it is the same curve, which lets
                 // an existing study be updated. Reusing a name on a different curve is rejected.
-                if (matchedStudies != null && matchedStudies.Id != rhinoObj.Id) { throw new System.Exception("Another study named \"" + ActiveStudyAreaName + "\" already exists."); }
+                if (matchedStudy != null && matchedStudy.Id != rhinoObj.Id) { throw new System.Exception("Another study named \"" + ActiveStudyAreaName + "\" already exists."); }
 
                 var bhomCrv = rhinoCrv.ToBHoM2DegreeCrv();
                 ModelBuilderPipelines.AddStudyAreaPipeline(
