@@ -104,7 +104,6 @@ namespace QuaveNex.UI
             // Parcels are grouped by LandUse, so one shared value shows by name and anything else
             // shows "varies".
             bool landUsesAreNotVarying = parcels.GroupBy(p => p.LandUse).Count() == 1;
-            int roundThisMuch = 2;
 
             popUp.Title.Text = "Parcel Details";
             popUp.SelectionCount.Text = parcels.Count.ToString();
@@ -120,27 +119,27 @@ namespace QuaveNex.UI
 
             popUp.DataTitle2.Text = "BUA";
             double BUA = parcels.Sum(p => p.BUA());
-            popUp.DataContent2.Text = Math.Round(BUA, roundThisMuch).ToString();
+            popUp.DataContent2.Text = Math.Round(BUA, _roundingDigits).ToString();
 
             popUp.DataTitle3.Text = "Area";
             double Area = parcels.Sum(p => p.Area());
-            popUp.DataContent3.Text = Math.Round(Area, roundThisMuch).ToString();
+            popUp.DataContent3.Text = Math.Round(Area, _roundingDigits).ToString();
 
             popUp.DataTitle4.Text = "Coverage";
             // Coverage is the selection's ratio over the combined area: each parcel's percentage
             // is weighted by its area.
             double coverage = parcels.Sum(p => p.Coverage() * p.Area()) / Area;
-            popUp.DataContent4.Text = Math.Round(coverage, roundThisMuch).ToString() + " %";
+            popUp.DataContent4.Text = Math.Round(coverage, _roundingDigits).ToString() + " %";
 
             popUp.DataTitle5.Text = "FAR";
             // FAR is the combined BUA over the combined area, e.g. 3000 / 1500 = 2. With zero area
             // the double division gives Infinity or NaN instead of throwing.
             double FAR = BUA / Area;
-            popUp.DataContent5.Text = Math.Round(FAR, roundThisMuch).ToString();
+            popUp.DataContent5.Text = Math.Round(FAR, _roundingDigits).ToString();
 
             double perimeter = parcels.Sum(p => p.Perimeter());
             popUp.DataTitle6.Text = "Perimeter";
-            popUp.DataContent6.Text = Math.Round(perimeter, roundThisMuch).ToString();
+            popUp.DataContent6.Text = Math.Round(perimeter, _roundingDigits).ToString();
 
 
 
