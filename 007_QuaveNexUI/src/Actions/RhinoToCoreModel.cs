@@ -28,9 +28,9 @@ namespace QuaveNex.UI.Actions
                 throw new Exception($"Curve degree is too high, please select line, polyline or arc only");
 
             // check if polyline
-            if (rCrv.TryGetPolyline(out Rhino.Geometry.Polyline rPlanar))
+            if (rCrv.TryGetPolyline(out Rhino.Geometry.Polyline rPolyline))
             {
-                bhomCrv = rPlanar.ToBHoMPolyline();
+                bhomCrv = rPolyline.ToBHoMPolyline();
 
                 if (bhomCrv == null)
                     return false;
