@@ -19,7 +19,7 @@ namespace QuaveNex.UI.CoreModelInterface
 
             // lock all except the selected layer
             List<string> layersToUnlock = new List<string>();
-            List<string> layerstoLock = new List<string>();
+            List<string> layersToLock = new List<string>();
             // Each mode unlocks the layer tree it edits and can re-lock sub-layers that must stay
             // read-only inside that tree. Any mode not listed unlocks the whole model.
             switch (appMode)
@@ -29,7 +29,7 @@ namespace QuaveNex.UI.CoreModelInterface
                     layersToUnlock.Add("QuaveNex::Roads");
                     // Runs after the parent Roads tree is unlocked, so only the outline sub-layer
                     // goes back to locked.
-                    layerstoLock.Add("QuaveNex::Roads::Outline");
+                    layersToLock.Add("QuaveNex::Roads::Outline");
                     break;
                 case AppMode.LandUse:
                     layersToUnlock.Add("QuaveNex::Parcels");
@@ -37,7 +37,7 @@ namespace QuaveNex.UI.CoreModelInterface
                     break;
                 case AppMode.Building:
                     layersToUnlock.Add("QuaveNex::Buildings");
-                    layerstoLock.Add(LayerConstants.BuildingFloorOutlineLayer);
+                    layersToLock.Add(LayerConstants.BuildingFloorOutlineLayer);
                     break;
                 case AppMode.StudyArea:
                     layersToUnlock.Add(LayerConstants.StudyAreaLayer);
@@ -52,7 +52,7 @@ namespace QuaveNex.UI.CoreModelInterface
             // descendant of each unlocked layer.
             LockModelLayersExcept(doc, layersToUnlock);
 
-            layerstoLock.ForEach(layer => LayerHelpers.ToggleLockLayer(doc, layer, true));
+            layersToLock.ForEach(layer => LayerHelpers.ToggleLockLayer(doc, layer, true));
             // refresh rhino
             doc.Views.Redraw();
         }
@@ -92,7 +92,7 @@ namespace QuaveNex.UI.CoreModelInterface
             ToggleLockModelLayers(doc, true);
 
             // unlock the requested layers
-            List<Layer> lockedLayerIds = new List<Layer>();
+            List<Layer> unlockedLayers = new List<Layer>();
 
             foreach (var layerName in layersToUnlock)
             {
@@ -103,7 +103,7 @@ namespace QuaveNex.UI.CoreModelInterface
                     Layer[] children = layer.GetChildren(true);
 
                     LayerHelpers.ToggleLockLayer(doc, layerName, false);
-                    lockedLayerIds.Add(layer);
+                    unlockedLayers.Add(layer);
                     layer.IsLocked = false;
                     if (children != null)
                     {
@@ -112,7 +112,7 @@ namespace QuaveNex.UI.CoreModelInterface
                             child.IsLocked = false;
                         }
 
-                        lockedLayerIds.AddRange(children);
+                        unlockedLayers.AddRange(children);
                     }
 
 
