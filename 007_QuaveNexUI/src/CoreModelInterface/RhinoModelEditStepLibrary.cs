@@ -42,8 +42,7 @@ namespace QuaveNex.UI.CoreModelInterface
                 if (rhinoObject.Geometry is Rhino.Geometry.Curve rhinoCurve && rhinoCurve.TryGetPolyline(out Rhino.Geometry.Polyline polyline))
                 {
                     // Populate our simple data class
-                    var data = new DividerData(polyline.ToBHoMPolyline(), rhinoObject.Id);
-                    dividerData.Add(data);
+                    dividerData.Add(new DividerData(polyline.ToBHoMPolyline(), rhinoObject.Id));
                 }
             }
 
@@ -120,19 +119,19 @@ namespace QuaveNex.UI.CoreModelInterface
             // Study areas in the core model are reset before reading, so areas removed from the
             // drawing do not linger.
             CoreModel.ResetStudyAreas();
-            List<StudyData> StudyData = new List<StudyData>();
-            var StudyLayerIndex = doc.Layers.FindByFullPath(LayerConstants.StudyAreaLayer, true);
+            List<StudyData> studyData = new List<StudyData>();
+            var studyLayerIndex = doc.Layers.FindByFullPath(LayerConstants.StudyAreaLayer, true);
 
-            if (StudyLayerIndex == -1)
+            if (studyLayerIndex == -1)
             {
-                return StudyData;
+                return studyData;
             }
 
             // Each child layer of the study area layer is one study area, and the child layer name
             // becomes the area name.
-            var StudyAreasIndices = doc.Layers[StudyLayerIndex].GetChildren().Select(lay => lay.Index).ToList();
+            var studyAreaLayerIndices = doc.Layers[studyLayerIndex].GetChildren().Select(lay => lay.Index).ToList();
 
-            foreach (var index in StudyAreasIndices)
+            foreach (var index in studyAreaLayerIndices)
             {
                 // Only the first object on each child layer that is a polyline curve is used. Any
                 // further outlines on the same layer are ignored.
@@ -141,25 +140,25 @@ namespace QuaveNex.UI.CoreModelInterface
                 {
                     (sa.Geometry as Rhino.Geometry.Curve).TryGetPolyline(out var polyline);
 
-                    StudyData.Add(new StudyData(polyline.ToBHoMPolyline(), sa.Id, doc.Layers[index].Name));
+                    studyData.Add(new StudyData(polyline.ToBHoMPolyline(), sa.Id, doc.Layers[index].Name));
                 }
 
             }
 
-            return StudyData;
+            return studyData;
         }
 
         public static List<TransitData> ExtractTransitFromRhino(RhinoDoc doc)
         {
             List<TransitData> transits = new List<TransitData>();
 
-            var roadCatLineIndex = doc.Layers.FindByFullPath("QuaveNex::Roads::CL", -1);
-            if (roadCatLineIndex == -1)
+            var roadCLLayerIndex = doc.Layers.FindByFullPath("QuaveNex::Roads::CL", -1);
+            if (roadCLLayerIndex == -1)
             {
                 return transits;
             }
 
-            var detailedRoadsLayers = doc.Layers[roadCatLineIndex].GetChildren();
+            var detailedRoadsLayers = doc.Layers[roadCLLayerIndex].GetChildren();
 
             if (detailedRoadsLayers == null || detailedRoadsLayers.Length == 0)
             {
@@ -227,15 +226,15 @@ namespace QuaveNex.UI.CoreModelInterface
         private static void RemoveEmptyAppLayers(RhinoDoc doc)
         {
             var appIndex = LayerHelpers.CreateOrGetLayerIndex(doc, "QuaveNex");
-            var appLayer = doc.Layers.FindByFullPath("QuaveNex", -1);
+            var appLayerIndex = doc.Layers.FindByFullPath("QuaveNex", -1);
 
-            if (appLayer == -1)
+            if (appLayerIndex == -1)
             {
                 return;
             }
-            var appLay = doc.Layers[appLayer];
+            var appLayer = doc.Layers[appLayerIndex];
 
-            LayerHelpers.DeleteLayerAndChildrenIfEmpty(doc, appLay);
+            LayerHelpers.DeleteLayerAndChildrenIfEmpty(doc, appLayer);
         }
 
 
@@ -264,17 +263,17 @@ namespace QuaveNex.UI.CoreModelInterface
             // from CoreModel.Buildings and never duplicate an earlier bake.
             DeleteAllRhinoBuilding(doc);
 
-            var missingFloor = LayerHelpers.CreateOrGetLayerIndex(Rhino.RhinoDoc.ActiveDoc,
+            var floorLayerIndex = LayerHelpers.CreateOrGetLayerIndex(Rhino.RhinoDoc.ActiveDoc,
                 QuaveNex.UI.Constants.LayerConstants.BuildingFloorOutlineLayer, 
                 QuaveNex.UI.Constants.LayerConstants.BuildingFloorOutlineColour);
-            var missingEnv = LayerHelpers.CreateOrGetLayerIndex(Rhino.RhinoDoc.ActiveDoc,
+            var envelopeLayerIndex = LayerHelpers.CreateOrGetLayerIndex(Rhino.RhinoDoc.ActiveDoc,
                 QuaveNex.UI.Constants.LayerConstants.BuildingMassLayer, 
                 QuaveNex.UI.Constants.LayerConstants.BuildingMassColour);
 
-            var missingFloorObjAttributes = new ObjectAttributes { LayerIndex = missingFloor };
+            var floorObjAttributes = new ObjectAttributes { LayerIndex = floorLayerIndex };
             // One attributes instance is reused for every envelope. A building whose use has no
             // colour entry keeps the colour of the previous building.
-            var envelopeObjAttributes = new ObjectAttributes { LayerIndex = missingEnv, ColorSource = ObjectColorSource.ColorFromObject };
+            var envelopeObjAttributes = new ObjectAttributes { LayerIndex = envelopeLayerIndex, ColorSource = ObjectColorSource.ColorFromObject };
 
             //Envelopes
             foreach (var building in QuaveNex.Core.Models.CoreModel.Buildings)
@@ -291,7 +290,7 @@ namespace QuaveNex.UI.CoreModelInterface
                 for (int j = 0; j < building.FloorPlates.Count; j++)
                 {
                     var crv = building.FloorPlates[j].Item1.ExternalBoundary.ToRhino();
-                    var floorId = doc.Objects.AddCurve(crv, missingFloorObjAttributes);
+                    var floorId = doc.Objects.AddCurve(crv, floorObjAttributes);
                     // Each floor plate tuple is replaced so it carries the id of the curve just
                     // added. Later edits to that curve can then be traced back to the plate.
                     building.FloorPlates[j] = (building.FloorPlates[j].Item1, floorId);
@@ -318,9 +317,9 @@ namespace QuaveNex.UI.CoreModelInterface
                 // Rounding to one decimal matches the width that the extractor reads back from the
                 // layer name, so a road written here and read again keeps the same width.
                 var roundedWidth = road.Width.Round(1);
-                var layerIndex = LayerHelpers.GenerateRoadCLLayer(roundedWidth);
+                var clLayerName = LayerHelpers.GenerateRoadCLLayer(roundedWidth);
 
-                var index = LayerHelpers.CreateOrGetLayerIndex(doc, layerIndex);
+                var index = LayerHelpers.CreateOrGetLayerIndex(doc, clLayerName);
                 var CLObjAttributes = new ObjectAttributes { LayerIndex = index };
                 road.CenterLineId = doc.Objects.AddCurve(road.Centerline.ToRhino(), CLObjAttributes);
             }
@@ -328,10 +327,10 @@ namespace QuaveNex.UI.CoreModelInterface
 
         private static void OutputStudyAreasToRhino(RhinoDoc doc)
         {
-            var StudyData = Core.Models.CoreModel.Studies;
+            var studies = Core.Models.CoreModel.Studies;
             List<(Rhino.Geometry.Curve, ObjectAttributes)> outlines = new List<(Rhino.Geometry.Curve, ObjectAttributes)>();
 
-            foreach (var sa in StudyData)
+            foreach (var sa in studies)
             {
                 var layerFullPath = LayerConstants.StudyAreaLayer + "::" + sa.Name;
                 LayerHelpers.CreateOrGetLayerIndex(doc, layerFullPath);
@@ -371,15 +370,15 @@ namespace QuaveNex.UI.CoreModelInterface
             beforeDeleteBreps
                 .ForEach(obj => doc.Objects.Delete(obj, quiet: true, ignoreModes: true));
 
-            foreach (var bldParcel in Core.Models.CoreModel.Parcels)
+            foreach (var parcel in Core.Models.CoreModel.Parcels)
             {
-                var brep = bldParcel.Boundary.ToRhino();
+                var brep = parcel.Boundary.ToRhino();
 
                 if (brep != null)
                 {
                     // A parcel whose boundary does not convert keeps its old Id, and its previous
                     // object has already been deleted above.
-                    bldParcel.Id = doc.Objects.AddBrep(brep, parcelAttributesByLanduse[bldParcel.LandUse]);
+                    parcel.Id = doc.Objects.AddBrep(brep, parcelAttributesByLanduse[parcel.LandUse]);
                 }
             }
         }
