@@ -16,12 +16,11 @@ namespace QuaveNex.UI.Helpers
         public static int CreateOrGetLayerIndex(RhinoDoc doc, string layerName, Color? layerColor = null)
         {
             layerColor = layerColor == null ? Color.Black : layerColor;
-            var fullLayerPath = layerName;
-            var layerIndex = doc.Layers.FindByFullPath(fullLayerPath, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
 
             if (layerIndex == -1)
             {
-                layerIndex = doc.Layers.AddPath(fullLayerPath);
+                layerIndex = doc.Layers.AddPath(layerName);
             }
 
             doc.Layers[layerIndex].Color = layerColor.Value;
@@ -29,8 +28,7 @@ namespace QuaveNex.UI.Helpers
         }
         public static void ToggleLockLayer(RhinoDoc doc, string layerName, bool lockLayer)
         {
-            var fullLayerPath = layerName;
-            var layerIndex = doc.Layers.FindByFullPath(fullLayerPath, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
 
             if (layerIndex != -1)
                 doc.Layers[layerIndex].IsLocked = lockLayer;
