@@ -101,9 +101,9 @@ public class RhinoBuildingData
     private static RhinoBuildingData? FromEnvelopeRhinoObject(RhinoObject obj, int floorCount, double floorHeight)
     {
         Mesh mesh;
-        if (obj.Geometry is Mesh brepFromObj)
+        if (obj.Geometry is Mesh meshObj)
         {
-            mesh = brepFromObj;
+            mesh = meshObj;
         } else if (obj.Geometry is Brep brepObj) 
         {
             mesh = GeometryHelpers.ConvertToMesh(brepObj);
