@@ -66,12 +66,12 @@ namespace QuaveNex.UI.RhinoBHoMInterop
 
         public static BH.oM.Geometry.Polyline ToBHoMPolyline(this Rhino.Geometry.Polyline rhinoPline)
         {
-            return BH.Engine.Geometry.Create.Polyline(rhinoPline.ToList().ToList().ToBHoM().ToList());
+            return BH.Engine.Geometry.Create.Polyline(rhinoPline.ToList().ToBHoM().ToList());
         }
 
         public static BH.oM.Geometry.Polygon ToBHoMPolygon(this Rhino.Geometry.Polyline rhinoPline)
         {
-            return BH.Engine.Geometry.Create.Polygon(rhinoPline.ToList().ToList().ToBHoM().ToList());
+            return BH.Engine.Geometry.Create.Polygon(rhinoPline.ToList().ToBHoM().ToList());
         }
 
         public static BH.oM.Geometry.Mesh ToBHoM(this Rhino.Geometry.Mesh rhinoMesh)

@@ -63,8 +63,7 @@ namespace QuaveNex.UI.RhinoBHoMInterop
             // to straight segments.
             if (curve is BH.oM.Geometry.Arc arc)
             {
-                var a = arc.ToRhinoArc();
-                return a.ToNurbsCurve();
+                return arc.ToRhinoArc().ToNurbsCurve();
             }
             if (curve is BH.oM.Geometry.PolyCurve polycurve)
             {
