@@ -63,11 +63,11 @@ public class BuildingInputValidator : IRhinoInputValidator<BuildingInputValidati
             }
 
             //only use closed crvs
-            var invalidCurves = curveObjs
+            var openCrvsRemoved = curveObjs
                 .RemoveAll(crv => !crv.Crv!.IsClosed);
-            if (invalidCurves > 0)
+            if (openCrvsRemoved > 0)
             {
-                invalidMessage += "\nSkipped " + invalidCurves + " selected objects that are not closed";
+                invalidMessage += "\nSkipped " + openCrvsRemoved + " selected objects that are not closed";
             }
 
             //omit crvs that are self-intersecting
@@ -83,7 +83,7 @@ public class BuildingInputValidator : IRhinoInputValidator<BuildingInputValidati
 
             // Example: 10 selected, 2 non-curves, 1 spline, 1 open, 0 self-intersecting gives 4
             // invalid and 6 kept.
-            invalidCount = nonCrvsRemoved + nonPolyLineRemoved + invalidCurves + selfIntersectingCrvs;
+            invalidCount = nonCrvsRemoved + nonPolyLineRemoved + openCrvsRemoved + selfIntersectingCrvs;
         } else
         {
             // Any other mode treats every object as invalid and keeps none.
