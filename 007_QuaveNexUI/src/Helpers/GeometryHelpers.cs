@@ -23,11 +23,11 @@ namespace QuaveNex.UI.Helpers
             return Join(Mesh.CreateFromBrep(brep, meshingParameters).ToList());
         }
 
-        internal static Mesh ConvertToMesh(Extrusion brep)
+        internal static Mesh ConvertToMesh(Extrusion extrusion)
         {
             var meshingParameters = new MeshingParameters();
             meshingParameters.ClosedObjectPostProcess = true;
-            return Mesh.CreateFromExtrusion(brep, meshingParameters);
+            return Mesh.CreateFromExtrusion(extrusion, meshingParameters);
         }
 
         /// <summary>
@@ -50,14 +50,14 @@ namespace QuaveNex.UI.Helpers
 
         private static Mesh Join(List<Mesh> meshes)
         {
-            Mesh jointMesh = new Mesh();
+            Mesh joinedMesh = new Mesh();
 
             foreach (Mesh mesh in meshes)
             {
-                jointMesh.Append(mesh);
+                joinedMesh.Append(mesh);
             }
 
-            return jointMesh;
+            return joinedMesh;
         }
     }
 }
