@@ -59,7 +59,7 @@ namespace QuaveNex.UI.Actions
            return CoreModel.TryFindRoad(id, out road);
         }
 
-        internal static List<Parcel> GetParcel(List<Guid> ids)
+        internal static List<Parcel> GetParcels(List<Guid> ids)
         {
             // A null id list or a null Parcels collection both give an empty list, never null.
             if (ids == null) return new List<Parcel>();
