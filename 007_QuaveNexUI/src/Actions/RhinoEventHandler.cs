@@ -317,14 +317,14 @@ namespace QuaveNex.UI.Actions
                         return;
                     }
 
-                    var replacementData = RhinoRoadData.ToCoreModelCreationData(RhinoRoadData.FromExisting(validationResult.ValidObjects).ToList()).ToList();
-                    if (replacementData.Count == 0)
+                    var roadData = RhinoRoadData.ToCoreModelCreationData(RhinoRoadData.FromExisting(validationResult.ValidObjects).ToList()).ToList();
+                    if (roadData.Count == 0)
                     {
                         EventLock = false;
                         return;
                     }
 
-                    ModelBuilderPipelines.AddOrUpdateRoadPipeline(doc, replacementData, ViewModel.AppMode);
+                    ModelBuilderPipelines.AddOrUpdateRoadPipeline(doc, roadData, ViewModel.AppMode);
                     ViewModel.RefreshActiveStudyAndMetrics();
                 }
                 else if (ViewModel.AppMode == AppMode.LandUse)
@@ -336,14 +336,14 @@ namespace QuaveNex.UI.Actions
                         return;
                     }
 
-                    var replacementData = RhinoDividerData.ToCoreModelData(RhinoDividerData.Create(validationResult.ValidObjects)).ToList();
-                    if (replacementData.Count == 0)
+                    var dividerData = RhinoDividerData.ToCoreModelData(RhinoDividerData.Create(validationResult.ValidObjects)).ToList();
+                    if (dividerData.Count == 0)
                     {
                         EventLock = false;
                         return;
                     }
 
-                    ModelBuilderPipelines.AddOrUpdateParcelDividerPipeline(RhinoDoc.ActiveDoc, replacementData, ViewModel.AppMode);
+                    ModelBuilderPipelines.AddOrUpdateParcelDividerPipeline(RhinoDoc.ActiveDoc, dividerData, ViewModel.AppMode);
                     ViewModel.RefreshActiveStudyAndMetrics();
                 }
                 EventLock = false;
