@@ -28,9 +28,9 @@ namespace QuaveNex.UI.Actions
                 throw new Exception($"Curve degree is too high, please select line, polyline or arc only");
 
             // check if polyline
-            if (rCrv.TryGetPolyline(out Rhino.Geometry.Polyline rPlanar))
+            if (rCrv.TryGetPolyline(out Rhino.Geometry.Polyline rPolyline))
             {
-                bhomCrv = rPlanar.ToBHoMPolyline();
+                bhomCrv = rPolyline.ToBHoMPolyline();
 
                 if (bhomCrv == null)
                     return false;
@@ -59,7 +59,7 @@ namespace QuaveNex.UI.Actions
            return CoreModel.TryFindRoad(id, out road);
         }
 
-        internal static List<Parcel> GetParcel(List<Guid> ids)
+        internal static List<Parcel> GetParcels(List<Guid> ids)
         {
             // A null id list or a null Parcels collection both give an empty list, never null.
             if (ids == null) return new List<Parcel>();
