@@ -27,7 +27,7 @@ namespace QuaveNex.RhinoAddin
         /// Fixed local ports, so a second run while another instance or program holds them is left
         /// to the StartServer calls.
         /// </summary>
-        private const int _httpsServerPort = 6300;
+        private const int _httpServerPort = 6300;
         private const int _webSocketServerPort = 6400;
 
         public OpenSitePlannerRhinoCommand()
@@ -44,7 +44,7 @@ namespace QuaveNex.RhinoAddin
             {
                 //Start HTTP server - takes UI files from local app storage and serves them in a local web instance
 
-                HttpServerComms.StartServer(_httpsServerPort);
+                HttpServerComms.StartServer(_httpServerPort);
 
                 //Start Websocket server - for data comms between user-side js and ASP.net processing front end
                 WebSocketComms.StartServer(_webSocketServerPort);
@@ -52,7 +52,7 @@ namespace QuaveNex.RhinoAddin
                 //Trigger UI window - is a modeless dialog shown to the user
                 //Window instance appears to be regenerated on every call of Window.open(), so save reference to current instance each time we open the window .
                 //We need a reference to ahave the opportunity to stop server when the window closes
-                Window mainWindow = (Window)VueUI.OpenWindow();
+                Window mainWindow = VueUI.OpenWindow();
                 // The window is rebuilt on each open, so the handler is attached to this instance;
                 // without it the servers keep running after closing. No window is opened (null)
                 // while one is already open.
