@@ -1,4 +1,4 @@
-// Stand-in for CoordinateSharp, which no registry serves: only what 003's WayExtensions.ToMeterPointPackage
+// Stand-in for CoordinateSharp, which no registry serves: only what QuaveNex.OSM's WayExtensions.ToMeterPointPackage
 // calls (new Coordinate(lat, lon).UTM.Easting/Northing). The UTM projection is handed to ProjNET.
 // Own code written from the caller.
 using ProjNet.CoordinateSystems;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace QuaveNex.Tests
 {
-    /// <summary>The plug-in's commands (008), run on a document as Rhino's command line runs them.</summary>
+    /// <summary>The plug-in's commands (QuaveNex.RhinoAddin), run on a document as Rhino's command line runs them.</summary>
     public class AddinTests
     {
         static bool Listening(int port) => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port);

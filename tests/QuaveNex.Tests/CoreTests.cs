@@ -21,7 +21,7 @@ using Point = BH.oM.Geometry.Point;
 namespace QuaveNex.Tests
 {
     /// <summary>
-    /// The core jobs, run through CoreModelEditStepLibrary in the order 005's ModelBuilderPipelines calls it,
+    /// The core jobs, run through CoreModelEditStepLibrary in the order QuaveNex.RhinoInterface's ModelBuilderPipelines calls it,
     /// on two 90 x 90 blocks between five 10 m roads (blocks x 5..95 and 105..195, y 5..95).
     /// </summary>
     public class CoreTests
@@ -291,7 +291,7 @@ namespace QuaveNex.Tests
             CoreModelEditStepLibrary.StoreHistory();
             AddDividers(new List<DividerData> { new(Create.Line(P(50, -10), P(50, 110)), Guid.NewGuid()) });
             CoreModelEditStepLibrary.UpdateParcelUse(M.Parcels.Select(p => p.ClientModelId).ToList(), "Retail");
-            CoreModelEditStepLibrary.StoreHistory(); // stored after each edit, as 005's output does
+            CoreModelEditStepLibrary.StoreHistory(); // stored after each edit, as QuaveNex.RhinoInterface's output does
 
             Assert.True(HistoryAction.Undo());
             Assert.Equal(new List<double> { 8100, 8100 }, Areas(M.Parcels));

@@ -16,7 +16,7 @@ using static QuaveNex.RhinoInterface.Constants.Enums;
 namespace QuaveNex.Tests
 {
     /// <summary>
-    /// What the 005 job tests share: a stand-in document, messages handled as the servers join them,
+    /// What the QuaveNex.RhinoInterface job tests share: a stand-in document, messages handled as the servers join them,
     /// and a page on the WebSocket. The site is a 100 x 100 study area "Site" split by a 10 wide road
     /// along x = 50, so the rebuild gives two parcels (left and right of the road).
     /// </summary>

@@ -7,7 +7,7 @@ using Query = BH.Engine.Geometry.Query;
 
 namespace QuaveNex.Tests;
 
-/// <summary>The 002 geometry rules the jobs rest on, through 002's own methods.</summary>
+/// <summary>The QuaveNex.BHoM.Geometry geometry rules the jobs rest on, through QuaveNex.BHoM.Geometry's own methods.</summary>
 public class GeometryTests
 {
     static Point P(double x, double y) => Create.Point(x, y, 0);

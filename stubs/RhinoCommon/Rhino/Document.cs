@@ -214,7 +214,7 @@ namespace Rhino.DocObjects.Tables
             doc.OnDelete(obj);
             return true;
         }
-        public bool Delete(RhinoObject obj, bool quiet) => Delete(obj, quiet, false); // [B], but 005 compiles 007's DocObjectHelpers
+        public bool Delete(RhinoObject obj, bool quiet) => Delete(obj, quiet, false); // QuaveNex.RhinoInterface compiles QuaveNex.UI's DocObjectHelpers
         public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.Count(id => Delete(FindId(id), quiet, false));
 
         // The host's edits (see HostHooks).
