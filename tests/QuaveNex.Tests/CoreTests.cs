@@ -61,15 +61,15 @@ namespace QuaveNex.Tests
         // As ModelBuilderPipelines.AddOrUpdateParcelDividerPipeline.
         static void AddDividers(List<DividerData> dividers)
         {
-            CoreModelEditStepLibrary.TryRemoveDivders(dividers);
-            CoreModelEditStepLibrary.AddDivders(dividers);
+            CoreModelEditStepLibrary.TryRemoveDividers(dividers);
+            CoreModelEditStepLibrary.AddDividers(dividers);
             Rebuild();
         }
 
-        // As ModelBuilderPipelines.AddOrUpdateBuldingPipeline.
+        // As ModelBuilderPipelines.AddOrUpdateBuildingPipeline.
         static void AddBuildings(params BuildingData[] buildings)
         {
-            CoreModelEditStepLibrary.AddOrUpdateBulding(buildings.ToList());
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(buildings.ToList());
             CoreModelEditStepLibrary.RefreshBuildingUse();
             CoreModelEditStepLibrary.RefreshStudyAreaMetrics();
         }
@@ -198,7 +198,7 @@ namespace QuaveNex.Tests
             // As ModelBuilderPipelines.AutoGenerateBuildingsOnParcel.
             var layouts = new List<BuildingLayout> { row, peripheral };
             CoreModelEditStepLibrary.RemoveBuildingsOnParcels(layouts);
-            CoreModelEditStepLibrary.AddOrUpdateBulding(layouts.SelectMany(x => x.Buildings).ToList());
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(layouts.SelectMany(x => x.Buildings).ToList());
             CoreModelEditStepLibrary.RefreshBuildingUse();
 
             foreach ((BuildingLayout layout, double x0, double asked) in new[] { (row, 10.0, 4050.0), (peripheral, 110.0, 3000.0) })
@@ -314,7 +314,7 @@ namespace QuaveNex.Tests
             Assert.Empty(M.Roads);
             Assert.Empty(M.Parcels);
             Assert.False(CoreModelEditStepLibrary.TryRemoveRoad(new List<TransitData> { Road(0, 0, 1, 0) }));
-            Assert.False(CoreModelEditStepLibrary.TryRemoveDivders(new List<DividerData> { new(Create.Line(P(0, 0), P(1, 0)), Guid.NewGuid()) }));
+            Assert.False(CoreModelEditStepLibrary.TryRemoveDividers(new List<DividerData> { new(Create.Line(P(0, 0), P(1, 0)), Guid.NewGuid()) }));
         }
 
         [Fact]

@@ -458,7 +458,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             return dist1 < dist2 ? dist1 : dist2;
         }
 
-        public static List<BoundaryCurve> SplitIntoClosedCurves2(this BoundaryCurve curve, List<ICurve> splitters, double tolerance = eTolerance)
+        public static List<BoundaryCurve> SplitIntoClosedCurves(this BoundaryCurve curve, List<ICurve> splitters, double tolerance = eTolerance)
         {
             // Splitters that lie wholly inside the boundary, wholly contain it, or cross
             // themselves are dropped before any splitting starts. Null entries are filtered out as

@@ -16,8 +16,8 @@ namespace QuaveNex.BHoM.Geometry.Extensions
         /// </summary>
         public static List<PlanarSurface> Split(this PlanarSurface surface, IEnumerable<ICurve> splitters, double tolerance = BH.oM.Geometry.Tolerance.Angle)
         {
-            List<BoundaryCurve> externalSplit = surface.ExternalBoundary.ToBoundaryCurve().SplitIntoClosedCurves2(splitters.ToList(), tolerance);
-            List<ICurve> internalSplit = surface.InternalBoundaries.Select(crv => crv.ToBoundaryCurve()).SelectMany(c => c.SplitIntoClosedCurves2(splitters.ToList(), tolerance)).Cast<ICurve>().ToList();
+            List<BoundaryCurve> externalSplit = surface.ExternalBoundary.ToBoundaryCurve().SplitIntoClosedCurves(splitters.ToList(), tolerance);
+            List<ICurve> internalSplit = surface.InternalBoundaries.Select(crv => crv.ToBoundaryCurve()).SelectMany(c => c.SplitIntoClosedCurves(splitters.ToList(), tolerance)).Cast<ICurve>().ToList();
             List<PlanarSurface> splitSurfaces = new List<PlanarSurface>();
             foreach (BoundaryCurve external in externalSplit)
             {

@@ -162,7 +162,7 @@ namespace QuaveNex.Core.Constants
             roadRoWs = roads;
         }
 
-        public static bool TryRemoveDivders(List<Guid> dividerIds)
+        public static bool TryRemoveDividers(List<Guid> dividerIds)
         {
             int initCount = CoreModel.Dividers.Count;
             List<(ICurve, Guid)> dividerData = new();
@@ -172,17 +172,17 @@ namespace QuaveNex.Core.Constants
             return CoreModel.Dividers.Count < initCount;
         }
 
-        public static void AddDivders(List<DividerCreationData> divData)
+        public static void AddDividers(List<DividerCreationData> divData)
         {
-            AddDivders(divData.Select((d)=>(d.Polyline,d.Id)).ToList());
+            AddDividers(divData.Select((d)=>(d.Polyline,d.Id)).ToList());
         }
 
-        public static void AddDivders(List<(ICurve,Guid)> plineObjs)
+        public static void AddDividers(List<(ICurve,Guid)> plineObjs)
         {            
             new DividerAction().Run(plineObjs, EditType.Add);
         }
 
-        public static void AddOrUpdateBulding(List<(Mesh,Guid, List<PlanarSurface>)> buildingData, double ffHt, int floorCount)
+        public static void AddOrUpdateBuilding(List<(Mesh,Guid, List<PlanarSurface>)> buildingData, double ffHt, int floorCount)
         {
             List<BuildingActionConfig>buildingActionData = new List<BuildingActionConfig>();
             foreach (var item in buildingData)
@@ -232,9 +232,9 @@ namespace QuaveNex.Core.Constants
             return studyData;
         }
 
-        public static void AddOrUpdateBulding(List<BuildingCreationData> buildingData)
+        public static void AddOrUpdateBuilding(List<BuildingCreationData> buildingData)
         {           
-            buildingData.ForEach((data) => AddOrUpdateBulding(
+            buildingData.ForEach((data) => AddOrUpdateBuilding(
                (data.Envelope, data.EnvelopeId, data.Floors).ObjectToList(), data.FloorHt, data.Floors.Count));
         }
 

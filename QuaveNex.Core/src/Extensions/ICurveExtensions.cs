@@ -116,7 +116,7 @@ namespace QuaveNex.Core.Extensions
         }
 
         /// <summary> Splits the boundary curve into closed boundary curves using the <paramref name="splitters"/> provided </summary>
-        public static List<BoundaryCurve> SplitIntoClosedCurves2(this BoundaryCurve curve, List<ICurve> splitters, double tolerance = Tolerance.Distance)
+        public static List<BoundaryCurve> SplitIntoClosedCurves(this BoundaryCurve curve, List<ICurve> splitters, double tolerance = Tolerance.Distance)
         {
             // 0. 1. Get rid of pathological cases (i.e. Splitters which are contained [coincident or not] in or contain their boundary and defective splitters)
             splitters = splitters.Where(c => c != null)

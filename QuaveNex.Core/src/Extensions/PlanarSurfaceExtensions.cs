@@ -30,12 +30,12 @@ namespace QuaveNex.Core.Extensions
 
             // Split external boundary
             var externalSplit = surface.ExternalBoundary.ToBoundaryCurve()
-                .SplitIntoClosedCurves2(splitterList, tolerance);
+                .SplitIntoClosedCurves(splitterList, tolerance);
 
             // Split internal boundaries
             var internalSplit = surface.InternalBoundaries
                 .Select(crv => crv.ToBoundaryCurve())
-                .SelectMany(c => c.SplitIntoClosedCurves2(splitterList, tolerance))
+                .SelectMany(c => c.SplitIntoClosedCurves(splitterList, tolerance))
                 .Cast<ICurve>()
                 .ToList();
 

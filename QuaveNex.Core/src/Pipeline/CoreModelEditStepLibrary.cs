@@ -221,7 +221,7 @@ namespace QuaveNex.Core.Pipeline
             return null;
         }
 
-        public static bool TryRemoveDivders(List<DividerData> dividerData)
+        public static bool TryRemoveDividers(List<DividerData> dividerData)
         {
             int count = CoreModelSingelton.Instance.Dividers.Count;
             new DividerAction().Run(dividerData, EditType.Remove);
@@ -230,19 +230,19 @@ namespace QuaveNex.Core.Pipeline
             return CoreModelSingelton.Instance.Dividers.Count < count;
         }
 
-        public static void AddDivders(List<DividerData> dividerData)
+        public static void AddDividers(List<DividerData> dividerData)
         {
             new DividerAction().Run(dividerData, EditType.Add);
         }
 
-        public static void AddOrUpdateBulding(List<Building> buildings)
+        public static void AddOrUpdateBuilding(List<Building> buildings)
         {
             // Buildings are appended with no check for an existing envelope id, so passing a
             // building already in the model adds it a second time.
             CoreModelSingelton.Instance.Buildings.AddRange(buildings);
         }
 
-        public static void AddOrUpdateBulding(List<BuildingData> buildingData)
+        public static void AddOrUpdateBuilding(List<BuildingData> buildingData)
         {
             List<BuildingActionConfig> buildings= new ();
             foreach (BuildingData data in buildingData)

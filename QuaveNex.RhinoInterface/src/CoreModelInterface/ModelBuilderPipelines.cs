@@ -66,8 +66,8 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             }
             // As with roads, dividers are removed before being added so an update replaces the old
             // ones.
-            CoreModelEditStepLibrary.TryRemoveDivders(dividerData);
-            CoreModelEditStepLibrary.AddDivders(dividerData);
+            CoreModelEditStepLibrary.TryRemoveDividers(dividerData);
+            CoreModelEditStepLibrary.AddDividers(dividerData);
             CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
             CoreModelEditStepLibrary.RefreshBuildingUse();
@@ -88,7 +88,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
                 return;
             }
             // When nothing was removed the model is left as it is and the drawing is not rebuilt.
-            var result = CoreModelEditStepLibrary.TryRemoveDivders(dividerData);
+            var result = CoreModelEditStepLibrary.TryRemoveDividers(dividerData);
             if (!result)
             {
                 return;
@@ -106,7 +106,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             }
         }
 
-        static internal void AddOrUpdateBuldingPipeline(
+        static internal void AddOrUpdateBuildingPipeline(
             List<BuildingData> buildingData,
             Constants.Enums.ModellingTool appMode,
             bool triggerRhinoUpdate = false)
@@ -115,7 +115,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             {
                 return;
             }
-            CoreModelEditStepLibrary.AddOrUpdateBulding(buildingData);
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(buildingData);
             CoreModelEditStepLibrary.RefreshBuildingUse();
             CoreModelEditStepLibrary.RefreshStudyAreaMetrics();
             if (triggerRhinoUpdate)
@@ -139,7 +139,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
                 return;
             }
             CoreModelEditStepLibrary.RemoveBuildingsOnParcels(layoutsToAdd);
-            CoreModelEditStepLibrary.AddOrUpdateBulding(layoutsToAdd.SelectMany(x => x.Buildings).ToList());
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(layoutsToAdd.SelectMany(x => x.Buildings).ToList());
             CoreModelEditStepLibrary.RefreshBuildingUse();
 
             if (updateRhino)
@@ -253,13 +253,13 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
             CoreModelEditStepLibrary.AddOrUpdateRoad(transit);
             CoreModelEditStepLibrary.AddOrUpdateStudyArea(studyAreas);
-            CoreModelEditStepLibrary.AddDivders(dividerData);
+            CoreModelEditStepLibrary.AddDividers(dividerData);
             CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
             // Parcel ids are new after division, so uses are restored by matching each new parcel
             // to the closest saved centroid point.
             CoreModelEditStepLibrary.EditParcelUsesByClosestPoint(centroidPointToLanduseMap);
-            CoreModelEditStepLibrary.AddOrUpdateBulding(buildings);
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(buildings);
             RhinoOutputPipeline(doc, currentAppMode,
                 regenerateBuildings: true,
                 withHistoryUpdate: true);

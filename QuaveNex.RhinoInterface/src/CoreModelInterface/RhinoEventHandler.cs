@@ -63,7 +63,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
 
         private static EventHandler _processPipeline = (sender, args) =>
         {
-            ProcessEventPipepline(sender, args);
+            ProcessEventPipeline(sender, args);
         };
 
         private static EventHandler<RhinoReplaceObjectEventArgs> _replacementQueueBuilder = (sender, args) =>
@@ -256,7 +256,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             _objectsForReplace.Add(args.NewRhinoObject);
         }
 
-        private static void ProcessEventPipepline(object? sender, EventArgs e)
+        private static void ProcessEventPipeline(object? sender, EventArgs e)
         {
             if (RhinoEventHandler.EventLock)
             {
@@ -489,7 +489,7 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             //Rebuild new model and autogenerate the correct envelopes
             ModelBuilderPipelines.DeleteBuildingPipeline(RhinoDoc.ActiveDoc, buildngCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
 
-            ModelBuilderPipelines.AddOrUpdateBuldingPipeline(buildngCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
+            ModelBuilderPipelines.AddOrUpdateBuildingPipeline(buildngCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
         }
 
         private static void RunObjectAddOperations(List<RhinoObject> newObjects)

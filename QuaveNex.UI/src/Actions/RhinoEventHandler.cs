@@ -43,7 +43,7 @@ namespace QuaveNex.UI.Actions
         private static bool _isReplacement = false;
         /// <summary>
         /// These queues only collect objects from Rhino document events; all processing happens
-        /// later in ProcessEventPipepline on the idle event.
+        /// later in ProcessEventPipeline on the idle event.
         /// </summary>
         private static List<RhinoObject> _objectsForReplace = new List<RhinoObject>(); // on-polyline-change
         private static List<RhinoObject> _objectsForAddition = new List<RhinoObject>(); // on object add
@@ -54,11 +54,11 @@ namespace QuaveNex.UI.Actions
         /// <summary>
         /// Subscribes to Rhino events once per process. The handlers are anonymous and never
         /// unsubscribed, and ViewModel must be assigned before the first idle tick because
-        /// ProcessEventPipepline reads it at once.
+        /// ProcessEventPipeline reads it at once.
         /// </summary>
         static RhinoEventHandler()
         {
-            RhinoApp.Idle += new EventHandler(ProcessEventPipepline);
+            RhinoApp.Idle += new EventHandler(ProcessEventPipeline);
             RhinoDoc.ReplaceRhinoObject += (sender, args) => { QueueObjectForReplacement(args); }; // on object change 
             RhinoDoc.AddRhinoObject += (sender, args) => { QueueObjectForAddition(args); }; // add object to queued objects
             RhinoDoc.DeleteRhinoObject += (sender, args) => { QueueObjectForRemoval(args); }; // queue object to remove from active study
@@ -89,7 +89,7 @@ namespace QuaveNex.UI.Actions
             _objectsForReplace.Add(args.NewRhinoObject);
         }
 
-        private static void ProcessEventPipepline(object sender, EventArgs e)
+        private static void ProcessEventPipeline(object sender, EventArgs e)
         {
             // Handlers run on every Rhino idle tick; nothing is processed while the app is
             // disabled or while one of this class's own document edits holds EventLock, and in
@@ -286,7 +286,7 @@ namespace QuaveNex.UI.Actions
             ModelBuilderPipelines.DeleteBuildingPipeline(doc, updatedCoreData, ViewModel.AppMode);
 
             // create updated buildings
-            ModelBuilderPipelines.AddOrUpdateBuldingPipeline(doc, updatedCoreData, ViewModel.AppMode);
+            ModelBuilderPipelines.AddOrUpdateBuildingPipeline(doc, updatedCoreData, ViewModel.AppMode);
 
             EventLock = false;
         }

@@ -84,8 +84,8 @@ namespace QuaveNex.UI.CoreModelInterface
 
             // Dividers that already exist are removed by ID before the new data is added, so
             // resubmitting a divider updates it instead of adding a duplicate.
-            CoreModelEditStepLibrary.TryRemoveDivders(dividerData.Select(x => x.ID).ToList());
-            CoreModelEditStepLibrary.AddDivders(dividerData);
+            CoreModelEditStepLibrary.TryRemoveDividers(dividerData.Select(x => x.ID).ToList());
+            CoreModelEditStepLibrary.AddDividers(dividerData);
 
 
             CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
@@ -105,7 +105,7 @@ namespace QuaveNex.UI.CoreModelInterface
         public static void DeleteParcelDividers(Rhino.RhinoDoc doc, List<Guid> dividerIds, Constants.Enums.AppMode currentAppMode)
         {
             
-            bool removed = CoreModelEditStepLibrary.TryRemoveDivders(dividerIds);
+            bool removed = CoreModelEditStepLibrary.TryRemoveDividers(dividerIds);
             if (removed)
             {
 
@@ -127,9 +127,9 @@ namespace QuaveNex.UI.CoreModelInterface
         /// The model is rebuilt with true here, while the road, parcel use and divider edits pass
         /// false.
         /// </summary>
-        internal static void AddOrUpdateBuldingPipeline(RhinoDoc doc, List<BuildingData> buildingData, Constants.Enums.AppMode currentAppMode)
+        internal static void AddOrUpdateBuildingPipeline(RhinoDoc doc, List<BuildingData> buildingData, Constants.Enums.AppMode currentAppMode)
         {
-            CoreModelEditStepLibrary.AddOrUpdateBulding(buildingData);
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(buildingData);
             CoreModelEditStepLibrary.RefreshBuildingUse();
             // recalculate study area metrics
             CoreModelEditStepLibrary.RefreshStudyAreaMetrics();
@@ -218,7 +218,7 @@ namespace QuaveNex.UI.CoreModelInterface
             // add study area metrics:
             CoreModelEditStepLibrary.AddOrUpdateStudyArea(studyAreaData);
             //add bldgs
-            CoreModelEditStepLibrary.AddOrUpdateBulding(buildingData);
+            CoreModelEditStepLibrary.AddOrUpdateBuilding(buildingData);
             // recalculate all parcels -new road width woks might eect results
             CoreModelEditStepLibrary.RecalculateParcelsAndRoadRoWs();
 
@@ -227,7 +227,7 @@ namespace QuaveNex.UI.CoreModelInterface
             CoreModelEditStepLibrary.EditParcelUsesByClosestPoint(landuseCreationData);
             
             // Add dividers
-            CoreModelEditStepLibrary.AddDivders(dividerData);
+            CoreModelEditStepLibrary.AddDividers(dividerData);
             // Divider divide
             CoreModelEditStepLibrary.DivideParcelsAndTransit();
             // The buildings were added before the parcels existed, so their use is set from the
