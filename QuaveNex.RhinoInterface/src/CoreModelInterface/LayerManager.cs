@@ -1,3 +1,4 @@
+using QuaveNex.RhinoInterface.Constants;
 using QuaveNex.RhinoInterface.Helpers;
 using Rhino;
 using Rhino.DocObjects;
@@ -66,8 +67,8 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
         public static void ToggleLockModelLayers(RhinoDoc doc, bool lockLayers)
         {
             var modelLayerName = "AIQ Urban Model";
-            var layerIndex = doc.Layers.FindByFullPath(modelLayerName, -1);
-            if (layerIndex == -1)
+            var layerIndex = doc.Layers.FindByFullPath(modelLayerName, LayerConstants.DefaultLayerIndex);
+            if (layerIndex == LayerConstants.DefaultLayerIndex)
             {
                 return;
             }
@@ -90,8 +91,8 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
             var unlockedLayers = new List<Layer>();
             foreach (var layer in layersToUnlock)
             {
-                var layerIndex = doc.Layers.FindByFullPath(layer, -1);
-                if (layerIndex != -1)
+                var layerIndex = doc.Layers.FindByFullPath(layer, LayerConstants.DefaultLayerIndex);
+                if (layerIndex != LayerConstants.DefaultLayerIndex)
                 {
                     var namedLayer = doc.Layers[layerIndex];
                     var children = namedLayer.GetChildren(true);

@@ -58,7 +58,7 @@ internal class RhinoModelEditStepLibrary
 
         // Both the mass and the floor-outline layers must exist; without either one, no buildings
         // are returned.
-        if (envelopeLayer == -1 || floorLayer == -1)
+        if (envelopeLayer == LayerConstants.DefaultLayerIndex || floorLayer == LayerConstants.DefaultLayerIndex)
         {
             return data;
         }
@@ -119,7 +119,7 @@ internal class RhinoModelEditStepLibrary
         var studyData = new List<StudyData>();
         var studyAreaLayerIndex = doc.Layers.FindByFullPath(LayerConstants.StudyAreaLayer, true);
 
-        if (studyAreaLayerIndex == -1)
+        if (studyAreaLayerIndex == LayerConstants.DefaultLayerIndex)
         {
             return studyData;
         }

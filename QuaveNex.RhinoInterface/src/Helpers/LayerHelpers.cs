@@ -1,3 +1,4 @@
+using QuaveNex.RhinoInterface.Constants;
 using QuaveNex.Core.Models;
 using Rhino;
 using Rhino.DocObjects;
@@ -14,8 +15,8 @@ namespace QuaveNex.RhinoInterface.Helpers
         public static int CreateOrGetLayerIndex(RhinoDoc doc, string layerName, Color? layerColor = null)
         {
             var col = layerColor ?? System.Drawing.Color.Black;
-            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
-            if (layerIndex == -1)
+            var layerIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
+            if (layerIndex == LayerConstants.DefaultLayerIndex)
             {
                 layerIndex = doc.Layers.AddPath(layerName, col);
             }
@@ -28,9 +29,9 @@ namespace QuaveNex.RhinoInterface.Helpers
         /// </summary>
         public static void ToggleLockLayer(RhinoDoc doc, string layerName, bool lockLayer)
         {
-            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
 
-            if (layerIndex != -1)
+            if (layerIndex != LayerConstants.DefaultLayerIndex)
             {
                 doc.Layers[layerIndex].IsLocked = lockLayer;
             }
@@ -63,8 +64,8 @@ namespace QuaveNex.RhinoInterface.Helpers
         public static List<Layer> GetParcelRhinoLayers(RhinoDoc doc)
         {
             var parcelLayerParent = "AIQ Urban Model::Parcels";
-            var parcelLayerParentIndex = doc.Layers.FindByFullPath(parcelLayerParent, -1);
-            if (parcelLayerParentIndex == -1)
+            var parcelLayerParentIndex = doc.Layers.FindByFullPath(parcelLayerParent, LayerConstants.DefaultLayerIndex);
+            if (parcelLayerParentIndex == LayerConstants.DefaultLayerIndex)
             {
                 return new List<Layer>();
             }
@@ -117,8 +118,8 @@ namespace QuaveNex.RhinoInterface.Helpers
 
         internal static void DeleteLayerAndChildren(RhinoDoc doc, string layerName)
         {
-            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
-            if (layerIndex != -1)
+            var layerIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
+            if (layerIndex != LayerConstants.DefaultLayerIndex)
             {
                 DeleteLayerAndChildren(doc, doc.Layers[layerIndex]);
             }

@@ -20,8 +20,8 @@ namespace QuaveNex.UI.Actions
 
             foreach (var layerFullPath in layersToUnlock)
             {
-                var index = doc.Layers.FindByFullPath(layerFullPath, -1);
-                if (index == -1)
+                var index = doc.Layers.FindByFullPath(layerFullPath, LayerConstants.DefaultLayerIndex);
+                if (index == LayerConstants.DefaultLayerIndex)
                     continue;
 
                 var layer = doc.Layers[index];
@@ -46,8 +46,8 @@ namespace QuaveNex.UI.Actions
         {
             // The root layer itself is always left unlocked, whichever way lockLayers goes; only
             // its descendants change.
-            var index = doc.Layers.FindByFullPath("QuaveNex", -1);
-            if (index == -1)
+            var index = doc.Layers.FindByFullPath("QuaveNex", LayerConstants.DefaultLayerIndex);
+            if (index == LayerConstants.DefaultLayerIndex)
                 return;
 
             var children = doc.Layers[index].GetChildren(true);

@@ -63,8 +63,8 @@ namespace QuaveNex.UI.CoreModelInterface
         public static void ToggleLockModelLayers(RhinoDoc doc, bool lockLayers)
         {
             // Find the top-level model layer by its full path
-            int parentIndex = doc.Layers.FindByFullPath("QuaveNex", -1); // Find the parent layer by its name
-            if (parentIndex == -1)
+            int parentIndex = doc.Layers.FindByFullPath("QuaveNex", LayerConstants.DefaultLayerIndex); // Find the parent layer by its name
+            if (parentIndex == LayerConstants.DefaultLayerIndex)
             {
                 return;
             }
@@ -96,8 +96,8 @@ namespace QuaveNex.UI.CoreModelInterface
 
             foreach (var layerName in layersToUnlock)
             {
-                int layerTableIndex = doc.Layers.FindByFullPath(layerName, -1);
-                if (layerTableIndex != -1)
+                int layerTableIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
+                if (layerTableIndex != LayerConstants.DefaultLayerIndex)
                 {
                     Layer layer = doc.Layers[layerTableIndex];
                     Layer[] children = layer.GetChildren(true);

@@ -27,10 +27,10 @@ namespace QuaveNex.UI.CoreModelInterface
     {
         public static List<DividerData> ExtractDividerData(RhinoDoc doc)
         {
-            var dividerLayerIndex = doc.Layers.FindByFullPath("QuaveNex::ParcelDivider", -1);
+            var dividerLayerIndex = doc.Layers.FindByFullPath("QuaveNex::ParcelDivider", LayerConstants.DefaultLayerIndex);
             var dividerData = new List<DividerData>();
 
-            if (dividerLayerIndex == -1)
+            if (dividerLayerIndex == LayerConstants.DefaultLayerIndex)
             {
                 return dividerData;
             }
@@ -59,7 +59,7 @@ namespace QuaveNex.UI.CoreModelInterface
 
             var floorLayer = doc.Layers.FindByFullPath(LayerConstants.BuildingFloorOutlineLayer, true);
 
-            if (envelopeLayer == -1 || floorLayer == -1)
+            if (envelopeLayer == LayerConstants.DefaultLayerIndex || floorLayer == LayerConstants.DefaultLayerIndex)
             {
                 return buildingCreations;
             }
@@ -122,7 +122,7 @@ namespace QuaveNex.UI.CoreModelInterface
             List<StudyData> studyData = new List<StudyData>();
             var studyLayerIndex = doc.Layers.FindByFullPath(LayerConstants.StudyAreaLayer, true);
 
-            if (studyLayerIndex == -1)
+            if (studyLayerIndex == LayerConstants.DefaultLayerIndex)
             {
                 return studyData;
             }
@@ -152,8 +152,8 @@ namespace QuaveNex.UI.CoreModelInterface
         {
             List<TransitData> transits = new List<TransitData>();
 
-            var roadCLLayerIndex = doc.Layers.FindByFullPath("QuaveNex::Roads::CL", -1);
-            if (roadCLLayerIndex == -1)
+            var roadCLLayerIndex = doc.Layers.FindByFullPath("QuaveNex::Roads::CL", LayerConstants.DefaultLayerIndex);
+            if (roadCLLayerIndex == LayerConstants.DefaultLayerIndex)
             {
                 return transits;
             }
@@ -226,9 +226,9 @@ namespace QuaveNex.UI.CoreModelInterface
         private static void RemoveEmptyAppLayers(RhinoDoc doc)
         {
             var appIndex = LayerHelpers.CreateOrGetLayerIndex(doc, "QuaveNex");
-            var appLayerIndex = doc.Layers.FindByFullPath("QuaveNex", -1);
+            var appLayerIndex = doc.Layers.FindByFullPath("QuaveNex", LayerConstants.DefaultLayerIndex);
 
-            if (appLayerIndex == -1)
+            if (appLayerIndex == LayerConstants.DefaultLayerIndex)
             {
                 return;
             }
@@ -240,8 +240,8 @@ namespace QuaveNex.UI.CoreModelInterface
 
         public static void DeleteAllRhinoBuilding(RhinoDoc doc)
         {
-            var buildingParentLayerIndex = doc.Layers.FindByFullPath("QuaveNex::Buildings", -1);
-            if (buildingParentLayerIndex == -1)
+            var buildingParentLayerIndex = doc.Layers.FindByFullPath("QuaveNex::Buildings", LayerConstants.DefaultLayerIndex);
+            if (buildingParentLayerIndex == LayerConstants.DefaultLayerIndex)
             {
                 return;
             }
@@ -415,7 +415,7 @@ namespace QuaveNex.UI.CoreModelInterface
         {
             //Get parcel layers
             var parcelLayIndices = QuaveNex.UI.Helpers.LayerHelpers.GetParcelRhinoLayerNames()
-                .Select(name => doc.Layers.FindByFullPath(name, -1)).ToList();
+                .Select(name => doc.Layers.FindByFullPath(name, LayerConstants.DefaultLayerIndex)).ToList();
 
             //Get parcel objects
             var parcelObjs = doc.Objects.Where(obj => parcelLayIndices.Contains(obj.Attributes.LayerIndex) && obj.ObjectType == ObjectType.Brep).ToList();

@@ -1,5 +1,6 @@
 using QuaveNex.Core.Constants;
 using QuaveNex.Core.Extensions;
+using QuaveNex.UI.Constants;
 using Rhino;
 using Rhino.DocObjects;
 using System.Drawing;
@@ -16,9 +17,9 @@ namespace QuaveNex.UI.Helpers
         public static int CreateOrGetLayerIndex(RhinoDoc doc, string layerName, Color? layerColor = null)
         {
             layerColor = layerColor == null ? Color.Black : layerColor;
-            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
 
-            if (layerIndex == -1)
+            if (layerIndex == LayerConstants.DefaultLayerIndex)
             {
                 layerIndex = doc.Layers.AddPath(layerName);
             }
@@ -28,9 +29,9 @@ namespace QuaveNex.UI.Helpers
         }
         public static void ToggleLockLayer(RhinoDoc doc, string layerName, bool lockLayer)
         {
-            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
 
-            if (layerIndex != -1)
+            if (layerIndex != LayerConstants.DefaultLayerIndex)
                 doc.Layers[layerIndex].IsLocked = lockLayer;
         }
 
@@ -82,9 +83,9 @@ namespace QuaveNex.UI.Helpers
 
         internal static void DeleteLayerAndChildren(RhinoDoc doc, string layerName)
         {
-            var layerIndex = doc.Layers.FindByFullPath(layerName, -1);
+            var layerIndex = doc.Layers.FindByFullPath(layerName, LayerConstants.DefaultLayerIndex);
 
-            if (layerIndex != -1)
+            if (layerIndex != LayerConstants.DefaultLayerIndex)
                 DeleteLayerAndChildren(doc, doc.Layers[layerIndex]);
         }
 

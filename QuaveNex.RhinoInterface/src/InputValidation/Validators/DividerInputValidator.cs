@@ -34,9 +34,9 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
             //Get objects on open curve layer
             if (_checkCorrectLayer)
             {
-                var dividerLayerIndex = RhDoc.Layers.FindByFullPath("AIQ Urban Model::ParcelDivider", -1);
+                var dividerLayerIndex = RhDoc.Layers.FindByFullPath("AIQ Urban Model::ParcelDivider", LayerConstants.DefaultLayerIndex);
 
-                if (dividerLayerIndex == -1)
+                if (dividerLayerIndex == LayerConstants.DefaultLayerIndex)
                     rhinoObjs = new List<RhinoObject>();
                 else
                     rhinoObjs = rhinoObjs
