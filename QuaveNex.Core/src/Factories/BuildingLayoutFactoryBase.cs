@@ -261,17 +261,17 @@ namespace QuaveNex.Core.Factories
         /// <summary>
         /// Extracts vertex indices from a polylineTriangle in the list of mesh vertices.
         /// </summary>
-        /// <param name="polylineTriangles">
+        /// <param name="triangle">
         /// The original polyline representing the triangle (3 points). Points must match exactly with vertices in the mesh, otherwise they won't be found.
         /// </param>
         /// <param name="vertices">The mesh vertices list to search in.</param>
         /// <returns>A list of three integers representing the indices of the polylineTriangle's vertices in the mesh, or an empty list if not all vertices are found.</returns>
-        private static List<int> FindTriangleVertexIndices(Polyline polylineTriangles, List<Point> vertices)
+        private static List<int> FindTriangleVertexIndices(Polyline triangle, List<Point> vertices)
         {
             List<int> faceIds = new List<int>();
 
             // Get the vertices of the polylineTriangle
-            var triVertices = polylineTriangles.Vertices();
+            var triVertices = triangle.Vertices();
 
             if (triVertices.Count != 3)
             {

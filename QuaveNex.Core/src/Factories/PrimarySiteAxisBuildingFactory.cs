@@ -103,14 +103,11 @@ public class PrimarySiteAxisBuildingFactory : BuildingLayoutFactoryBase
             // strip is skipped.
             if (!((lineIntersection?.Length() ?? double.NegativeInfinity) < _config.MinLength))
             {
-                var vectorForSlightOffsetTop = offsetDirVector;
-                var vectorForSlightOffsetBot = offsetDirVector;
-
                 var pointForFootprint1 = lineIntersection!.End
-                    .Translate(vectorForSlightOffsetTop);
+                    .Translate(offsetDirVector);
 
                 var pointForFootprint2 = lineIntersection.Start
-                    .Translate(vectorForSlightOffsetBot);
+                    .Translate(offsetDirVector);
 
                 var footprint =
                     BH.Engine.Geometry.Create.Polygon(new List<Point>

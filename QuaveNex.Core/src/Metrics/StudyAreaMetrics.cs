@@ -30,10 +30,10 @@ namespace QuaveNex.Core.Metrics
 
         public StudyAreaMetrics(ICurve boundary, List<Parcel> parcels, List<Building> buildings, List<Road> transitRoutes)
         {
-            UpdateParcelMetrics(boundary, parcels, buildings, transitRoutes);
+            UpdateMetrics(boundary, parcels, buildings, transitRoutes);
         }
 
-        private void UpdateParcelMetrics(ICurve boundary, List<Parcel> parcels, List<Building> buildings, List<Road> transitRoutes)
+        private void UpdateMetrics(ICurve boundary, List<Parcel> parcels, List<Building> buildings, List<Road> transitRoutes)
         {
             CalculateParcelMetrics(parcels, buildings);
             CalculateTransitMetrics(transitRoutes);

@@ -42,7 +42,6 @@ namespace QuaveNex.Core.Models
             FloorPlates = floorPlates
                 .Where(p => p.footprint != null && Math.Abs(p.footprint.Area()) > 1e-6)
                 .OrderBy(p => p.footprint.ControlPointCentroid().Z)
-                .Select(f => (footprint: f.footprint, floorId: f.floorId))
                 .ToList();
             FootprintId = footprintId;
             EnvelopeId = envelopeId;

@@ -150,13 +150,13 @@ namespace QuaveNex.Core.Models
             // it is removed.
             return Buildings.RemoveAll(b => b.FootprintId == id || b.EnvelopeId == id) > 0;
         }
-        public bool TryGetBuilding(Guid footPrintId, Guid massId, out Building building)
+        public bool TryGetBuilding(Guid footPrintId, Guid envelopeId, out Building building)
         {
             building = Buildings.FirstOrDefault(b => (footPrintId != Guid.Empty &&
             b.FootprintId == footPrintId)
             ||
-            (massId != Guid.Empty &&
-            b.EnvelopeId == massId));
+            (envelopeId != Guid.Empty &&
+            b.EnvelopeId == envelopeId));
             return building != null;
         }
         public List<Building> FindBuildingsInParcels(List<Parcel> parcels)
@@ -190,30 +190,30 @@ namespace QuaveNex.Core.Models
             divider = Dividers.FirstOrDefault(div => div.Id == objectId);
             return divider != null;
         }
-        public Dictionary<double/*road width*/, Color> SetRoadColorsByWidth()
+        public Dictionary<double/*road width*/, Color> GetRoadColorsByWidth()
         {
             var sortedWidths = Roads
                 .GroupBy(r => r.Width, new DoubleAsDecimalComparer(3))
                 .Select(x => x.Key).OrderBy(x => x).ToList();
 
-            Dictionary<double/*road width*/, Color> dict = new();
+            Dictionary<double/*road width*/, Color> colorsByWidth = new();
             for (int i = 0; i < sortedWidths.Count; i++)
             {
                 // Once widths outnumber the standard colours, every extra width reuses the last
                 // colour, so colours stop being unique.
                 int index = Math.Min(i, AppColours.StandardColors.Count - 1);
-                dict.Add(sortedWidths[i], AppColours.StandardColors[index]);
+                colorsByWidth.Add(sortedWidths[i], AppColours.StandardColors[index]);
             }
 
-            return dict;
+            return colorsByWidth;
         }
         //GETTERS
         public Landuse GetUndefinedUse()
         {
-            var undefinedTag = AppLanduses.Undefined;
+            var undefinedUse = AppLanduses.Undefined;
             // First throws if the model's land uses hold no entry matching the undefined use by
             // name or id.
-            return this.Landuses.First(lu => lu.Name == undefinedTag.Name || lu.Id == undefinedTag.Id);
+            return this.Landuses.First(lu => lu.Name == undefinedUse.Name || lu.Id == undefinedUse.Id);
         }
         internal Landuse GetUse(LanduseData useData)
         {

@@ -117,8 +117,8 @@ namespace QuaveNex.Core.Models
 
             foreach (var grp in landuseGroupings)
             {
-                var areaForThisLanduse = grp.Sum(grp => grp.Area);
-                var builtAreaForThisLanduse = grp.Sum(grp => grp.BUA);
+                var areaForThisLanduse = grp.Sum(parcel => parcel.Area);
+                var builtAreaForThisLanduse = grp.Sum(parcel => parcel.BUA);
 
                 // Math.Clamp passes NaN through, so a zero project total (0/0) still needs the NaN
                 // check on the next line. A non-zero area over a zero total gives infinity, which

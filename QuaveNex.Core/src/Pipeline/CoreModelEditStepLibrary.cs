@@ -14,16 +14,16 @@ namespace QuaveNex.Core.Pipeline
         public static void EditParcelUsesByClosestPoint(List<(Point point, LanduseData data)> landuseData)
         {
             // Every entry is resolved to a model land use before any parcel is touched.
-            List<(Point point, Landuse landuse)> datas = landuseData.Select(x => (x.point, CoreModelSingelton.Instance.GetUse(x.data))).ToList();
+            List<(Point point, Landuse landuse)> usesByPoint = landuseData.Select(x => (x.point, CoreModelSingelton.Instance.GetUse(x.data))).ToList();
 
             // With no reference points, MinBy would yield a default tuple, so parcels are left
             // unchanged instead of being given a null use.
-            if (datas.Count == 0)
+            if (usesByPoint.Count == 0)
                 return;
 
             foreach (Parcel parcel in CoreModelSingelton.Instance.Parcels)
             {
-                (Point point, Landuse landuse) closestData = datas.MinBy(data => data.point.Distance(parcel.Boundary.ControlPointCentroid()));
+                (Point point, Landuse landuse) closestData = usesByPoint.MinBy(data => data.point.Distance(parcel.Boundary.ControlPointCentroid()));
                 parcel.LandUse = closestData.landuse;
             }
         }
@@ -244,19 +244,19 @@ namespace QuaveNex.Core.Pipeline
 
         public static void AddOrUpdateBuilding(List<BuildingData> buildingData)
         {
-            List<BuildingActionConfig> buildings= new ();
+            List<BuildingActionConfig> configs= new ();
             foreach (BuildingData data in buildingData)
             {
-                BuildingActionConfig bldg = new(data.Envelope, 
+                BuildingActionConfig config = new(data.Envelope, 
                                                 data.EnvelopeId, 
                                                 Guid.Empty, 
                                                 data.FloorHt, 
                                                 data.Floors.Count, 
                                                 data.Floors);
-                buildings.Add(bldg);
+                configs.Add(config);
             }
 
-            BuildingAction.Run(buildings, EditType.Add);
+            BuildingAction.Run(configs, EditType.Add);
         }
 
         public static int TryDeleteBuildings(List<BuildingData> buildingData)
