@@ -44,13 +44,13 @@ namespace QuaveNex.RhinoBhomInterop
         {
             // Joins every loop of the brep, inner holes too, and keeps the longest joined curve as
             // the outline; an empty join gives null from MaxBy.
-            Curve longestEdge = Curve.JoinCurves(rhinoSrf.Loops.Select(x => x.To3dCurve()).ToList(), 1e-06).MaxBy(x => x.GetLength());
-            if(longestEdge == null)
+            Curve longestLoop = Curve.JoinCurves(rhinoSrf.Loops.Select(x => x.To3dCurve()).ToList(), 1e-06).MaxBy(x => x.GetLength());
+            if(longestLoop == null)
             {
                 return null;
             }
 
-            if(!longestEdge.TryGetPlane(out Rhino.Geometry.Plane localPlane))
+            if(!longestLoop.TryGetPlane(out Rhino.Geometry.Plane localPlane))
             {
                 return null;
             }
@@ -63,7 +63,7 @@ namespace QuaveNex.RhinoBhomInterop
 
             // Can still be null when the joined curve is neither a polyline, a polycurve nor an
             // arc.
-            return longestEdge.ToBHoM();
+            return longestLoop.ToBHoM();
         }
 
         /// <summary>
@@ -165,12 +165,12 @@ namespace QuaveNex.RhinoBhomInterop
         {
             // Here closure decides Polyline versus Polygon; unlike ToBHoM2DegreeCrv there is no
             // circle or two-point-line case.
-            if (rhinoCrv.TryGetPolyline(out Rhino.Geometry.Polyline pol))
+            if (rhinoCrv.TryGetPolyline(out Rhino.Geometry.Polyline polyline))
             {
                 if (!rhinoCrv.IsClosed)
-                    return pol.ToBHoMPolyline();
+                    return polyline.ToBHoMPolyline();
                 else
-                    return pol.ToBHoMPolygon();
+                    return polyline.ToBHoMPolygon();
             }
             if (rhinoCrv is Rhino.Geometry.PolyCurve)
                 return ((Rhino.Geometry.PolyCurve)rhinoCrv).ToBHoM();

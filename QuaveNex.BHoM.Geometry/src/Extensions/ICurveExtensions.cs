@@ -303,20 +303,20 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             linesInside = splitLines.Where(x => Query.IIsContaining(boundary,
                                                 new List<Point> { x.Mid() }, true, eTolerance)).ToList();
             // This copy exists because C# lambdas cannot capture out parameters.
-            var linesInside2 = linesInside;
-            linesOutside = splitLines.Where(x => !linesInside2.Contains(x)).ToList();
+            var capturedLinesInside = linesInside;
+            linesOutside = splitLines.Where(x => !capturedLinesInside.Contains(x)).ToList();
         }
 
         public static List<Line> LineBooleanDifference(this Line line, ICurve boundary)
         {
-            BooleanLine(line, boundary, out var _, out var lineOutside);
-            return lineOutside;
+            BooleanLine(line, boundary, out var _, out var linesOutside);
+            return linesOutside;
         }
 
         public static List<Line> LineBooleanIntersection(this Line line, ICurve boundary)
         {
-            BooleanLine(line, boundary, out var lineInside, out _);
-            return lineInside;
+            BooleanLine(line, boundary, out var linesInside, out _);
+            return linesInside;
         }
 
         public static Point ControlPointCentroid(this ICurve curve)
@@ -452,10 +452,10 @@ namespace QuaveNex.BHoM.Geometry.Extensions
 
         public static double DistanceToEnds(this Point point, ICurve curve)
         {
-            var dist1 = point.Distance(curve.IStartPoint());
-            var dist2 = point.Distance(curve.IEndPoint());
+            var startDistance = point.Distance(curve.IStartPoint());
+            var endDistance = point.Distance(curve.IEndPoint());
             // The smaller of the point's distances to the curve's two ends.
-            return dist1 < dist2 ? dist1 : dist2;
+            return startDistance < endDistance ? startDistance : endDistance;
         }
 
         public static List<BoundaryCurve> SplitIntoClosedCurves(this BoundaryCurve curve, List<ICurve> splitters, double tolerance = eTolerance)

@@ -29,7 +29,7 @@ namespace QuaveNex.BHoM.Geometry.Extensions
         public static List<Line> Overlaps(this Line line, IEnumerable<Line> lines)
         {
             // Lines with no overlap are dropped, so the result may be shorter than the input.
-            return lines.Select(x => line.Overlaps(x)).Where(x => x != null).Cast<Line>().ToList();
+            return lines.Select(x => line.Overlaps(x)).Where(x => x != null).ToList();
         }
 
         /// <summary>

@@ -77,7 +77,6 @@ public static class PointExtensions
         mat[0, 3] = point.X;
         mat[1, 3] = point.Y;
         mat[2, 3] = point.Z;
-        mat[3, 3] = 1;
 
         return new TransformMatrix
         {

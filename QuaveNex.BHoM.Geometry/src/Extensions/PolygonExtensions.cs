@@ -53,12 +53,12 @@ public static class PolygonExtensions
 
     public static Polyline ToClosedPolyline(this Polygon polygon)
     {
-        var list = polygon.Vertices.ToList();
+        var closedVertices = polygon.Vertices.ToList();
         // The first vertex is repeated at the end so the polyline is closed explicitly.
-        list.Add(polygon.Vertices[0]);
+        closedVertices.Add(polygon.Vertices[0]);
 
         return BH.Engine.Geometry.Create.Polyline(
-            list
+            closedVertices
         );
     }
 

@@ -48,10 +48,10 @@ namespace QuaveNex.BHoM.Geometry.Extensions
             // segment's trimmed copy is carried on to its own corner.
             for (int i = 0; i < lineSegments.Count - 1; i++)
             {
-                var arc = lineSegments[i].ArcBetweenLinesThatMeet(
+                var roundedCorner = lineSegments[i].ArcBetweenLinesThatMeet(
                     lineSegments[i + 1], radius);
-                curves.AddRange(i < lineSegments.Count - 2 ? arc.Curves.Take(arc.Curves.Count - 1) : arc.Curves);
-                lineSegments[i + 1] = (Line)arc.Curves.Last();
+                curves.AddRange(i < lineSegments.Count - 2 ? roundedCorner.Curves.Take(roundedCorner.Curves.Count - 1) : roundedCorner.Curves);
+                lineSegments[i + 1] = (Line)roundedCorner.Curves.Last();
             }
 
             return Create.PolyCurve(curves);
