@@ -482,14 +482,12 @@ namespace QuaveNex.RhinoInterface.CoreModelInterface
         {
             // OfType keeps only results that are BuildingData, so conversions that return null or
             // another type are dropped silently.
-            var buildngCoreData = rhinoCreationData.Select(x => x.ToCoreModelData()).OfType<BuildingData>().ToList();
-
-            var bldgIds = rhinoCreationData.Select(x => x.ID).ToList();
+            var buildingCoreData = rhinoCreationData.Select(x => x.ToCoreModelData()).OfType<BuildingData>().ToList();
 
             //Rebuild new model and autogenerate the correct envelopes
-            ModelBuilderPipelines.DeleteBuildingPipeline(RhinoDoc.ActiveDoc, buildngCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
+            ModelBuilderPipelines.DeleteBuildingPipeline(RhinoDoc.ActiveDoc, buildingCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
 
-            ModelBuilderPipelines.AddOrUpdateBuildingPipeline(buildngCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
+            ModelBuilderPipelines.AddOrUpdateBuildingPipeline(buildingCoreData, RhinoEventHandler.HTMLViewModel.AppMode, false);
         }
 
         private static void RunObjectAddOperations(List<RhinoObject> newObjects)

@@ -94,17 +94,17 @@ internal class RhinoModelEditStepLibrary
         foreach (var pair in buildingFloorMapping)
         {
             var envelopeMesh = ((Mesh)pair.Key.Geometry).ToBHoM();
-            var footPrintCurves = pair.Value.Select(f => ((Curve)f.Geometry).ToBHoM()).Select(c => new BH.oM.Geometry.PlanarSurface(c, new List<BH.oM.Geometry.ICurve>())).ToList();
+            var floorPlates = pair.Value.Select(f => ((Curve)f.Geometry).ToBHoM()).Select(c => new BH.oM.Geometry.PlanarSurface(c, new List<BH.oM.Geometry.ICurve>())).ToList();
 
             // With two or more outlines the storey height is taken from the Z gap between the
             // first two outlines in layer-object order, e.g. bases at 6.0 and 3.0 give 3.0; a
             // single outline falls back to the envelope's bounding-box height.
-            var floorHeight = footPrintCurves.Count > 1 ? footPrintCurves[0].IBounds().Min.Z - footPrintCurves[1].IBounds().Min.Z : BH.Engine.Geometry.Query.Bounds(envelopeMesh).Height();
+            var floorHeight = floorPlates.Count > 1 ? floorPlates[0].IBounds().Min.Z - floorPlates[1].IBounds().Min.Z : BH.Engine.Geometry.Query.Bounds(envelopeMesh).Height();
             // The first two outlines may come in either vertical order, so the sign of the
             // difference is dropped.
             floorHeight = Math.Abs(floorHeight);
 
-            var buildingData = new BuildingData(envelopeMesh, footPrintCurves, pair.Key.Id, Guid.Empty, floorHeight);
+            var buildingData = new BuildingData(envelopeMesh, floorPlates, pair.Key.Id, Guid.Empty, floorHeight);
             data.Add(buildingData);
         }
 
@@ -237,12 +237,12 @@ internal class RhinoModelEditStepLibrary
         DeleteAllRhinoBuilding(doc);
 
         // Bake geo into Rhino
-        var footprintLayer = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.BuildingFloorOutlineLayer, LayerConstants.BuildingFloorOutlineColour);
+        var floorOutlineLayer = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.BuildingFloorOutlineLayer, LayerConstants.BuildingFloorOutlineColour);
         var massLayer = LayerHelpers.CreateOrGetLayerIndex(RhinoDoc.ActiveDoc, LayerConstants.BuildingMassLayer, LayerConstants.BuildingMassColour);
 
-        var fpObjectAttributes = new ObjectAttributes
+        var floorOutlineAttributes = new ObjectAttributes
         {
-            LayerIndex = footprintLayer,
+            LayerIndex = floorOutlineLayer,
         };
 
         var envObjectAttributes = new ObjectAttributes
@@ -260,12 +260,12 @@ internal class RhinoModelEditStepLibrary
 
             for (var i = 0; i < bldg.FloorPlates.Count; i++)
             {
-                var fp = bldg.FloorPlates[i].Item1.ExternalBoundary.ToRhino();
-                var guid = doc.Objects.AddCurve(fp, fpObjectAttributes);
+                var floorOutline = bldg.FloorPlates[i].Item1.ExternalBoundary.ToRhino();
+                var floorOutlineId = doc.Objects.AddCurve(floorOutline, floorOutlineAttributes);
 
                 // Each floor plate entry is replaced with one that carries the id of the new
                 // curve, so later deletes and edits can find it.
-                bldg.FloorPlates[i] = new(bldg.FloorPlates[i].Item1, guid);
+                bldg.FloorPlates[i] = new(bldg.FloorPlates[i].Item1, floorOutlineId);
             }
         }
     }
@@ -407,13 +407,13 @@ internal class RhinoModelEditStepLibrary
             var useData = new LanduseData(layer.Name, layer.Color.ToArgb(), Guid.NewGuid());
 
             // Comapre with existing use
-            var indexNeedsReplacement = landuses.FindIndex(u => u.Name == useData.Name);
+            var matchingUseIndex = landuses.FindIndex(u => u.Name == useData.Name);
 
             // FindIndex returns -1 when nothing matches. A layer whose name matches a built-in use
             // overrides it, keeping that use's name but taking a fresh id.
-            if (indexNeedsReplacement != -1)
+            if (matchingUseIndex != -1)
             {
-                landuses[indexNeedsReplacement] = useData;
+                landuses[matchingUseIndex] = useData;
                 continue;
             }
 

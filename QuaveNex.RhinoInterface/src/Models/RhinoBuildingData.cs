@@ -73,7 +73,7 @@ namespace QuaveNex.RhinoInterface.Models
             // The envelope is sliced into floor contours at intervals of the floor-to-floor
             // height.
             var contours = GeometryHelpers.GetContours(_envelopeMesh, _floorToFloorHeight);
-            var contourPolylines = contours.Select(c => c.ToBHoM()).Cast<ICurve>().ToList();
+            var contourPolylines = contours.Select(c => c.ToBHoM()).ToList();
             // Each contour becomes a planar surface with no openings.
             var bhContours = contourPolylines.Select(c => new PlanarSurface(c, new List<ICurve>())).ToList();
 

@@ -31,9 +31,9 @@ namespace QuaveNex.RhinoInterface.HTML_UI.MessagesFromUI
             // The file name comes from the document name. Exporting the same document again
             // targets the same file.
             string path = Path.Combine(dir, projectName + "_Excel Export.xlsx");
-            ProjectReport pr = new(path, CoreModelSingelton.Instance.ProjectWideStudy().Metrics, CoreModelSingelton.Instance.Studies);
+            ProjectReport report = new(path, CoreModelSingelton.Instance.ProjectWideStudy().Metrics, CoreModelSingelton.Instance.Studies);
             
-            pr.WriteExcelFile();
+            report.WriteExcelFile();
             // The confirmation is shown on the UI thread, and only after the workbook has been
             // written.
             RhinoApp.InvokeOnUiThread(new Action(() => {

@@ -65,18 +65,18 @@ namespace QuaveNex.RhinoInterface.InputValidation.Validators
 
                 case Constants.Enums.BuildingGeneratorStartPoint.WithinParcel:
 
-                    var insideParcel = rhinoObjs.Where(x =>
+                    var parcelObjects = rhinoObjs.Where(x =>
                         (x.ObjectType == ObjectType.Extrusion ||
                         x.ObjectType == ObjectType.Brep &&
                         (x.Geometry as Brep).Surfaces[0].IsPlanar()) &&
                         CoreModelSingelton.Instance.Parcels.Any(parcel => parcel.ClientModelId == x.Id)
                         ).ToList();
 
-                    invalidInputCount = rhinoObjs.Count - insideParcel.Count;
+                    invalidInputCount = rhinoObjs.Count - parcelObjects.Count;
                     if (invalidInputCount > 0)
                         invalidInputMessage += $"\nSkipped {invalidInputCount} selected objects that are not parcels";
 
-                    rhinoObjs = insideParcel;
+                    rhinoObjs = parcelObjects;
 
                     break;
 
