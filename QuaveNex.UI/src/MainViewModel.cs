@@ -707,7 +707,7 @@ namespace QuaveNex.UI
             // 3.0 slice. The key must match the rounding used for the colour lookup.
             var metricsGroupedByWidth = metrics.TransitMetrics.GroupBy(p => Math.Round(p.RoadWidth, 1));
             RoadLengthSeries = new SeriesCollection();
-            var colorDict = CoreModel.SetRoadColorsByWidth();
+            var colorDict = CoreModel.GetRoadColorsByWidth();
 
             foreach (var widthGroup in metricsGroupedByWidth)
             {
@@ -735,7 +735,7 @@ namespace QuaveNex.UI
             // area instead of running length.
             var metricsGroupedByWidth = metrics.TransitMetrics.GroupBy(p => Math.Round(p.RoadWidth, 1));
             RoadAreaSeries = new SeriesCollection();
-            var colorDict = CoreModel.SetRoadColorsByWidth();
+            var colorDict = CoreModel.GetRoadColorsByWidth();
 
             foreach (var widthGroup in metricsGroupedByWidth)
             {

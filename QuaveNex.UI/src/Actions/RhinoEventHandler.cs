@@ -389,7 +389,7 @@ namespace QuaveNex.UI.Actions
 
                     if (buildingValidationResult.Result != ValidationResult.All_Invalid && buildingValidationResult.Result != ValidationResult.No_Input)
                     {
-                        var deletedBuildingData = RhinoBuildingData.FromExisting(buildingValidationResult.ValidObjects).Select(x => x.ToCoreModelData()).Where(x => x != null).Cast<BuildingData>().ToList();
+                        var deletedBuildingData = RhinoBuildingData.FromExisting(buildingValidationResult.ValidObjects).Select(x => x.ToCoreModelData()).Where(x => x != null).ToList();
                         ModelBuilderPipelines.DeleteBuildingPipeline(doc, deletedBuildingData, ViewModel.AppMode);
                         ViewModel.RefreshActiveStudyAndMetrics();
                     }
@@ -685,9 +685,7 @@ namespace QuaveNex.UI.Actions
             boundaryPoly = boundaryPoly.IsClockwise(BH.oM.Geometry.Vector.ZAxis) ? boundaryPoly : boundaryPoly.Flip();
             var discardResult = boundaryPoly.IsClockwise(BH.oM.Geometry.Vector.ZAxis);
 
-            var boundaryPlanarSrf = BH.Engine.Geometry.Create.PlanarSurface(boundaryPoly as BH.oM.Geometry.ICurve, null);
-
-            return boundaryPlanarSrf;
+            return BH.Engine.Geometry.Create.PlanarSurface(boundaryPoly, null);
         }
     }
 }

@@ -236,8 +236,8 @@ namespace QuaveNex.UI.CoreModelInterface
 
             // Rebuild Rhino
             RhinoModelEditStepLibrary.ReplaceRhinoModel(doc, true);
-            // The metrics are refreshed after the Rhino rebuild, because the existing comment says
-            // they need the buildings to be made first.
+            // The metrics are refreshed after the Rhino rebuild, because they need the buildings to
+            // be made first.
             LayerManager.ToggleLayerStateBasedOnAppMode(doc, currentAppMode);
             
             // recalculate study area metrics -> not able to do if bldgs are not made yet

@@ -135,7 +135,7 @@ namespace QuaveNex.UI.CoreModelInterface
             {
                 // Only the first object on each child layer that is a polyline curve is used. Any
                 // further outlines on the same layer are ignored.
-                var sa = doc.Objects.Where(o => o.Attributes.LayerIndex == index).FirstOrDefault(s => (s.Geometry as Rhino.Geometry.Curve) is Rhino.Geometry.Curve && (s.Geometry as Rhino.Geometry.Curve).TryGetPolyline(out _));
+                var sa = doc.Objects.Where(o => o.Attributes.LayerIndex == index).FirstOrDefault(s => s.Geometry is Rhino.Geometry.Curve && (s.Geometry as Rhino.Geometry.Curve).TryGetPolyline(out _));
                 if (sa != null)
                 {
                     (sa.Geometry as Rhino.Geometry.Curve).TryGetPolyline(out var polyline);
@@ -225,7 +225,7 @@ namespace QuaveNex.UI.CoreModelInterface
 
         private static void RemoveEmptyAppLayers(RhinoDoc doc)
         {
-            var appIndex = LayerHelpers.CreateOrGetLayerIndex(doc, "QuaveNex");
+            LayerHelpers.CreateOrGetLayerIndex(doc, "QuaveNex");
             var appLayerIndex = doc.Layers.FindByFullPath("QuaveNex", LayerConstants.DefaultLayerIndex);
 
             if (appLayerIndex == LayerConstants.DefaultLayerIndex)

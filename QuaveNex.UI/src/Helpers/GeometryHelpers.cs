@@ -10,8 +10,8 @@ namespace QuaveNex.UI.Helpers
         /// </summary>
         public static Curve[] GetContours(Mesh mesh, double contourInterval)
         {
-            var bb = mesh.GetBoundingBox(false);
-            return Mesh.CreateContourCurves(mesh, new Point3d(0, 0, bb.Min.Z), new Point3d(0, 0, bb.Max.Z), contourInterval);
+            var boundingBox = mesh.GetBoundingBox(false);
+            return Mesh.CreateContourCurves(mesh, new Point3d(0, 0, boundingBox.Min.Z), new Point3d(0, 0, boundingBox.Max.Z), contourInterval);
         }
 
         internal static Mesh ConvertToMesh(Brep brep)

@@ -75,8 +75,8 @@ namespace QuaveNex.UI.Helpers
 
             // Children are re-read here because the recursion above may have deleted some.
             var childLayers = layer.GetChildren(false);
-            var objectCounts = doc.Objects.Count(obj => obj.Attributes.LayerIndex == layer.Index);
-            if (childLayers == null && objectCounts == 0)
+            var objectCount = doc.Objects.Count(obj => obj.Attributes.LayerIndex == layer.Index);
+            if (childLayers == null && objectCount == 0)
                 doc.Layers.Delete(layer, quiet: true);
             // else: keep layer because something is still on it
         }
@@ -100,11 +100,11 @@ namespace QuaveNex.UI.Helpers
                                    .ForEach(lay => layerIndicesToDelete.Add(lay.Index));
 
             // 2. delete all objects that live on any of those layer-indices
-            foreach (var o in doc.Objects
+            foreach (var obj in doc.Objects
                                  .Where(o => layerIndicesToDelete.Contains(o.Attributes.LayerIndex))
                                  .ToList())
             {
-                doc.Objects.Delete(o,
+                doc.Objects.Delete(obj,
                                    quiet: true,
                                    true);
             }

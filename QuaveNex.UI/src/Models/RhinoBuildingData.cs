@@ -56,8 +56,7 @@ public class RhinoBuildingData
     {
         return objs
             .Select(obj => FromExisting(obj))
-            .Where(x => x != null)
-            .Cast<RhinoBuildingData>();
+            .Where(x => x != null);
     }
 
     public static RhinoBuildingData? FromExisting(RhinoObject obj)

@@ -37,8 +37,7 @@ public class RhinoDividerData
     {
         return objs
             .Select(obj => Create(obj))
-            .Where(x => x != null)
-            .Cast<RhinoDividerData>();
+            .Where(x => x != null);
     }
 
     public static RhinoDividerData? Create(RhinoObject obj)

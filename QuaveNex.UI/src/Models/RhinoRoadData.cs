@@ -40,15 +40,14 @@ public class RhinoRoadData
         // Splines of degree 3 or more are rejected; lines, polylines and arcs pass.
         if (curve.Degree > 2) return null;
 
-        return new RhinoRoadData(curve!, obj.Id, roadWidth);
+        return new RhinoRoadData(curve, obj.Id, roadWidth);
     }
 
     public static IEnumerable<RhinoRoadData> FromExisting(IEnumerable<RhinoObject> objs)
     {
         return objs
             .Select(x => FromExisting(x))
-            .Where(x => x != null)
-            .Cast<RhinoRoadData>();
+            .Where(x => x != null);
     }
 
     public static RhinoRoadData? FromExisting(RhinoObject obj)

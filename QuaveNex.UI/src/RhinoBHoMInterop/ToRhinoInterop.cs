@@ -80,9 +80,9 @@ namespace QuaveNex.UI.RhinoBHoMInterop
 
         }
 
-        public static IEnumerable<Rhino.Geometry.Curve> ToRhino(this IEnumerable<BH.oM.Geometry.ICurve> curve)
+        public static IEnumerable<Rhino.Geometry.Curve> ToRhino(this IEnumerable<BH.oM.Geometry.ICurve> curves)
         {
-            return curve.Select(c => c.ToRhino());
+            return curves.Select(c => c.ToRhino());
         }
 
         public static Rhino.Geometry.Mesh ToRhino(this BH.oM.Geometry.Mesh mesh)
@@ -105,10 +105,10 @@ namespace QuaveNex.UI.RhinoBHoMInterop
             // Vertex order must match the order the face indices were written against.
             var vertices = mesh.Vertices.Select(pt => pt.ToRhino()).ToList();
 
-            var m = new Rhino.Geometry.Mesh();
-            m.Vertices.AddVertices(vertices);
-            m.Faces.AddFaces(faces);
-            return m;
+            var rhinoMesh = new Rhino.Geometry.Mesh();
+            rhinoMesh.Vertices.AddVertices(vertices);
+            rhinoMesh.Faces.AddFaces(faces);
+            return rhinoMesh;
         }
 
 
